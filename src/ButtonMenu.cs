@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ButtonMenu : SingleButtonBase
+{
+    public override void ButtonOnClick()
+    {
+    }
+}

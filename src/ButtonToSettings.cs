@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ButtonToSettings : MonoBehaviour
+{
+    public void GoToSettings()
+    {
+        SceneNavigation.Instance.GoToConfiguration();
+    }
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>
+/// Ends the tutorial immediately on Start. The stored counter marks it as done.
+/// </summary>
+public class JigsawTutorialController : TutorialController
+{
+    public GameObject blockThemeSelection;
+
+    private void Start()
+    {
+        Debug.Log("ENDING JIGSAW TUTORIAL");
+        EndTutorial();
+    }
+
+    protected override void EndTutorial()
+    {
+        if(source.isPlaying) source.Stop();
+
+        Singleton<GameManagerSingleton>.Instance.ToggleCamera();
+
+        // Stores the step reached under variableName, so the tutorial is not shown again.
+        PlayerPrefs.SetInt(variableName, tutorialCounter);
+        PlayerPrefs.Save();
+
+		blockThemeSelection.SetActive(false);
+        background.SetActive(false);
+        tap.gameObject.SetActive(false);
+    }
+}

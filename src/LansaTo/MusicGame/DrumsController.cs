@@ -1,0 +1,39 @@
+using UnityEngine;
+
+namespace LansaTo.MusicGame
+{
+    public class DrumsController : InstrumentController
+    {
+        protected override void CheckClick()
+        {
+            if (Input.GetMouseButtonDown(0))
+            {
+                CheckPressed(0);
+            }
+
+            if (Input.GetMouseButtonUp(0))
+            {
+                CheckReleased(0);
+            }
+        }
+
+        protected override void CheckTouch()
+        {
+            if (UnityEngine.Input.touchCount < 1)
+                return;
+
+            foreach (Touch touch in UnityEngine.Input.touches)
+            {
+                if (touch.phase == TouchPhase.Began)
+                {
+                    CheckPressed(touch.fingerId);
+                }
+
+                if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+                {
+                    CheckReleased(touch.fingerId);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Password recovery form; behaviour comes from FormCanvasManager.
+/// </summary>
+public class RecoverPasswordCanvasManager : FormCanvasManager
+{
+    [SerializeField]
+    private LoginInputField emailInput;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Common base for screen flows; adds nothing beyond MonoBehaviour.
+/// </summary>
+public class ScreenFlow : MonoBehaviour
+{
+
+}

@@ -1,0 +1,143 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using System;
+
+/// <summary>
+/// Persistent singleton overlay shown when the sleep timer ends. It plays the alarm until the user
+/// extends or cancels the timer.
+/// </summary>
+public class SleepMode : MonoBehaviour
+{
+    #region Singleton
+    public static SleepMode Instance { get; private set; }
+    #endregion
+
+    public event Action OnClose;
+
+    #region Unity Callbacks
+    private void Awake()
+    {
+        // A duplicate instance from a reloaded scene destroys itself before touching any fields.
+        if (Instance == null)
+        {
+            Instance = this;
+        }
+        else if (Instance != this)
+        {
+            Destroy(this.gameObject);
+            return;
+        }
+
+        background.gameObject.SetActive(false); //hide anything related to sleep timer END behavior
+        addTimerCanvas.gameObject.SetActive(false);
+
+        DontDestroyOnLoad(this.gameObject);
+
+        source = GetComponent<AudioSource>();
+    }
+
+    private void OnEnable()
+    {
+        // Subscribed on enable but never removed on disable.
+        Singleton<GameManagerSingleton>.Instance.OnSleepTimerEnd += SleepTimerEnded;
+    }
+
+    private void OnDisable()
+    {
+
+    }
+    private void Start()
+    {
+
+    }
+    #endregion
+
+    private void SleepTimerEnded()
+    {
+        background.gameObject.SetActive(true); //show sleep timer contents
+        StartCoroutine(PlaySound());
+
+        Singleton<GameManagerSingleton>.Instance.DisableCameraTouch();
+    }
+
+    private IEnumerator PlaySound()
+    {
+        float t = -1f;
+
+        // Replays the clip every 10 unscaled seconds, starting immediately, until
+        // StopAllCoroutines is called.
+        while (true)
+        {
+
+            if (t<0)
+            {
+                source.Play();
+                t = 10f;
+            }
+
+            t -= Time.unscaledDeltaTime;
+            yield return 0;
+        }
+    }
+
+    #region Component Methods
+
+    [SerializeField] private Canvas addTimerCanvas;
+    [SerializeField] private InputField inputfield;
+    [SerializeField] private Canvas background;
+
+    AudioSource source;
+
+    public void DisplaySecurityPanel() //called by button only
+    {
+        // Stops the alarm loop before the security panel appears.
+        StopAllCoroutines();
+
+        Singleton<GameManagerSingleton>.Instance.DisableCameraTouch();
+
+        Singleton<NotificationPanelController>.Instance.DisplaySecurityPanel(
+            () => {
+                //confirm
+                addTimerCanvas.gameObject.SetActive(true); //show timer addition canvas
+            }, null
+        );
+    }
+
+    public void ExtendTimer()
+    {
+        background.gameObject.SetActive(false);
+        addTimerCanvas.gameObject.SetActive(false); //Hide canvas and background
+
+        // float.Parse throws on empty or non-numeric input. It also uses the current culture, so
+        // "1.5" may fail in some locales.
+        Singleton<GameManagerSingleton>.Instance.StartSleepTimer(float.Parse(inputfield.text));
+
+        Singleton<GameManagerSingleton>.Instance.EnableCameraTouch();
+
+        if (OnClose != null)
+        {
+            OnClose();
+        }
+    }
+
+    /// <summary>
+    /// Disables the timer, hides the overlay and restores touch input.
+    /// </summary>
+    public void CancelTimer()
+    {
+        Singleton<GameManagerSingleton>.Instance.IsSleepTimerEnabled = false;
+        background.gameObject.SetActive(false);
+        addTimerCanvas.gameObject.SetActive(false); //Hide canvas and background
+
+        Singleton<GameManagerSingleton>.Instance.EnableCameraTouch();
+
+        if (OnClose != null)
+        {
+            OnClose();
+        }
+    }
+
+    #endregion
+}
