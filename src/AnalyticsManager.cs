@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using Doozy.Engine;
 using Firebase;
 using Firebase.Analytics;
 using UnityEngine;

@@ -6,7 +6,6 @@
 using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using TMPro;
 
 public class BabyModeButton : MonoBehaviour

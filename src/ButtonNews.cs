@@ -1,4 +1,3 @@
-using Doozy.Engine;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,14 +5,12 @@ using System.Linq;
 using LansaTo;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.Profiling;
 using TouchScript.Layers;
 using UnityEngine.SceneManagement;
 using LansaTo.Core;
 using LansaTo.Network;
 using LansaTo.API;
 using EvvaRo;
-using Mobile.Util;
 using System.IO;
 
 #pragma warning disable 0114

@@ -116,11 +116,11 @@ public class NotificationPanelController : Singleton<NotificationPanelController
     }
 
     /// <summary>
-    /// When isSingleButton is true the panel shows one button; onToggle receives a bool.
+    /// When tryAgainEnabled is true the panel shows one button; confirmCallback receives a bool.
     /// </summary>
-    public void DisplayError(Action onSuccess, Action onFailed = null, bool isSingleButton = false, Action<bool> onToggle = null, ErrorPanel.Type myType = ErrorPanel.Type.Error)
+    public void DisplayError(Action onSuccess, Action errorCallback = null, bool tryAgainEnabled = false, Action<bool> confirmCallback = null, ErrorPanel.Type errorType = ErrorPanel.Type.Error)
     {
-        _errorPanel.Show(onSuccess, onFailed, isSingleButton, onToggle, myType);
+        _errorPanel.Show(onSuccess, errorCallback, tryAgainEnabled, confirmCallback, errorType);
     }
 
     public void DisplayLoading()

@@ -332,7 +332,7 @@ public class VideoThumbnailHandler : ThumbnailHandler
             // overridden.
             Singleton<NotificationPanelController>.Instance.DisplayError(
                 () => { StartDownload(onStart, true); }, errorType: ErrorPanel.Type.UnallowedMobileData, 
-                mobileDataCallback: value  =>
+                confirmCallback: value  =>
                 {
                     Singleton<GameManagerSingleton>.Instance.IsEnabledMobileData = value;
                 });

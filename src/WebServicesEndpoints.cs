@@ -16,8 +16,9 @@ public static class WebServicesEndpoints
     private static readonly string authenticationParamDev = "Authorization";
     private static readonly string displayVersionTypeDev = "(DEV)";
 
-    private static readonly string apiUrlProd = "https://api.cartoonservice.example/";
-    private static readonly string configUrlProd = "https://api.cartoonservice.example/config";
+    // LANSATO_API_URL points the production set at another server.
+    private static readonly string apiUrlProd = System.Environment.GetEnvironmentVariable("LANSATO_API_URL") ?? "https://api.cartoonservice.example/";
+    private static readonly string configUrlProd = apiUrlProd + "config";
     private static readonly string authenticationParamProd = "Auth";
     private static readonly string displayVersionTypeProd = "";
 

@@ -53,6 +53,9 @@ namespace EvvaRo
 
         [JsonProperty("UserId")]
         public string UserId;
+
+        [JsonProperty("DeviceModel")]
+        public string DeviceModel;
     }
     public class User
     {

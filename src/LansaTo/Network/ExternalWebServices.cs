@@ -18,7 +18,8 @@ namespace LansaTo.Network
     {
         // Constants
         private const string PELVEREX_AUTHORIZATION_TOKEN = "Bearer YOUR_PELVEREX_API_TOKEN";
-        private const string PELVEREX_GIFTCARD_BASEURL = "https://gift-card-gift-card-qa.cloudint.pelverex.com/v1/";
+        // LANSATO_GIFTCARD_URL points the provider at another server.
+        private static readonly string PELVEREX_GIFTCARD_BASEURL = System.Environment.GetEnvironmentVariable("LANSATO_GIFTCARD_URL") ?? "https://gift-card-gift-card-qa.cloudint.pelverex.com/v1/";
 
         private const string PELVEREX_GIFTCARD_CONSULT_URL = "gift-cards/{0}";
         private const string PELVEREX_GIFTCARD_ACTIVATE_URL = "gift-cards/{0}/activate";

@@ -24,11 +24,11 @@ namespace LansaTo.Network
         public enum WebServicesException : byte
         {
             None = 0x0,
-            UserNotFound = 0x1,
-            UserNotConfirmed = 0x2,
+            UserNotFoundException = 0x1,
+            UserNotConfirmedException = 0x2,
             NotAuthorizedException = 0x3,
-            UnknownError = 0x4,
-            DevicesLimitExceeded = 0x5
+            NotQualified = 0x4,
+            ExceededUsers = 0x5
         }
 
         private void Start()

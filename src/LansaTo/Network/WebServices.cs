@@ -4,13 +4,10 @@ using UnityEngine;
 using SimpleJSON;
 using LansaTo.Core;
 using UnityEngine.Networking;
-using LansaTo.UI;
 using EvvaRo;
 using LansaToCrypto;
 using Newtonsoft.Json;
 using LansaTo;
-using LansaTo.Extensions.IAP;
-using LansaToReplay;
 using UniRx;
 
 namespace LansaTo.Network
@@ -376,7 +373,7 @@ namespace LansaTo.Network
 
                 for (int i = 0; i < data.Count; i++)
                 {
-                    DeviceData d = new DeviceData()
+                    Device d = new Device()
                     {
                         DeviceId = data[i]["DeviceId"]["S"].Value,
                         DeviceModel = data[i]["DeviceModel"]["S"].Value,

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LansaTo.Database.Service;
 using SQLite4Unity3d;
 
 namespace LansaTo.Database.Models
