@@ -68,6 +68,7 @@ namespace LansaTo.Example
             controller.Set("_popUpErrorPanel", root.AddComponent<PopUpErrorPanel>().Set("popupErrorPanel", popUpPanel));
 
             var securityPanel = Child(root.transform, "SecurityPanel", false);
+            Shell.BuildGate(securityPanel);
             controller.Set("_securityPanel", root.AddComponent<SecurityPanel>().Set("_securityPanel", securityPanel));
 
             controller.Set("_confirmationPanel", root.AddComponent<ConfirmationPanel>().Set("_confirmationPanel", DialogPanel(root.transform, "ConfirmationPanel")));

@@ -34,7 +34,7 @@ public class CarouselButton : MonoBehaviour
         // Taps are ignored while the tutorial runs.
         if (!GameManagerSingleton.isPlayingTutorial)
         {
-            SceneNavigation.Instance.GoToGames(-1, false);
+            SceneNavigation.Instance.GoToGames();
         }
     }
 }

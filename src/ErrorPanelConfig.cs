@@ -92,7 +92,7 @@ public class ErrorPanelConfig : MonoBehaviour
             get
             {
                 if (confirmButtonText == null)
-                    confirmButtonText = confirmButton.GetComponentInChildren<TextMeshProUGUI>();
+                    confirmButtonText = confirmButton.GetComponentInChildren<TextMeshProUGUI>(true);
 
                 return confirmButtonText;
             }
@@ -108,7 +108,7 @@ public class ErrorPanelConfig : MonoBehaviour
             get
             {
                 if (cancelButtonText == null)
-                    cancelButtonText = cancelButton.GetComponentInChildren<TextMeshProUGUI>();
+                    cancelButtonText = cancelButton.GetComponentInChildren<TextMeshProUGUI>(true);
 
                 return cancelButtonText;
             }
@@ -122,8 +122,8 @@ public class ErrorPanelConfig : MonoBehaviour
         {
             OnSuccess?.Invoke();
 
-            // activeInHierarchy is false if any parent is inactive, not only the toggle itself.
-            if (optionalToggle.gameObject.activeInHierarchy)
+            // activeSelf, as OnSuccess may already have closed the panel around the toggle.
+            if (optionalToggle.gameObject.activeSelf)
             {
                 OnToggle?.Invoke(optionalToggle.isOn);
             }

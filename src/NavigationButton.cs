@@ -1,6 +1,7 @@
 /*
- * Gives a navigation sprite tap, press and release handlers from TouchScript. Only the AirPump
- * type reacts, showing btnSprites[1] while pressed and btnSprites[0] after release.
+ * Gives a navigation sprite tap, press and release handlers from TouchScript. A tap on Left or
+ * Right turns the balloon carousel and one on AirPump pumps air; the AirPump type also shows
+ * btnSprites[1] while pressed and btnSprites[0] after release.
  */
 using System.Collections.Generic;
 using TouchScript.Gestures;
@@ -52,6 +53,12 @@ public class NavigationButton : MonoBehaviour
     }
     private void TapHandler(object sender, System.EventArgs e)
     {
+        if (myType == Type.Left)
+            _controller.DoRotation(0);
+        else if (myType == Type.Right)
+            _controller.DoRotation(1);
+        else if (myType == Type.AirPump)
+            _pump.PumpingAir();
     }
     private void PressHandler(object sender, System.EventArgs e)
     {

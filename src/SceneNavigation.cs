@@ -516,7 +516,7 @@ public class SceneNavigation : Singleton<SceneNavigation>
 				{
 					UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync(toBeRemoved);
 				}
-				AssetBundleManager.UnloadAssetBundle(toBeRemoved);
+				AssetBundleManager.UnloadAssetBundle(string.Format(ASSET_BUNDLE_STRING_MODEL, toBeRemoved.ToLower()));
 				stackToManage.Remove(toBeRemoved);
 			}
 
@@ -544,7 +544,7 @@ public class SceneNavigation : Singleton<SceneNavigation>
 				{
 					UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync(sceneToBeRemoved);
 				}
-				AssetBundleManager.UnloadAssetBundle(sceneToBeRemoved);
+				AssetBundleManager.UnloadAssetBundle(string.Format(ASSET_BUNDLE_STRING_MODEL, sceneToBeRemoved.ToLower()));
 				stackToManage.Remove(sceneToBeRemoved);
 			}
 		}

@@ -31,6 +31,8 @@ public class ScrollbarController : MonoBehaviour
 
 	public void ValueChanged(bool toggleValue)
 	{
+		// A call from code goes through the toggle, so a later tap starts from the state shown.
+		if (_toggle.isOn != toggleValue) { _toggle.isOn = toggleValue; return; }
 		IsOn = toggleValue;
 		_offObjects?.SetActive(!IsOn);
 		_onObjects?.SetActive(IsOn);

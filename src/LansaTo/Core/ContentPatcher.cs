@@ -416,7 +416,7 @@ namespace LansaTo.Core
                     }
                 }
 
-                while (_completedContentDownloads.Count < _currentStepTotalIterations)
+                while (_currentStepCurrentIteration < _currentStepTotalIterations)
                 {
                     yield return 0;
                 }
@@ -518,7 +518,7 @@ namespace LansaTo.Core
                     }
                 }
 
-                while (_completedContentDownloads.Count < _currentStepTotalIterations)
+                while (_currentStepCurrentIteration < _currentStepTotalIterations)
                 {
                     yield return 0;
                 }
