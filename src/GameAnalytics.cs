@@ -112,7 +112,7 @@ public class GameAnalytics : MonoBehaviour
 						}
             
             // The cast truncates seconds, so 12.7 s is logged as 12.
-            AnalyticsManager.Instance.LogEvent("Game_Played", action, playLabel, (object) userName, (long) totalTime);
+            AnalyticsManager.Instance.LogEvent("Game_Played", action, playLabel, userName, (long) totalTime);
             Debug.Log("#GameAnalytics# - action:" + action + ",label:Play");
         }
     }
@@ -131,7 +131,7 @@ public class GameAnalytics : MonoBehaviour
 						{
 							userName = GameManagerSingleton.Instance.User.Email;
 						}
-						AnalyticsManager.Instance.LogEvent("Game_Theme", action, theme, (object) userName, (long) 1);
+						AnalyticsManager.Instance.LogEvent("Game_Theme", action, theme, userName, (long) 1);
 				}
 		}
 }

@@ -1,17 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Ends the tutorial immediately on Start. The stored counter marks it as done.
+/// Blocks the theme selection while the tutorial runs; ending it unblocks the selection. The
+/// stored counter marks it as done.
 /// </summary>
 public class JigsawTutorialController : TutorialController
 {
     public GameObject blockThemeSelection;
-
-    private void Start()
-    {
-        Debug.Log("ENDING JIGSAW TUTORIAL");
-        EndTutorial();
-    }
 
     protected override void EndTutorial()
     {

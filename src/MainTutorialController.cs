@@ -35,9 +35,10 @@ public class MainTutorialController : TutorialController
         }
     }
 
-    private void Start()
+    protected override void Start()
     {
         Debug.Log("#MAIN# Tutorial state: " + Singleton<GameManagerSingleton>.Instance.IsTutorialEnabled);
+        base.Start();
     }
 
     protected override void SetNextStep()

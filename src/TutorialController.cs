@@ -33,7 +33,7 @@ public class TutorialController : MonoBehaviour
 
     protected string variableName;
 
-    private void Start()
+    protected virtual void Start()
     {
         source = GetComponent<AudioSource>();
         tap = GetComponentInChildren<TapGesture>();

@@ -2,7 +2,7 @@
  * Animates a piece with DOTween. Grab enlarges it by 0.1 and then shakes it repeatedly while it is
  * held; the release variants shrink it back and finish with a shake. Only one tween is tracked in
  * tweener, and each entry point kills it first, so a new gesture stops a running scale or hold
- * loop. Release and ReleaseMatch end by restoring initScale, which SetInitScale must capture after
+ * loop. Every release ends by restoring initScale, which SetInitScale must capture after
  * the controller has set the piece's scale.
  */
 using System;
@@ -96,7 +96,7 @@ namespace LansaTo.JigsawGame
 			{
 				transform.DOShakeRotation(mismatchDuration, new Vector3(0f, 0f, 20f), 10, 90f, false).OnComplete(() =>
 				{
-
+					transform.localScale = initScale;
 					transform.rotation = Quaternion.identity;
 				});
 			});

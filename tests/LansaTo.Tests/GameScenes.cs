@@ -1,0 +1,88 @@
+// Issue 7 helpers: game scenes are built in code as their scene files would hold them (placeholder clips and
+// sprites), opened as the app opens them, and played with the taps and drags a player makes.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LansaTo.Core;
+using LansaTo.Example;
+using TouchScript.Gestures;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace LansaTo.Tests;
+
+public static class GameScenes
+{
+    public static GameObject Obj(string name, Transform parent = null, bool active = true, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        if (parent != null) go.transform.SetParent(parent, false);
+        go.SetActive(active);
+        return go;
+    }
+
+    public static T Add<T>(string name, Transform parent = null) where T : Component => Obj(name, parent, true, typeof(T)).GetComponent<T>();
+    public static AudioClip Clip(string name) => new AudioClip { name = name };
+    public static Sprite Sprite(string name) => (Sprite)Placeholder.Create(typeof(Sprite), name);
+    public static Vector3 ScreenOf(Component c) => Camera.main.WorldToScreenPoint(c.transform.position);
+    public static void Tap(Component c) => c.GetComponent<TapGesture>().Tap();
+
+    // Loads a game scene straight from the build list.
+    public static void Load(string scene, Action build)
+    {
+        if (!SceneManager.BuildScenes.Contains(scene)) SceneManager.BuildScenes.Add(scene);
+        SceneManager.Register(scene, build);
+        SceneManager.LoadScene(scene);
+        EngineHost.Step();
+    }
+
+    // Boots the app against the stand-in server (content and bundles downloaded), then opens the game scene from its downloaded bundle through scene navigation, as a games-menu button does.
+    public static void OpenThroughApp(string scene, Action build)
+    {
+        Boot.InstallPackage();
+        Boot.RegisterScenes();
+        if (Boot.Run(20000) != 0) throw new InvalidOperationException("the app did not boot");
+        TestApp.RunUntil(() => ContentPatcher.Instance.IsReady);
+        EngineHost.RunFor(0.5f);
+        SceneManager.Register(scene, build);
+        SceneNavigation.Instance.LoadSceneStack(scene);
+        TestApp.RunUntil(() => TestApp.ActiveScene == scene);
+        EngineHost.Step();
+    }
+
+    // The result screen prefab: three stars with their particles, the jumping character, win and lose clips.
+    public static VictoryCanvasController Victory()
+    {
+        var go = Obj("VictoryCanvas", null, true, typeof(Canvas), typeof(AudioSource), typeof(VictoryCanvasView), typeof(VictoryCanvasAudioController));
+        var stars = Enumerable.Range(0, 3).Select(i => Obj("Star" + i, go.transform).transform).ToArray();
+        var particles = Enumerable.Range(0, 3).Select(i => Obj("StarParticles" + i, go.transform, false).transform).ToArray();
+        go.GetComponent<VictoryCanvasView>().Set("_stars", stars).Set("_starsParticles", particles)
+            .Set("_pimpGameObject", Obj("Pimp", go.transform, true, typeof(Animator)));
+        go.GetComponent<VictoryCanvasAudioController>().Set("_winSoundList", new List<AudioClip> { Clip("win") })
+            .Set("_loseSoundList", new List<AudioClip> { Clip("lose") });
+        return go.AddComponent<VictoryCanvasController>();
+    }
+
+    // A scene's tutorial: narrator source, background, tap catcher, and one clip and pose a step.
+    public static T Tutorial<T>(params GameObject[] highlighted) where T : TutorialController => Tutorial<T>(highlighted.Length, highlighted);
+    public static T Tutorial<T>(int steps, params GameObject[] highlighted) where T : TutorialController
+    {
+        var go = Obj(typeof(T).Name, null, true, typeof(AudioSource));
+        var tutorial = go.AddComponent<T>();
+        tutorial.background = Obj("Background", go.transform, false);
+        Obj("Tap", go.transform, true, typeof(TapGesture));
+        for (int i = 0; i < Math.Max(1, steps); i++)
+        {
+            tutorial.tutorialTracks.Add(Clip("tutorial-step" + i));
+            tutorial.pimpaoPoses.Add(Obj("Pose" + i, go.transform, false));
+        }
+        tutorial.highlightedItems.AddRange(highlighted);
+        return tutorial;
+    }
+
+    public static void TapThrough(TutorialController tutorial)
+    {
+        var tap = tutorial.GetComponentInChildren<TapGesture>();
+        for (int i = 0; i < 20 && tap.gameObject.activeSelf; i++) tap.Tap();
+    }
+}

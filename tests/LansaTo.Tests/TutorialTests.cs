@@ -1,0 +1,122 @@
+using LansaTo.Example;
+using TouchScript.Gestures;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static LansaTo.Tests.GameScenes;
+
+namespace LansaTo.Tests;
+
+public class TutorialTests
+{
+    public TutorialTests() => TestApp.Reset();
+
+    static int Flag(string scene) => PlayerPrefs.GetInt(Constants.PrefsConcatNameTutorial(scene), 0);
+    static readonly int TutorialLayer = LayerMask.NameToLayer("Tutorial");
+
+    [Fact]
+    public void FirstVisitPlaysTheStepsThenStartsTheGameALaterVisitStartsItAtOnce()
+    {
+        var painting = new PaintingGameTests();
+        PaintingGameTutorialController tutorial = null;
+        void Visit() { Load("PaintingGame", () => tutorial = painting.Build(true)); EngineHost.Step(); }
+        (bool, bool, bool, int) State() => (tutorial.background.activeSelf, tutorial.GetComponent<AudioSource>().isPlaying, painting.pictures[0].gameObject.activeSelf, Flag("PaintingGame"));
+
+        Visit();
+        var (palette, eraser) = (tutorial.highlightedItems[0], tutorial.highlightedItems[1]);
+        Assert.Equal((true, true, false, 0), State());  // the game waits for the tutorial
+        Assert.Equal(("tutorial-step0", true), (tutorial.GetComponent<AudioSource>().clip.name, tutorial.pimpaoPoses[0].activeSelf));
+        Assert.All(palette.GetComponentsInChildren<Transform>(), t => Assert.Equal(TutorialLayer, t.gameObject.layer));
+        tutorial.GetComponentInChildren<TapGesture>().Tap();
+        Assert.Equal((0, TutorialLayer, "tutorial-step1"), (palette.layer, eraser.layer, tutorial.GetComponent<AudioSource>().clip.name));
+        TapThrough(tutorial);
+        Assert.Equal((false, false, true, 2), State());
+        Assert.Equal("Casa", painting.mechanics.paintingNameText.text);
+
+        Visit();  // seen: skipped, the game starts at once
+        Assert.Equal((false, false, true, 2), State());
+        Assert.False(tutorial.GetComponentInChildren<TapGesture>(true).gameObject.activeSelf);
+
+        Singleton<GameManagerSingleton>.Instance.ResetAllTutorials();  // the settings button
+        Visit();
+        Assert.Equal((true, true, false, 0), State());
+        Singleton<GameManagerSingleton>.Instance.IsTutorialEnabled = false;
+        Visit();
+        Assert.Equal((false, false, true, 0), State());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void MainMenuTutorialEnablesOneMenuButtonAStep()
+    {
+        MainTutorialController tutorial = null;
+        GameObject wheel = null, gamesItem = null;
+        Button videos = null, games = null;
+        Load("Main", () =>
+        {
+            Boot.BuildCamera();
+            wheel = Obj("Wheel");
+            videos = Obj("Videos", null, true, typeof(Image), typeof(Button)).GetComponent<Button>();
+            gamesItem = Obj("GamesItem");
+            games = Obj("GamesButton", gamesItem.transform, true, typeof(Image), typeof(Button)).GetComponent<Button>();
+            tutorial = Tutorial<MainTutorialController>(3, wheel);
+            tutorial.extendedHighlightedItems.AddRange(new[] { videos.gameObject, gamesItem });
+        });
+        EngineHost.Step();
+        Assert.Equal(TutorialLayer, wheel.layer);
+        Assert.Equal((false, false, false), (videos.interactable, games.interactable, gamesItem.activeSelf));
+        var tap = tutorial.GetComponentInChildren<TapGesture>();
+        tap.Tap();
+        Assert.Equal((false, true), (tutorial.pimpaoPoses[0].activeSelf, tutorial.pimpaoPoses[1].activeSelf));
+        Assert.Equal((0, true, false), (wheel.layer, videos.interactable, games.interactable));
+        tap.Tap();
+        Assert.Equal((false, true, true), (videos.interactable, games.interactable, gamesItem.activeSelf));
+        tap.Tap();
+        Assert.False(tap.gameObject.activeSelf);
+        Assert.Equal(3, Flag("Main"));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void SlideInTutorialHoldsTheMenuOnceThenGivesItBack()
+    {
+        TutorialCaller caller = null;
+        GameObject canvas = null, back = null;
+        Button next = null;
+        void Visit() => Load("Main", () =>
+        {
+            Boot.BuildCamera();
+            canvas = Obj("TutorialCanvas", null, false);
+            var anchor = Obj("Anchor", canvas.transform);
+            anchor.transform.localPosition = new Vector3(0, -200, 0);
+            back = Obj("Back");
+            next = Obj("Next", canvas.transform, true, typeof(Image), typeof(Button)).GetComponent<Button>();
+            caller = Obj("TutorialCaller", null, true, typeof(AudioSource)).AddComponent<TutorialCaller>()
+                .Set("TutorialCanvas", canvas).Set("_btn", next.gameObject).Set("_backBtn", back).Set("anchor", anchor.transform);
+            for (int i = 0; i < 2; i++)
+            {
+                caller.pimpsPoses.Add(Obj("Pose" + i, canvas.transform, i == 0));
+                caller.pimpsAudios.Add(Clip("caller" + i));
+            }
+            next.onClick.AddListener(caller.NextStep);
+        });
+
+        Visit();
+        EngineHost.RunFor(0.6f);
+        Assert.Equal((true, false, true), (canvas.activeSelf, back.activeSelf, GameManagerSingleton.isPlayingTutorial));
+        Assert.Equal(-200, caller.pimpsPoses[0].transform.localPosition.y, 2);
+        next.onClick.Invoke();
+        Assert.Equal((false, true), (caller.pimpsPoses[0].activeSelf, caller.pimpsPoses[1].activeSelf));
+        Assert.Equal(new[] { "caller0", "caller1" }, caller.GetComponent<AudioSource>().OneShots.ConvertAll(c => c.name));
+        next.onClick.Invoke();
+        Assert.Equal((true, false, 1), (back.activeSelf, GameManagerSingleton.isPlayingTutorial, Flag("Main")));
+        EngineHost.RunFor(0.6f);
+        Assert.False(canvas.activeSelf);
+
+        Visit();
+        EngineHost.Step();
+        Assert.Equal((false, true), (canvas.activeSelf, back.activeSelf));
+        Assert.Empty(caller.GetComponent<AudioSource>().OneShots);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+}
