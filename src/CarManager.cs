@@ -80,7 +80,7 @@ public class CarManager : MonoBehaviour {
     Transform arrowSteringWheelTransf;
 
     bool _firstRun;
-    bool _splashWater;
+    bool _splashWater = true;
     bool _blink;
     bool turnLeftOn = false;
     bool turnRightOn = false;
@@ -186,9 +186,7 @@ public class CarManager : MonoBehaviour {
             return _splashWater;
         }
         set {
-            // The setter ignores the assigned value and always flips the flag, so "SplashWater =
-            // false" and "SplashWater = true" both toggle it.
-            _splashWater = !_splashWater;
+            _splashWater = value;
         }
     }
 
@@ -239,6 +237,7 @@ public class CarManager : MonoBehaviour {
             alertImg.sprite = alertOnSprite;
             turnLeftImg.sprite = turnSignalOnSprite;
             turnRightImg.sprite = turnSignalOnSprite;
+            ResetSettings ();
             indicator = Speed.off;
             wheelControlScript.AjustVelocity (Speed.off);
             SetVelocimeterSpeed ();
@@ -449,8 +448,8 @@ public class CarManager : MonoBehaviour {
     #region  water e wipers controllers
 
     public void WaterSplash () {
-        // Because the setter toggles, each call alternates between starting and stopping the
-        // wipers and water; Key calls this on shutdown, which flips the state once more.
+        // Each call alternates between starting and stopping the wipers and water; Key calls
+        // this on shutdown, which stops them.
         if (turnOn == true && SplashWater) {
             wipers = PlayWipers ();
             playwipers = true;
@@ -606,8 +605,8 @@ public class CarManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Turns lamps off, stops all blink coroutines and puts every signal button back to its idle
-    /// sprite.
+    /// Turns lamps off, stops all blink coroutines, puts every signal button back to its idle
+    /// sprite and lets the next press of any signal turn it on.
     /// </summary>
     public void ResetBlinkButons () {
         leftLight.SetActive (false);
@@ -624,6 +623,7 @@ public class CarManager : MonoBehaviour {
         alertImg.sprite = alertOnSprite;
         turnRightImg.sprite = turnSignalOnSprite;
         turnLeftImg.sprite = turnSignalOnSprite;
+        ResetSettings ();
         SteerwheelAudioManager.carAudioManager.PlayBlinkSound (false);
     }
 

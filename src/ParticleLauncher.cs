@@ -9,7 +9,7 @@ public class ParticleLauncher : MonoBehaviour
 {
     [SerializeField] private ParticleSystem particleLauncher;
     [SerializeField] private ParticleSystem splatterLaucher;
-    [SerializeField] private ParticleDecalSplatter  splatDecal;
+    [SerializeField] private LansaTo.PaintingGame.PaintSplatter splatDecal;
 
     public ParticleSystem pSystem;
 

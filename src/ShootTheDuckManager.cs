@@ -116,13 +116,12 @@ public class ShootTheDuckManager : MonoBehaviour
 
     void ShowStars()
     {
-        // Example with duckCount 10: 10 hits give 3 stars, 6-9 give 2, 1-4 give 1. Exactly 5
-        // matches neither half-way test and stays at 3.
+        // Example with duckCount 10: 10 hits give 3 stars, 5-9 give 2, 1-4 give 1.
         if (ducksHit > 0)
         {
             stars = 3;
 
-            if (ducksHit < duckContainers[0].duckCount && ducksHit > duckContainers[0].duckCount * 0.5f)
+            if (ducksHit < duckContainers[0].duckCount && ducksHit >= duckContainers[0].duckCount * 0.5f)
             {
                 stars = 2;
             }

@@ -78,7 +78,7 @@ public class SteerwheelAudioManager : MonoBehaviour
         // Starts the stoppedIdle loop
         stoppedIdleSource.Play();
 
-        if (CarManager.gameManager.indicator == CarManager.Speed.neutro || CarManager.gameManager.indicator == CarManager.Speed.off)
+        if (CarManager.gameManager.indicator == CarManager.Speed.on || CarManager.gameManager.indicator == CarManager.Speed.off)
         {
             // zero
             stoppedIdleSource.pitch = 1;

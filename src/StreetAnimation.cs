@@ -44,7 +44,7 @@ public class StreetAnimation : MonoBehaviour
         foreach (Transform street in streets)
         {
             // speed is in units per second; the initial 4000 applies until AjustVelocity is
-            // called, and neutro or off leave speed unchanged.
+            // called, and on or off leave speed unchanged.
             street.Translate(Vector3.down * Time.deltaTime * speed);
 
         }

@@ -155,13 +155,14 @@ public class WheelControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Lower speedSpriteChange means a faster sprite cycle. The off case sets it to 0, which ends
-    /// the ChangeSprite loop.
+    /// Lower speedSpriteChange means a faster sprite cycle. The on and off cases set it to 0, which
+    /// ends the ChangeSprite loop.
     /// </summary>
     public void AjustVelocity(CarManager.Speed currentVelocity)
     {
         switch (currentVelocity)
         {
+            case CarManager.Speed.on:
             case CarManager.Speed.off:
                 camSpeed = 0;
                 speedSpriteChange = 0f;

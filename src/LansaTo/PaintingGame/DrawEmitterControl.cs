@@ -1,4 +1,3 @@
-using Es.InkPainter.Sample;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
