@@ -12,7 +12,8 @@ public class ControlStateButtons : MonoBehaviour
         ToBuy,
         ToDownload,
         ToDownloading,
-        ToPlay
+        ToPlay,
+        Locked = ToBuy
     }
 
     [field: SerializeField]

@@ -213,7 +213,7 @@ public class DeleteVideoHandler : MonoBehaviour
         {
             Singleton<SFXController>.Instance.PlaySfx(_deleteAudio);
             Singleton<GameManagerSingleton>.Instance.DeleteVideo(_videoHandler.Video);
-            Singleton<DynamicContentCache>.Instance.ClearCacheSingleVideoLibrary(_videoHandler.Video.Key);
+            Singleton<DynamicContentCache>.Instance.ClearCacheSingleVideoLibrary(NamePatternHelper.GetSpriteNameByVideo(_videoHandler.Video));
             
             if (_manager == null)
             {

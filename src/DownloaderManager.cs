@@ -577,9 +577,8 @@ public class DownloaderManager : Singleton<DownloaderManager>
             yield break;
         }
 
-        // After a stall with no request error, the request is neither disposed nor removed from
-        // _downloadVideoRequests and the path stays in the incomplete list, so the partial file is
-        // only deleted by DeleteAllIncompleteVideos on a later start.
+        // After a stall with no request error, the request is aborted and its partial file deleted,
+        // so the video can be downloaded again.
         if (www.isNetworkError || www.isHttpError || lostConnection)
         {
             RemoveVideoFromCache(videoToDownload);
@@ -596,6 +595,12 @@ public class DownloaderManager : Singleton<DownloaderManager>
                 www.Dispose();
 
                
+            }
+            else
+            {
+                StopVideoDownload(videoToDownload);
+
+                RemoveIncompleteVideo(videoToDownload);
             }
             yield return null;
         }

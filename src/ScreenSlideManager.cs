@@ -34,6 +34,7 @@ public class ScreenSlideManager : MonoBehaviour
     void Start()
     {
         anim = GetComponent<Animator>();
+        containerPos = buttonContainer.localPosition;
     }
 
     public void Transition()

@@ -22,6 +22,7 @@ public class SeasonManager : ThumbnailScreenManager
 	
 	private List<Season> _seasonsList;
 
+	[SerializeField]
 	private List<SeasonThumbnailHandler> _thumbnails = new List<SeasonThumbnailHandler>();
 
 	private bool _isInitialized;
@@ -72,7 +73,7 @@ public class SeasonManager : ThumbnailScreenManager
 			else // normal
 			{
 				// Season sprites load only when the dictionary is empty. Initialize runs in the
-				// callback, after the images are set.
+				// callback and binds the seasons, then their images are set.
 				if (spritesDictionary.Count == 0)
 				{
 					DynamicContentCache.Instance.LoadAllSeasonsFromCartoon(GameManagerSingleton.Instance.CartoonsList.CurrentCartoon, (Dictionary<string, Sprite> response) =>
@@ -87,8 +88,8 @@ public class SeasonManager : ThumbnailScreenManager
 								SetSectionImage();
 							}
                    
-							SetThumbnailImages();
 							Initialize();
+							SetThumbnailImages();
 						});
 				}
 
@@ -200,15 +201,15 @@ public class SeasonManager : ThumbnailScreenManager
 	}
 
 	/// <summary>
-	/// Every thumbnail gets the sprite of the current season, keyed as
+	/// Every thumbnail bound to a season gets that season's sprite, keyed as
 	/// "&lt;Key&gt;_season_thumbnail". That key must be in the dictionary.
 	/// </summary>
 	private void SetThumbnailImages()
 	{
-		foreach (var thumbnail in _thumbnails)
+		foreach (var thumbnail in _thumbnails.Where(t => t.SeasonInfo != null))
 		{
 			StringBuilder builder = new StringBuilder();
-			builder.AppendFormat(SEASON_THUMBNAIL_MODEL, GameManagerSingleton.Instance.CartoonsList.CurrentSeason.Key);
+			builder.AppendFormat(SEASON_THUMBNAIL_MODEL, thumbnail.SeasonInfo.Key);
 
 			thumbnail.SetThumbnailImage(spritesDictionary [builder.ToString()]);
 		}

@@ -236,8 +236,8 @@ public class SeasonVideosManager : ThumbnailScreenManager
     /// </summary>
     protected virtual void CreateThumbnails()
     {
-        // Binds videos to thumbnail slots in order. Videos beyond the pooled slots get no slot
-        // here; the scroll handlers fill those later.
+        // Binds videos to thumbnail slots in order and shows only the slots in use. Videos beyond
+        // the pooled slots get no slot here; the scroll handlers fill those later.
         for (int i = 0; i < _videosList.Count; i++)
         {
             Video videoToUse = _videosList[i];
@@ -252,10 +252,7 @@ public class SeasonVideosManager : ThumbnailScreenManager
         {
             VideoThumbnailHandler handler = _thumbnails[i];
 
-            if (i >= _videosList.Count)
-            {
-                handler.gameObject.SetActive(false);
-            }
+            handler.gameObject.SetActive(i < _videosList.Count);
         }
 
         // A short delay before the tutorial starts, so it is not triggered in the same frame as
@@ -293,7 +290,8 @@ public class SeasonVideosManager : ThumbnailScreenManager
         foreach (VideoThumbnailHandler thumbnail in _thumbnails)
         {
             Video video = thumbnail.Video;
-            if (video != null)
+            // A hidden slot may still hold a video of the season shown before.
+            if (video != null && thumbnail.gameObject.activeSelf)
             {
                 string keyToUse = video.Key;
 
@@ -365,7 +363,7 @@ public class SeasonVideosManager : ThumbnailScreenManager
         {
             if (i < _infiniteScrollManager.Columns.Count)
             {
-                int column = _infiniteScrollManager.Columns[i];
+                RectTransform column = _infiniteScrollManager.Columns[i];
                 VideoThumbnailHandler[] thumbnails = _infiniteScrollManager._columnsDictionary[column];
                 if (count < _videosList.Count)
                 {
@@ -391,7 +389,7 @@ public class SeasonVideosManager : ThumbnailScreenManager
             int count2 = _infiniteScrollManager.ColumnsRecreated * 2;
             for (int i = 0; i < _infiniteScrollManager.Columns.Count; i++)
             {
-                int column = _infiniteScrollManager.Columns[i];
+                RectTransform column = _infiniteScrollManager.Columns[i];
                 VideoThumbnailHandler[] thumbnails = _infiniteScrollManager._columnsDictionary[column];
 
                 bool checkCount1 = count2 < _videosList.Count;

@@ -40,13 +40,12 @@ public class SleepMode : MonoBehaviour
 
     private void OnEnable()
     {
-        // Subscribed on enable but never removed on disable.
         Singleton<GameManagerSingleton>.Instance.OnSleepTimerEnd += SleepTimerEnded;
     }
 
     private void OnDisable()
     {
-
+        Singleton<GameManagerSingleton>.Instance.OnSleepTimerEnd -= SleepTimerEnded;
     }
     private void Start()
     {

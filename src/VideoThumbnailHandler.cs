@@ -246,7 +246,8 @@ public class VideoThumbnailHandler : ThumbnailHandler
             
             Singleton<DownloaderManager>.Instance.lostConnectionListener = (error) =>
             {
-                if (error.Contains("403 Forbidden"))
+                // A stalled download reports a null error.
+                if (error != null && error.Contains("403 Forbidden"))
                 {
                     Singleton<NotificationPanelController>.Instance.DisplayPopupError("Este conteúdo está dísponivel somente no Brasil");
                 }

@@ -12,7 +12,8 @@ public class VideosTutorialController : MonoBehaviour
 {
     public enum Steps : byte
     {
-        Season = 0, Video, Internet, Download, Play
+        Season = 0, Video, Internet, Download, Play,
+        FIRST_SEASON = Season, SelectVideo = Video, WatchVideo = Internet, DOWNLOAD_END = Download, MY_PROFILE = Play
     };
 
     public static VideosTutorialController Instance;
@@ -91,11 +92,11 @@ public class VideosTutorialController : MonoBehaviour
 
     public void CallTutorial(Steps currentStep, List<GameObject> tutorialObjects, Transform oldParent, Action action = null)
     {
-        // A Video step is skipped when the first object is already ToPlay. Its ControlStateButtons
-        // is needed or this throws.
-        if (tutorialObjects.Count > 0 && !(tutorialObjects[0].GetComponentInChildren<ControlStateButtons>().CurrentState == ControlStateButtons.StateVideo.ToPlay && currentStep == Steps.Video))
+        // A Video step is skipped when the first object is already ToPlay. A season thumbnail has
+        // no ControlStateButtons.
+        if (tutorialObjects.Count > 0 && !(tutorialObjects[0].GetComponentInChildren<ControlStateButtons>()?.CurrentState == ControlStateButtons.StateVideo.ToPlay && currentStep == Steps.Video))
         {
-            if (tutorialObjects[0].GetComponentInChildren<ControlStateButtons>().CurrentState == ControlStateButtons.StateVideo.Locked)
+            if (tutorialObjects[0].GetComponentInChildren<ControlStateButtons>()?.CurrentState == ControlStateButtons.StateVideo.Locked)
             {
                 // Locked videos play clip 5 only until the paid tutorial has been completed once.
                 if (PlayerPrefs.GetInt(variableNamePaid) < 1)
@@ -156,7 +157,7 @@ public class VideosTutorialController : MonoBehaviour
         objectContainer.gameObject.SetActive(false);
         if (tutorialStepsObjects.Count > 0)
         {
-            if (tutorialStepsObjects[0].GetComponentInChildren<ControlStateButtons>().CurrentState == ControlStateButtons.StateVideo.Locked)
+            if (tutorialStepsObjects[0].GetComponentInChildren<ControlStateButtons>()?.CurrentState == ControlStateButtons.StateVideo.Locked)
             {
                 SavePreferences(variableNamePaid, 1);
             }

@@ -139,13 +139,13 @@ namespace StandIn
             ["platform"] = "Android",
         }.ToJsonString();
 
-        /// <summary>A few KB of placeholder bytes a video, served under its file name and, when encrypted, its encrypted name too.</summary>
+        /// <summary>A few KB of placeholder bytes a video, opening with "duration=&lt;seconds&gt;" for the player, served under its file name and, when encrypted, its encrypted name too.</summary>
         private static Dictionary<string, VideoFile> BuildVideos()
         {
             var videos = new Dictionary<string, VideoFile>();
             foreach (var video in Items(Root, "cartoons").SelectMany(c => Items(c, "seasons")).SelectMany(s => Items(s, "videos")))
             {
-                string header = $"LANSATO STAND-IN VIDEO {Key(video)} v{(int)video["version"]}\n";
+                string header = $"duration={2 + (int)video["id"] % 3}\nLANSATO STAND-IN VIDEO {Key(video)} v{(int)video["version"]}\n";
                 var bytes = new byte[3072 + 512 * ((int)video["id"] % 5)];
                 for (int i = 0; i < bytes.Length; i++) bytes[i] = i < header.Length ? (byte)header[i] : (byte)(i * 31 + (int)video["id"]);
                 var file = new VideoFile { Bytes = bytes, Forbidden = video["forbidden"] is JsonNode f && (bool)f };

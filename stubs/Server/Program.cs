@@ -31,6 +31,9 @@ namespace StandIn
         /// <summary>When false every request's connection is aborted, so clients see a network error.</summary>
         public static bool Online { get; set; } = true;
 
+        /// <summary>While true a video reply sends half its bytes, then waits until it is false again, as a stalled connection does.</summary>
+        public static bool HoldVideos { get; set; }
+
         /// <summary>"http://127.0.0.1:&lt;port&gt;/" of the last server started.</summary>
         public static string BaseUrl { get; private set; }
 
@@ -60,6 +63,7 @@ namespace StandIn
             Accounts.Reset();
             GiftCards.Reset();
             Online = true;
+            HoldVideos = false;
         }
 
         /// <summary>Every id token issued so far answers 401 until token/refresh issues a new one.</summary>
@@ -80,12 +84,24 @@ namespace StandIn
                 Catalogue.Bundle(key) is string text ? Results.Text(text, "text/plain", Encoding.UTF8) : Results.NotFound());
             app.MapGet("images/{file}", (string file) =>
                 Catalogue.Image(file) is byte[] png ? Results.Bytes(png, "image/png") : Results.NotFound());
-            app.MapGet("videos/{file}", (string file) =>
+            app.MapGet("videos/{file}", async (string file, HttpContext context) =>
             {
                 var video = Catalogue.VideoFile(file);
                 if (video == null) return Results.NotFound();
                 if (video.Forbidden) return Results.Text("Este conteúdo não está disponível na sua região.", "text/plain", Encoding.UTF8, 403);
-                return Results.Bytes(video.Bytes, "video/mp4");
+                if (!HoldVideos) return Results.Bytes(video.Bytes, "video/mp4");
+                int half = video.Bytes.Length / 2;
+                context.Response.ContentType = "video/mp4";
+                context.Response.ContentLength = video.Bytes.Length;
+                try
+                {
+                    await context.Response.Body.WriteAsync(video.Bytes, 0, half, context.RequestAborted);
+                    await context.Response.Body.FlushAsync(context.RequestAborted);
+                    while (HoldVideos) await Task.Delay(20, context.RequestAborted);
+                    await context.Response.Body.WriteAsync(video.Bytes, half, video.Bytes.Length - half, context.RequestAborted);
+                }
+                catch (Exception e) when (e is OperationCanceledException || e is IOException) { }
+                return Results.Empty;
             });
             app.MapGet("parameters", () => Http.Reply(new { body = new { status = true, items = Data.Load("parameters.json")["items"] } }));
             app.MapGet("news-list", (HttpRequest request) =>

@@ -245,7 +245,7 @@ namespace UnityEngine.Video
         public bool isPlaying => _playing;
         public bool isPaused => _prepared && !_playing;
         public double length => _length;
-        public double frameRate => _clip?.frameRate ?? 30;
+        public float frameRate => (float)(_clip?.frameRate ?? 30);
         public ulong frameCount => (ulong)(_length * frameRate);
         public double time { get => _time; set { _time = Math.Max(0, Math.Min(value, _length)); seekCompleted?.Invoke(this); } }
         public long frame { get => (long)(_time * frameRate); set => time = value / frameRate; }

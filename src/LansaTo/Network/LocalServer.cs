@@ -240,10 +240,9 @@ namespace LansaTo.Network
 
 			public void Stop()
 			{
-				// Stopping the listener first makes the blocked GetContext call end with an
-				// exception; Abort then ends the thread.
+				// Stopping the listener makes the blocked GetContext call end with an exception,
+				// and the listening loop then ends with the thread.
 				_listener.Stop();
-				_serverThread.Abort();
 			}
 
 			private void Listen()
@@ -252,9 +251,9 @@ namespace LansaTo.Network
 				// The "*" host binds the port on every interface, not only localhost.
 				_listener.Prefixes.Add("http://*:" + _port + "/");
 				_listener.Start();
-				// Requests are served one at a time on this thread; an exception from one request
-				// is logged and the loop goes on to the next.
-				while (true)
+				// Requests are served one at a time on this thread while the listener listens; an
+				// exception from one request is logged and the loop goes on to the next.
+				while (_listener.IsListening)
 				{
 					try
 					{

@@ -1,7 +1,7 @@
 /*
  * Wraps the Unity VideoPlayer on the same object. It forwards the player's prepare and end events,
- * publishes formatted elapsed and total time every frame, and mirrors play, pause and stop into
- * VideoAnalytics when that singleton exists. Seeking pauses playback and sets a flag; Update
+ * publishes formatted elapsed and total time every frame once prepared, and mirrors play, pause and
+ * stop into VideoAnalytics when that singleton exists. Seeking pauses playback and sets a flag; Update
  * resumes once the press is released. When a clip ends, EndReached uses the shared playlist and
  * the global Looping setting to choose what plays next, or navigates back.
  */
@@ -38,7 +38,7 @@ namespace LansaTo.UnityVideoPlayer
 
 		bool _looping;
 		/// <summary>
-		/// Filled in Update the first time a clip is present while the text is empty.
+		/// Filled in Update the first time the player is prepared while the text is empty.
 		/// </summary>
 		private string _vDuration;
 
@@ -65,8 +65,15 @@ namespace LansaTo.UnityVideoPlayer
 			_vPlayer.loopPointReached -= EndReached;
 		}
 
+		/// <summary>
+		/// Hands the playing video to the player: its downloaded file, else its address.
+		/// </summary>
 		void Start()
 		{
+			var playlist = GameManagerSingleton.Instance.Playlist;
+			var control = GetComponent<VideoPlayerControl>();
+			control.SetUrl(playlist.PlayingVideo.VideoExists() ? playlist.PlayingVideoPath() : playlist.PlayingVideo.UrlVideo);
+			control.Prepare();
 		}
 
 		/// <summary>
@@ -81,11 +88,11 @@ namespace LansaTo.UnityVideoPlayer
 
 		void Update()
 		{
-			if (_vPlayer.clip != null)
+			if (_vPlayer.isPrepared)
 			{
 				if (string.IsNullOrEmpty(_vDuration))
 				{
-					_vDuration = GetTimeFormated(_vPlayer.clip.length);
+					_vDuration = GetTimeFormated(_vPlayer.length);
 				}
 
 				string curTime = GetTimeFormated(_vPlayer.time);
