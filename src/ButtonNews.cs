@@ -35,5 +35,6 @@ public class ButtonNews : ButtonMenu
 
     public override void ButtonOnClick()
     {
+        newsCanvas.Open();
     }
 }

@@ -120,10 +120,12 @@ public class ErrorPanelConfig : MonoBehaviour
         /// </summary>
         public void OnConfirm()
         {
+            // Read before OnSuccess, which hides the panel. activeInHierarchy is false if any
+            // parent is inactive, not only the toggle itself.
+            bool toggleShown = optionalToggle.gameObject.activeInHierarchy;
             OnSuccess?.Invoke();
 
-            // activeInHierarchy is false if any parent is inactive, not only the toggle itself.
-            if (optionalToggle.gameObject.activeInHierarchy)
+            if (toggleShown)
             {
                 OnToggle?.Invoke(optionalToggle.isOn);
             }

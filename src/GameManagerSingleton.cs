@@ -504,6 +504,7 @@ public class GameManagerSingleton : Singleton<GameManagerSingleton>
         // Clears the sleep flag at launch, which also saves the settings, because a countdown
         // never survives a restart.
         IsSleepTimerEnabled = false;
+        LoadPromotionParameters();
     }
 
     private void OnDisable()

@@ -197,11 +197,13 @@ public class PromotionPanelConfig : MonoBehaviour
 
     void Purchase()
     {
-        // CallSuccess is subscribed before buying and removes itself once it has run.
+        // CallSuccess is subscribed before buying and removes itself once it has run, or here when
+        // the purchase fails.
         PurchaseHandler.Instance.onSubscriptionChange += CallSuccess;
 
         PurchaseHandler.Instance.BuySubscription(_selectedSubscription.Item, null, () =>
         {
+            PurchaseHandler.Instance.onSubscriptionChange -= CallSuccess;
             StopCoroutine("#IAP# BuySubscription Fail");
             NotificationPanelController.Instance.DestroyLoading();
             NotificationPanelController.Instance.DisplayError(() =>

@@ -34,6 +34,9 @@ namespace StandIn
         /// <summary>"http://127.0.0.1:&lt;port&gt;/" of the last server started.</summary>
         public static string BaseUrl { get; private set; }
 
+        /// <summary>"METHOD /path" of every request received since the last Reset.</summary>
+        public static readonly System.Collections.Concurrent.ConcurrentQueue<string> Requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
+
         /// <summary>Builds, starts and returns the server on 127.0.0.1 at the port of <paramref name="url"/> (0 picks a free one).</summary>
         public static WebApplication Start(string url = "http://127.0.0.1:0")
         {
@@ -44,6 +47,7 @@ namespace StandIn
             var app = builder.Build();
             app.Use(async (context, next) =>
             {
+                Requests.Enqueue(context.Request.Method + " " + context.Request.Path);
                 if (!Online) { context.Abort(); return; }
                 await next(context);
             });
@@ -59,6 +63,7 @@ namespace StandIn
         {
             Accounts.Reset();
             GiftCards.Reset();
+            Requests.Clear();
             Online = true;
         }
 

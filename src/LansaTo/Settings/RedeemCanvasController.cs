@@ -6,7 +6,7 @@ namespace LansaTo.Settings
 {
     public class RedeemCanvasController : MonoBehaviour
     {
-        private Canvas _redeemCanvas;
+        [SerializeField] private Canvas _redeemCanvas;
         int _redeemLenght = 10;
 
         [SerializeField] private InputField _inputField;

@@ -1,0 +1,162 @@
+// Test helpers for the subscription offer, the news and the gift-card redeem: their screens built in code as their
+// scenes hold them, a signed-in account, and the parental gate answered as a parent would.
+using System;
+using System.Linq;
+using System.Reflection;
+using LansaTo.Network;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+namespace LansaTo.Tests
+{
+    static class OfferScreens
+    {
+        public const string Yearly = "com.melvodor.lansato.assinatura.yearly";
+
+        public static T Get<T>(object target, string field)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
+                    return (T)f.GetValue(target);
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+
+        static GameObject Child(Transform parent, string name, bool active = true, params Type[] components)
+        {
+            var go = new GameObject(name, components);
+            go.transform.SetParent(parent, false);
+            go.SetActive(active);
+            return go;
+        }
+
+        static TextMeshProUGUI Text(Transform parent, string name, string text = "")
+        {
+            var label = Child(parent, name, true, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            label.text = text;
+            return label;
+        }
+
+        /// <summary>Boots from "Loader" (configuration, content); the store opens as the singleton scene does.</summary>
+        public static void Boot()
+        {
+            UnityPurchasing.Prices[Yearly] = 89.90m;
+            LansaTo.Example.Boot.InstallPackage();
+            LansaTo.Example.Boot.RegisterScenes();
+            Assert.Equal(0, LansaTo.Example.Boot.Run(20000));
+            EngineHost.RunFor(0.5f);
+            TestApp.RunUntil(() => PurchaseHandler.Instance.GetItem(SubscriptionOption.Monthly) != null);
+        }
+
+        /// <summary>Signs in through WebServices and keeps the account as the current user.</summary>
+        public static UserForm SignIn(string email)
+        {
+            UserForm user = null;
+            WebServices.Instance.UserLogin(email, "senha123", (r, e) => user = new UserForm
+            {
+                UserId = r.UserId, Email = email, IdToken = r.IdToken, AccessToken = r.AccessToken, RefreshToken = r.RefreshToken,
+                PremiumAccount = r.Authorized, ItemId = r.ItemId, Information = new UserInformation(r.User.Name, r.User.Gender, r.User.Birthday)
+            });
+            TestApp.RunUntil(() => user != null);
+            GameManagerSingleton.Instance.SavePlayerPrefsUserForm(user);
+            return user;
+        }
+
+        /// <summary>The promotion panel's plans (monthly, yearly), their shared terms text and the subscribe button.</summary>
+        public static PromotionPanelConfig BuildPlans()
+        {
+            var config = TestApp.Find<PromotionPanelConfig>();
+            TestApp.Find<PromotionHandler>().Set("config", config);
+            var terms = Text(config.transform, "Terms", "Assine por # na $ após o período grátis de 7 dias.");
+            terms.gameObject.AddComponent<PromotionLocalStoreNaming>();
+            config.Set("_subscriptionItems", new[] { SubscriptionOption.Monthly, SubscriptionOption.Yearly }.Select(option =>
+            {
+                var plan = Child(config.transform, option.ToString(), true, typeof(Image), typeof(Button));
+                plan.AddComponent<PromotionSubscriptionItemView>().Set("_planDurationText", Text(plan.transform, "Duration"))
+                    .Set("_planPriceText", Text(plan.transform, "Price")).Set("_introductoryPriceText", Text(plan.transform, "Intro"))
+                    .Set("_selectedSprite", Placeholder.Create(typeof(Sprite), "selected"));
+                return plan.AddComponent<PromotionSubscriptionItemController>().Set("_type", option).Set("subscriptionEula", terms.gameObject);
+            }).ToArray());
+            Child(config.transform, "Subscribe", true, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(config.OnClickSubscribe);
+
+            var gate = Get<GameObject>(TestApp.Find<SecurityPanel>(), "_securityPanel");
+            if (gate.GetComponentInChildren<SecurityPanelConfig>(true) == null)
+            {
+                var buttons = Enumerable.Range(0, 3).Select(i =>
+                {
+                    var button = Child(gate.transform, "Option" + i, true, typeof(Image), typeof(Button)).GetComponent<Button>();
+                    Text(button.transform, "Label");
+                    return button;
+                }).ToArray();
+                Child(gate.transform, "Question", true).AddComponent<SecurityPanelConfig>().Set("_buttons", buttons)
+                    .Set("_explanationText", Text(gate.transform, "Explanation")).Set("_operationText", Text(gate.transform, "Operation"));
+            }
+            return config;
+        }
+
+        public static Button Button(Component screen, string name) => screen.transform.Find(name).GetComponent<Button>();
+
+        /// <summary>Picks the right product on the open parental gate and submits it.</summary>
+        public static void AnswerGate()
+        {
+            var gate = TestApp.Find<SecurityPanelConfig>();
+            var product = Get<TextMeshProUGUI>(gate, "_operationText").text.Split(" X ").Select(int.Parse).Aggregate((a, b) => a * b);
+            gate.OnClickOption(Array.FindIndex(Get<Button[]>(gate, "_buttons"), b => b.GetComponentInChildren<TextMeshProUGUI>().text == product.ToString()));
+            gate.OnClickSubmit();
+        }
+
+        /// <summary>The Main scene's news canvas (panel, list, an inactive window template) and the news button with its badge.</summary>
+        public static (NewsCanvasManager, ButtonNews) BuildNews()
+        {
+            NewsCanvasManager news = null;
+            ButtonNews button = null;
+            EngineHost.Build(() =>
+            {
+                news = new GameObject("NewsCanvas", typeof(Canvas)).AddComponent<NewsCanvasManager>();
+                var panel = Child(news.transform, "Panel");
+                var window = Child(Child(panel.transform, "List", true, typeof(RectTransform)).transform, "Window", false, typeof(RectTransform), typeof(Image), typeof(Button));
+                window.AddComponent<NewsWindowManager>().Set("header", Text(window.transform, "Header")).Set("subheader", Text(window.transform, "Subheader"))
+                    .Set("content", Text(window.transform, "Content")).Set("buttonCommand", window.GetComponent<Button>())
+                    .Set("commandImage", Child(window.transform, "Picture", true, typeof(Image)).GetComponent<Image>());
+                news.Set("_newPanel", panel);
+                var go = new GameObject("ButtonNews", typeof(Image), typeof(Button));
+                var badge = Child(go.transform, "Badge");
+                button = go.AddComponent<ButtonNews>().Set("newsCanvas", news).Set("_unreadNewsBackground", badge).Set("_unreadNewsCountText", Text(badge.transform, "Count"));
+            });
+            return (news, button);
+        }
+
+        /// <summary>The settings' redeem canvas: the code field, the redeem and close buttons.</summary>
+        public static RedeemCanvasScreen BuildRedeem()
+        {
+            var screen = new RedeemCanvasScreen();
+            EngineHost.Build(() =>
+            {
+                var canvas = new GameObject("RedeemCanvas", typeof(Canvas));
+                screen.Code = Child(canvas.transform, "Code", true, typeof(InputField)).GetComponent<InputField>();
+                screen.Redeem = Child(canvas.transform, "Redeem", true, typeof(Image), typeof(Button)).GetComponent<Button>();
+                var controller = canvas.AddComponent<LansaTo.Settings.RedeemCanvasController>().Set("_inputField", screen.Code)
+                    .Set("_redeemButton", screen.Redeem).Set("_redeemCanvas", canvas.GetComponent<Canvas>());
+                screen.Redeem.onClick.AddListener(controller.RedeemCode);
+                screen.Close = Child(canvas.transform, "Close", true, typeof(Image), typeof(Button)).GetComponent<Button>();
+                screen.Close.onClick.AddListener(controller.CloseRedeemPopup);
+            });
+            return screen;
+        }
+
+        public sealed class RedeemCanvasScreen
+        {
+            public InputField Code;
+            public Button Redeem, Close;
+
+            /// <summary>Types the code one character at a time.</summary>
+            public void Type(string code)
+            {
+                Code.text = "";
+                foreach (var c in code) Code.text += c;
+            }
+        }
+    }
+}
