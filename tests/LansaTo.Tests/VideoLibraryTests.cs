@@ -100,14 +100,14 @@ namespace LansaTo.Tests
         public void ThePromotionPopsUpAtRandomOnlyWithoutPremium()
         {
             BootToContent();
-            Open(() => SceneNavigation.Instance.GoToVideos(1), "Videos", Promotion);
+            Open(() => SceneNavigation.Instance.GoToVideos(1), "Videos", true);
             EngineHost.RunFor(1);
             Assert.True(NotificationPanelController.Instance.PromotionNotificationIsOpen);
 
             Obj("PromotionPanel").SetActive(false);
             Gms.User = new UserForm { PremiumAccount = true };
             Open(SceneNavigation.Instance.GoToMain, "Main");
-            Open(() => SceneNavigation.Instance.GoToVideos(1), "Videos", Promotion);
+            Open(() => SceneNavigation.Instance.GoToVideos(1), "Videos", true);
             EngineHost.RunFor(1);
             Assert.False(NotificationPanelController.Instance.PromotionNotificationIsOpen);
         }

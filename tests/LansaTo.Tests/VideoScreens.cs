@@ -22,7 +22,6 @@ namespace LansaTo.Tests
 {
     static class VideoScreens
     {
-        public const int NoPromotion = 8, Promotion = 1;
 
         /// <summary>Boots to "Loading" with the content and bundles saved, adds the offer's plan and the analytics the app's
         /// persistent scenes hold, then fills the playlist as the loading screen does.</summary>
@@ -39,7 +38,7 @@ namespace LansaTo.Tests
             Node("AnalyticsManager", null, typeof(AnalyticsManager));
             TestApp.RunUntil(() => ContentPatcher.Instance.IsReady);
             ContentLoader.LoadContent();
-            GameManagerSingleton.Instance.LoadPromotionParameters();
+            TestApp.RunUntil(() => GameManagerSingleton.Instance.PromotionParameters.RandomVideos);
         }
 
         /// <summary>The promotion panel's plan, as the notification panels prefab holds it.</summary>
@@ -54,9 +53,10 @@ namespace LansaTo.Tests
             TestApp.Find<PromotionHandler>().Set("config", config);
         }
 
-        public static void Open(Action navigate, string scene, int seed = NoPromotion)
+        /// <summary>Navigates; the random promotion of the videos screen shows always or never.</summary>
+        public static void Open(Action navigate, string scene, bool promotion = false)
         {
-            UnityEngine.Random.InitState(seed);
+            GameManagerSingleton.Instance.PromotionParameters.ChanceToShowPromotion = promotion ? 100 : -1;
             TestApp.RunUntil(() => { navigate(); return TestApp.ActiveScene == scene; });
             EngineHost.Run(5);
         }
