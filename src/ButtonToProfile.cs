@@ -29,7 +29,7 @@ public class ButtonToProfile : MonoBehaviour
             SceneNavigation.Instance.GoToProfileManger();
         else if (GameManagerSingleton.Instance.HasLogin)
             NotificationPanelController.Instance.DisplaySecurityPanel(
-                () => SceneNavigation.Instance.GoToRegister(setUser: false));
+                () => SceneNavigation.Instance.GoToRegister(false));
         else
             GameManagerSingleton.Instance.User = new UserForm();
     }

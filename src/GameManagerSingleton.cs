@@ -495,8 +495,9 @@ public class GameManagerSingleton : Singleton<GameManagerSingleton>
             Debug.Log("#RAFAEL# Sound Effects Mixer is not located at Resources/Audio");
         }
 
-        // Loads the saved user during Awake so it is available before any Start runs.
+        // Loads the saved user and settings during Awake so they are available before any Start runs.
         UserLoadFromData();
+        userSettings = PlayerPrefsUserSettings;
     }
 
     private void Start()

@@ -167,7 +167,7 @@ public class LoginRegisterScreenFlow : ScreenFlow
                             NotificationPanelController.Instance.DisplayPopupError(
                                 L10N.Get("unableToReconnectInternet_message"), null);
                         });
-                }, type: ErrorPanel.Type.NoInternet);
+                }, errorType: ErrorPanel.Type.NoInternet);
             });
     }
 
@@ -333,7 +333,7 @@ public class LoginRegisterScreenFlow : ScreenFlow
                             NotificationPanelController.Instance.DisplayPopupError(
                                 L10N.Get("unableToReconnectInternet_message"), null);
                         });
-                }, type: ErrorPanel.Type.NoInternet);
+                }, errorType: ErrorPanel.Type.NoInternet);
             });
     }
 

@@ -289,8 +289,9 @@ namespace StandIn
             var account = session.Account;
             foreach (var profile in (Http.Get(body, "profiles") as JsonArray ?? new JsonArray()).OfType<JsonObject>())
             {
-                string id = Http.Str(profile, "Id");
-                account.Profiles.RemoveAll(p => id != null && Http.Str(p, "Id") == id);
+                string id = Http.Str(profile, "Id"), name = Http.Str(profile, "Name");
+                // A profile made on the device has no id until the server gives it one: it is known by its name.
+                account.Profiles.RemoveAll(p => id != null ? Http.Str(p, "Id") == id : Http.Str(p, "Name") == name);
                 if (Http.Bool(profile, "Delete")) continue;
                 var stored = (JsonObject)profile.DeepClone();
                 if (string.IsNullOrEmpty(id)) Http.Set(stored, "Id", "profile-" + Guid.NewGuid().ToString("N").Substring(0, 12));

@@ -157,6 +157,9 @@ namespace UnityEngine
                     t.CopyFrom(_transform);
                     components[components.IndexOf(_transform)] = t;
                     foreach (var child in _transform.children) child._parent = t;
+                    t.children.AddRange(_transform.children);
+                    t._parent = _transform._parent;
+                    if (t._parent != null) t._parent.children[t._parent.children.IndexOf(_transform)] = t;
                 }
                 else components.Add(t);
                 _transform = t;

@@ -1,10 +1,11 @@
 /*
  * Gives singleton network services shared GET, PUT and POST helpers that log each call under a
- * "#WEBSERVICE#" tag and pass the response text or error text to caller callbacks. GET and POST
- * use UniRx ObservableWWW and move their results onto the main thread with ObserveOn before any
- * callback runs, so callbacks may touch Unity objects. PUT instead runs as a coroutine on this
- * component, which already resumes on the main thread. Error callbacks are always optional. The
- * success callback is required for GET and PUT but may be null for POST.
+ * "#WEBSERVICE#" tag and pass the response text, or the error reply's body (else the error
+ * text), to caller callbacks. GET and POST use UniRx ObservableWWW and move their results onto
+ * the main thread with ObserveOn before any callback runs, so callbacks may touch Unity objects.
+ * PUT instead runs as a coroutine on this component, which already resumes on the main thread.
+ * Error callbacks are always optional. The success callback is required for GET and PUT but may
+ * be null for POST.
  */
 using System;
 using System.Collections;
@@ -51,9 +52,16 @@ namespace LansaTo.Network
             {
                 Debug.LogErrorFormat("#WEBSERVICE# Error on WebRequest POST: {0}, error: {1}", urlEndpoint, error);
 
-                onError?.Invoke(error.ToString()); // Error
+                onError?.Invoke(ErrorText(error)); // Error
             });
         }
+
+        /// <summary>
+        /// The body of the server's error reply (the API answers errors such as 401 with its JSON envelope, which the
+        /// callers parse), or the transport error when there is no reply.
+        /// </summary>
+        private static string ErrorText(Exception error) =>
+            error is WWWErrorException www && !string.IsNullOrEmpty(www.Text) ? www.Text : error.ToString();
 
         protected void PutWebRequest(string urlEndpoint, Dictionary<string, string> headers, string payload, Action<string> onResponse, Action<string> onError = null)
         {
@@ -87,7 +95,7 @@ namespace LansaTo.Network
             string responseText = www.downloadHandler.text;
 
 			// UnityWebRequest sets error for network failures and for HTTP error status codes, so
-			// a 4xx reply reaches onError and its body is only logged.
+			// a 4xx reply reaches onError with its body, as GET and POST give it.
 			if (string.IsNullOrEmpty(webRequestError)) // Success
             {
                 Debug.LogFormat("#WEBSERVICE# WebRequest PUT completed at {0}, with response: {1}", urlEndpoint, responseText);
@@ -98,7 +106,7 @@ namespace LansaTo.Network
             {
                 Debug.LogFormat("#WEBSERVICE# Error on WebRequest PUT, error: {0}, with response: {1}", webRequestError, responseText);
 
-				onError?.Invoke(webRequestError);
+				onError?.Invoke(string.IsNullOrEmpty(responseText) ? webRequestError : responseText);
             }
         }
 
@@ -121,7 +129,7 @@ namespace LansaTo.Network
             {
                 Debug.LogErrorFormat("#WEBSERVICE# Error on WebRequest POST, error: {0}", error);
 
-                onError?.Invoke(error.ToString()); // Error
+                onError?.Invoke(ErrorText(error)); // Error
             });
         }
 

@@ -858,7 +858,7 @@ namespace LansaTo.Network
             var header = RequestHeader;
 
             GetWebRequest(url, header, delegate (string _response) {
-                GetUserSettingsResponse response = JsonUtility.FromJson<GetUserSettingsResponse>(_response);
+                GetUserSettingsResponse response = JsonConvert.DeserializeObject<GetUserSettingsResponse>(_response);
 
                 if (response.Status)
                 {

@@ -139,7 +139,7 @@ namespace LansaTo.PushNotificationService
             // run wins.
             if (additionalData.ContainsKey(ACTION_UPDATE_SETTINGS))
             {
-                UserSettings settings = JsonUtility.FromJson<UserSettings>(additionalData[ACTION_UPDATE_SETTINGS].ToString());
+                UserSettings settings = UserSettings.FromJson(additionalData[ACTION_UPDATE_SETTINGS].ToString());
 
                 Debug.LogFormat("#PUSH-ACTION-CONTROLLER# Push Action requested to edit Settings, with body: {0}", settings);
 
@@ -148,7 +148,7 @@ namespace LansaTo.PushNotificationService
 
             if (additionalData.ContainsKey(ACTION_UPDATE_FILTER))
             {
-                UserSettings settings = JsonUtility.FromJson<UserSettings>(additionalData[ACTION_UPDATE_FILTER].ToString());
+                UserSettings settings = UserSettings.FromJson(additionalData[ACTION_UPDATE_FILTER].ToString());
 
                 Debug.LogFormat("#PUSH-ACTION-CONTROLLER# Push Action requested to edit Filters, with body: {0}", settings);
 
@@ -157,7 +157,7 @@ namespace LansaTo.PushNotificationService
 
             if (additionalData.ContainsKey(ACTION_UPDATE_SLEEPMODE))
             {
-                UserSettings settings = JsonUtility.FromJson<UserSettings>(additionalData[ACTION_UPDATE_SLEEPMODE].ToString());
+                UserSettings settings = UserSettings.FromJson(additionalData[ACTION_UPDATE_SLEEPMODE].ToString());
 
                 Debug.LogFormat("#PUSH-ACTION-CONTROLLER# Push Action requested to edit Sleep Mode, with body: {0}", settings);
 

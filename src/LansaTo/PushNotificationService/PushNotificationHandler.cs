@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Firebase.Messaging;
 
@@ -64,9 +65,13 @@ namespace LansaTo.PushNotificationService
         /// </summary>
         private void OnMessageReceived(object sender, MessageReceivedEventArgs message)
         {
-            // Incoming messages are only logged here, and nothing is forwarded to
-            // _pushActionController.
             Debug.Log("#FIREBASE-PUSH# Received a new message from: " + message.Message.From);
+
+            // The message's data carries the actions; one that opened the app may also go to a scene.
+            var data = message.Message.Data.ToDictionary(pair => pair.Key, pair => (object)pair.Value);
+            if (message.Message.NotificationOpened)
+                _pushActionController.ProcessAditionalDataWhenOpened(data);
+            _pushActionController.ProcessAditionalData(data);
         }
 
         /// <summary>

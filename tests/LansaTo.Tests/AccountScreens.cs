@@ -1,0 +1,159 @@
+// Helpers of the account tests: the app as after its start (configuration and texts downloaded, camera and panels
+// built), the login and profile scenes built as their scene files would hold them, and calls to the stand-in server.
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
+using EvvaRo;
+using LansaTo.Core;
+using LansaTo.Example;
+using Newtonsoft.Json.Linq;
+using StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace LansaTo.Tests
+{
+    public static class AccountScreens
+    {
+        public const string Password = "senha123";
+        static readonly HttpClient Client = new HttpClient();
+
+        /// <summary>The start's part: configuration and language file downloaded, camera and notification panels built.</summary>
+        public static void Online()
+        {
+            App.Instance.Configuration = AppConfig.FromJson(Server("GET", "config"));
+            System.IO.File.WriteAllText(PathUtil.Instance.GetDocumentFilePath("pt"), Server("GET", "languages/pt"));
+            Boot.BuildCamera();
+            var gate = Boot.BuildNotificationPanels().transform.Find("SecurityPanel");
+            if (gate.GetComponentInChildren<SecurityPanelConfig>(true) == null)
+                EngineHost.Build(() =>
+                {
+                    var buttons = Enumerable.Range(0, 3).Select(i => Child<Button>(gate, "Option" + i)).ToArray();
+                    foreach (var button in buttons) Child<TextMeshProUGUI>(button.transform, "Label");
+                    Child<SecurityPanelConfig>(gate, "Config").Set("_explanationText", Child<TextMeshProUGUI>(gate, "Explanation"))
+                        .Set("_operationText", Child<TextMeshProUGUI>(gate, "Operation")).Set("_buttons", buttons);
+                });
+        }
+
+        /// <summary>Answers the parental gate right, as an adult would.</summary>
+        public static void PassGate()
+        {
+            var config = TestApp.Find<SecurityPanelConfig>();
+            var answer = (int)typeof(SecurityPanelConfig).GetField("_productIndex", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(config);
+            config.OnClickOption(answer);
+            config.OnClickSubmit();
+        }
+
+        public static T Child<T>(Transform parent, string name, bool active = true) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            go.SetActive(active);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        public static TMP_InputField Field(Component form, LoginInputField.Type type, bool toOverride = false)
+        {
+            var input = Child<TMP_InputField>(form.transform, type.ToString());
+            input.gameObject.AddComponent<LoginInputField>().Set("myType", type).Set("toOverride", toOverride);
+            return input;
+        }
+
+        public static Canvas Form<T>(Component parent, string name) where T : FormCanvasManager
+        {
+            var canvas = Child<Canvas>(parent.transform, name, false);
+            canvas.gameObject.AddComponent<T>();
+            return canvas;
+        }
+
+        /// <summary>The text of the pop-up on screen, or null.</summary>
+        public static string Popup => GameObject.Find("PopUpErrorPanel")?.GetComponentInChildren<PopUpErrorPanelConfig>().Content.text;
+
+        public static void WaitPopup(string key) => TestApp.RunUntil(() => Popup == L10N.Get(key));
+
+        public static void Click(string panel, string button) =>
+            GameObject.Find(panel).transform.Find(button).GetComponent<Button>().onClick.Invoke();
+
+        /// <summary>Logs in through the login scene, as a person typing on it would, and waits for the saved user.</summary>
+        public static LoginScene LogIn(string email)
+        {
+            var scene = LoginScene.Build();
+            scene.Flow.ToLogin();
+            scene.LoginEmail.SimulateTyping(email);
+            scene.LoginPassword.SimulateTyping(Password);
+            scene.Flow.LoginConditionalNavigation();
+            TestApp.RunUntil(() => GameManagerSingleton.Instance.User?.IsComplete == true);
+            return scene;
+        }
+
+        /// <summary>Calls the stand-in server as another app would (the password is sent as the app sends it).</summary>
+        public static string Server(string method, string path, object body = null, string token = null)
+        {
+            var request = new HttpRequestMessage(new HttpMethod(method), StandInServer.BaseUrl + path);
+            if (body != null) request.Content = new StringContent(JObject.FromObject(body).ToString(), Encoding.UTF8, "application/json");
+            if (token != null) request.Headers.Add("Auth", token);
+            return Client.Send(request).Content.ReadAsStringAsync().Result;
+        }
+
+        public static string LoginElsewhere(string email) =>
+            (string)JObject.Parse(Server("POST", "user/login", new
+            {
+                email,
+                password = Convert.ToHexStringLower(SHA1.HashData(Encoding.UTF8.GetBytes(Password + "_lansatoapp"))),
+            }))["data"]["idToken"];
+    }
+
+    /// <summary>The "Register" scene: the flow, its canvas manager and the forms on its canvases.</summary>
+    public sealed class LoginScene
+    {
+        public LoginRegisterScreenFlow Flow;
+        public Canvas LoginRegister, Register, Login, Recover, Age, FirstProfile, ProfileCreation, Picture;
+        public TMP_InputField RegisterEmail, RegisterPassword, RegisterName, RegisterBirthday, LoginEmail, LoginPassword, RecoverEmail,
+            AgeBirthday, ProfileName, ProfileAge;
+        public Button Hippo;
+
+        public static LoginScene Build()
+        {
+            var s = new LoginScene();
+            EngineHost.Build(() =>
+            {
+                var root = new GameObject("LoginRegister").transform;
+                var manager = root.gameObject.AddComponent<LoginRegisterCanvasManager>();
+                s.Flow = root.gameObject.AddComponent<LoginRegisterScreenFlow>();
+                s.Flow.canvasManager = manager;
+                s.LoginRegister = AccountScreens.Child<Canvas>(root, "LoginRegisterCanvas", false);
+                s.Register = AccountScreens.Form<RegisterCanvasManager>(root, "RegisterCanvas");
+                s.RegisterEmail = AccountScreens.Field(s.Register, LoginInputField.Type.Email);
+                s.RegisterPassword = AccountScreens.Field(s.Register, LoginInputField.Type.Password);
+                s.RegisterName = AccountScreens.Field(s.Register, LoginInputField.Type.Name);
+                s.RegisterBirthday = AccountScreens.Field(s.Register, LoginInputField.Type.Birthday);
+                s.Login = AccountScreens.Form<FormCanvasManager>(root, "LoginCanvas");
+                s.LoginEmail = AccountScreens.Field(s.Login, LoginInputField.Type.Email);
+                s.LoginPassword = AccountScreens.Field(s.Login, LoginInputField.Type.Password);
+                s.Recover = AccountScreens.Form<RecoverPasswordCanvasManager>(root, "RecoverCanvas");
+                s.RecoverEmail = AccountScreens.Field(s.Recover, LoginInputField.Type.Email);
+                s.Recover.GetComponent<RecoverPasswordCanvasManager>().Set("emailInput", s.RecoverEmail.GetComponent<LoginInputField>());
+                s.Age = AccountScreens.Form<FormCanvasManager>(root, "AgeCanvas");
+                s.AgeBirthday = AccountScreens.Field(s.Age, LoginInputField.Type.Birthday);
+                s.FirstProfile = AccountScreens.Child<Canvas>(root, "FirstProfileCanvas", false);
+                s.ProfileCreation = AccountScreens.Form<ProfileCreationCanvasManager>(root, "ProfileCreationCanvas");
+                s.ProfileName = AccountScreens.Field(s.ProfileCreation, LoginInputField.Type.ProfileName);
+                s.ProfileAge = AccountScreens.Field(s.ProfileCreation, LoginInputField.Type.ProfileAge);
+                var image = AccountScreens.Child<Image>(s.ProfileCreation.transform, "Avatar").gameObject.AddComponent<LoginInputImage>();
+                s.Picture = AccountScreens.Child<Canvas>(root, "PictureCanvas", false);
+                var hippo = AccountScreens.Child<Image>(s.Picture.transform, "Hippo");
+                hippo.sprite = Placeholder.Create(typeof(Sprite), "hippo") as Sprite;
+                s.Hippo = hippo.gameObject.AddComponent<Button>();
+                s.Hippo.gameObject.AddComponent<ProfilePictureSelector>().Set("myPicture", Profile.Picture.Hippo).Set("profileImage", image);
+                manager.Set("loginRegisterCanvas", s.LoginRegister).Set("registerCanvas", s.Register).Set("ageConfirmCanvas", s.Age)
+                    .Set("recoverPasswordCanvas", s.Recover).Set("loginCanvas", s.Login).Set("firstProfileCanvas", s.FirstProfile)
+                    .Set("profileCreationCanvas", s.ProfileCreation).Set("profilePictureCanvas", s.Picture);
+            });
+            EngineHost.Step();
+            return s;
+        }
+    }
+}
