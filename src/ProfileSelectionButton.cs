@@ -33,12 +33,13 @@ public class ProfileSelectionButton : MonoBehaviour
 	private int index;
 
 	/// <summary>
-	/// Each enable starts with a fresh empty profile until SetButton supplies the real one. The
-	/// click handler is added again on every enable.
+	/// A row not yet given a profile by SetButton holds an empty one; a row already bound keeps its
+	/// profile, since the manager binds the rows before they are enabled. The click handler is added
+	/// again on every enable.
 	/// </summary>
 	private void OnEnable()
 	{
-		profile = new EvvaRo.Profile();
+		if (profile == null) profile = new EvvaRo.Profile();
 
 		if (button == null)
 		{

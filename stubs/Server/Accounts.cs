@@ -294,8 +294,8 @@ namespace StandIn
                 account.Profiles.RemoveAll(p => id != null ? Http.Str(p, "Id") == id : Http.Str(p, "Name") == name);
                 if (Http.Bool(profile, "Delete")) continue;
                 var stored = (JsonObject)profile.DeepClone();
-                if (string.IsNullOrEmpty(id)) Http.Set(stored, "Id", "profile-" + Guid.NewGuid().ToString("N").Substring(0, 12));
-                Http.Set(stored, "UserId", account.Id);
+                if (string.IsNullOrEmpty(id)) Http.Set(stored, "id", "profile-" + Guid.NewGuid().ToString("N").Substring(0, 12));
+                Http.Set(stored, "userId", account.Id);
                 account.Profiles.Add(stored);
             }
             return Http.Reply(new { status = true, email = account.Email, profiles = account.Profiles, updated = true });

@@ -156,4 +156,79 @@ namespace LansaTo.Tests
             return s;
         }
     }
+    /// <summary>The "ProfileManager" scene: the flow, its canvases, the profile forms, the rows and the step buttons.</summary>
+    public sealed class ProfileScene
+    {
+        public GameObject Root;
+        public Canvas First, Creation, Edit, Manager;
+        public TMP_InputField Name, Age, EditName;
+        public Transform Rows;
+        readonly System.Collections.Generic.Dictionary<ProfileButton.Type, Button> steps = new System.Collections.Generic.Dictionary<ProfileButton.Type, Button>();
+        public Button Hippo, Dog;
+
+        public void Press(ProfileButton.Type step) { steps[step].onClick.Invoke(); EngineHost.Step(); }
+
+        public ProfileSelectionButton Row(string name) =>
+            Rows.GetComponentsInChildren<ProfileSelectionButton>().First(r => r.profile.Name == name);
+
+        static Button Picture(Canvas canvas, Profile.Picture picture, LoginInputImage image, bool toOverride)
+        {
+            var face = AccountScreens.Child<Image>(canvas.transform, picture.ToString());
+            face.sprite = Placeholder.Create(typeof(Sprite), picture.ToString().ToLower()) as Sprite;
+            face.gameObject.AddComponent<ProfilePictureSelector>().Set("myPicture", picture).Set("profileImage", image).Set("toOverride", toOverride);
+            return face.gameObject.AddComponent<Button>();
+        }
+
+        static LoginInputImage Form(Canvas canvas, TMP_InputField name, TMP_InputField age)
+        {
+            var image = AccountScreens.Child<Image>(canvas.transform, "Avatar").gameObject.AddComponent<LoginInputImage>();
+            canvas.GetComponent<ProfileCreationCanvasManager>().Set("nameInput", name.GetComponent<LoginInputField>())
+                .Set("ageInput", age.GetComponent<LoginInputField>()).Set("image", image);
+            return image;
+        }
+
+        public static ProfileScene Build()
+        {
+            var s = new ProfileScene();
+            EngineHost.Build(() =>
+            {
+                s.Root = new GameObject("ProfileManager");
+                var root = s.Root.transform;
+                var manager = s.Root.AddComponent<ProfileCanvasManager>();
+                s.Root.AddComponent<ProfileScreenFlow>().canvasManager = manager;
+                s.First = AccountScreens.Child<Canvas>(root, "FirstProfileCanvas", false);
+                s.Creation = AccountScreens.Form<ProfileCreationCanvasManager>(s.Root.transform, "CreationCanvas");
+                s.Name = AccountScreens.Field(s.Creation, LoginInputField.Type.ProfileName);
+                s.Age = AccountScreens.Field(s.Creation, LoginInputField.Type.ProfileAge);
+                var image = Form(s.Creation, s.Name, s.Age);
+                s.Edit = AccountScreens.Form<ProfileCreationCanvasManager>(s.Root.transform, "EditCanvas");
+                s.EditName = AccountScreens.Field(s.Edit, LoginInputField.Type.ProfileName, true);
+                var editImage = Form(s.Edit, s.EditName, AccountScreens.Field(s.Edit, LoginInputField.Type.ProfileAge, true));
+                var picture = AccountScreens.Child<Canvas>(root, "PictureCanvas", false);
+                s.Hippo = Picture(picture, Profile.Picture.Hippo, image, false);
+                var pictureEdit = AccountScreens.Child<Canvas>(root, "PictureEditCanvas", false);
+                s.Dog = Picture(pictureEdit, Profile.Picture.Dog, editImage, true);
+                s.Manager = AccountScreens.Child<Canvas>(root, "ManagerCanvas", false);
+                s.Rows = AccountScreens.Child<RectTransform>(s.Manager.transform, "Content");
+                var row = AccountScreens.Child<Image>(AccountScreens.Child<RectTransform>(root, "Prefabs", false), "Row");
+                row.gameObject.AddComponent<Button>();
+                var rowView = row.gameObject.AddComponent<ProfileSelectionButton>().Set("profileImage", row)
+                    .Set("profileName", AccountScreens.Child<Text>(row.transform, "Name")).Set("profileAge", AccountScreens.Child<Text>(row.transform, "Age"))
+                    .Set("sprites", Enum.GetNames(typeof(Profile.Picture)).Select(n => Placeholder.Create(typeof(Sprite), n.ToLower()) as Sprite).ToList());
+                rowView.editButton = AccountScreens.Child<Button>(row.transform, "Edit");
+                rowView.deleteButton = AccountScreens.Child<Button>(row.transform, "Delete");
+                s.Manager.gameObject.AddComponent<ProfileManagerCanvas>().Set("buttonProfile", rowView).Set("content", s.Rows);
+                manager.Set("firstProfileCanvas", s.First).Set("profileCreationCanvas", s.Creation).Set("profileEditCanvas", s.Edit)
+                    .Set("profilePictureCanvas", picture).Set("profilePictureEditCanvas", pictureEdit)
+                    .Set("profileConfirmationCanvas", AccountScreens.Child<Canvas>(root, "ConfirmationCanvas", false)).Set("profileManagerCanvas", s.Manager);
+                foreach (ProfileButton.Type step in Enum.GetValues(typeof(ProfileButton.Type)))
+                {
+                    s.steps[step] = AccountScreens.Child<Button>(root, step.ToString());
+                    s.steps[step].gameObject.AddComponent<ProfileButton>().myType = step;
+                }
+            });
+            EngineHost.Step();
+            return s;
+        }
+    }
 }
