@@ -12,6 +12,7 @@ using UnityEngine;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using EvvaRo;
+using SQLite4Unity3d;
 
 [Serializable]
 public class UserForm
@@ -56,6 +57,13 @@ public class UserForm
     public string ItemId;
 
     public List<Profile> ProfilesToDelete = new List<Profile>();
+
+    /// <summary>
+    /// Row key of the local user database (SQLiteManager's UserForm table): SQLite4Unity3d maps
+    /// properties only, and a table needs at least one column.
+    /// </summary>
+    [JsonIgnore, PrimaryKey, AutoIncrement]
+    public int Id { get; set; }
 
     public UserForm()
     {

@@ -1,6 +1,6 @@
 /*
- * Accepts only the digits 0 to 9, moving the caret one place forward; any other character gets 0,
- * which rejects it.
+ * Accepts only the digits 0 to 9, inserting the digit at the caret and moving the caret one place
+ * forward; any other character gets 0, which rejects it.
  */
 using UnityEngine;
 using TMPro;
@@ -14,6 +14,7 @@ namespace TMPro
         {
             if (ch >= '0' && ch <= '9')
             {
+                text = text.Insert(pos, ch.ToString());
                 pos += 1;
                 return ch;
             }

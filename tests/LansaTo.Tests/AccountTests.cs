@@ -35,6 +35,17 @@ namespace LansaTo.Tests
             Assert.Equal("Nova Família", User.Information.name);
             Assert.Equal("1991-02-03", (string)JObject.Parse(Server("POST", "user/get", new { email = "nova@lansato.test" }, User.IdToken))["data"]["user"]["Birthday"]);
             TestApp.RunUntil(() => scene.FirstProfile.gameObject.activeSelf);
+
+            scene.Flow.ToProfileCreation();
+            scene.ProfileName.SimulateTyping("Lia");
+            scene.ProfileAge.SimulateTyping("3");
+            scene.Flow.ToProfilePicture();
+            EngineHost.Step();
+            scene.Hippo.onClick.Invoke();
+            scene.Flow.ToProfileConfirmation();
+            WaitPopup("registerProfileSucessfull_message");
+            Assert.Equal(("Lia", 3, EvvaRo.Profile.Picture.Hippo), (User.ActiveProfile.Name, User.ActiveProfile.Age, User.ActiveProfile.PictureEnum));
+            TestApp.RunUntil(() => Server("GET", "user/profiles/" + User.UserId, token: User.IdToken).Contains("\"name\":\"Lia\""));
         }
 
         [Fact]
