@@ -78,13 +78,25 @@ namespace UnityEngine.Networking
             _operation = new UnityWebRequestAsyncOperation { webRequest = this };
             _cancel = new CancellationTokenSource();
             if (timeout > 0) _cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
-            EngineHost.BeginBackground();
+            var generation = EngineHost.BeginBackground();
             var token = _cancel.Token;
-            Task.Run(() => Run(token));
+            lock (Running) Running.Add(this);
+            _task = Task.Run(() => Run(token, generation));
             return _operation;
         }
 
-        async Task Run(CancellationToken token)
+        // Requests in flight; a Reset of the loop aborts them and waits for them to stop.
+        static readonly HashSet<UnityWebRequest> Running = new HashSet<UnityWebRequest>();
+        Task _task;
+        static UnityWebRequest() => EngineHost.ResetHooks += () =>
+        {
+            UnityWebRequest[] running;
+            lock (Running) running = Running.ToArray();
+            foreach (var request in running) request.Abort();
+            Task.WaitAll(running.Select(r => r._task).Where(t => t != null).ToArray(), TimeSpan.FromSeconds(5));
+        };
+
+        async Task Run(CancellationToken token, int generation)
         {
             long code = 0;
             string reason = null, failure = null;
@@ -122,7 +134,8 @@ namespace UnityEngine.Networking
             catch (Exception e) { failure = e.Message; }
             try { downloadHandler?.EndContent(received && !_aborted); }
             catch (Exception e) { failure = failure ?? e.Message; }
-            EngineHost.EndBackground(() => Finish(code, reason, failure, headers));
+            lock (Running) Running.Remove(this);
+            EngineHost.EndBackground(() => Finish(code, reason, failure, headers), generation);
         }
 
         HttpRequestMessage BuildMessage(Uri uri)

@@ -136,7 +136,12 @@ namespace LansaTo.Tests
             BootToContent();
             OpenSeason(1, 0);
             StandInServer.HoldVideos = true;
-            foreach (var id in new[] { 1001, 1002, 1003 }) Tap(Tile(id).transform.Find("Tap").gameObject);
+            foreach (var id in new[] { 1001, 1002 })
+            {
+                Tap(Tile(id).transform.Find("Tap").gameObject);
+                TestApp.RunUntil(() => Video(id).IsDownloading());
+            }
+            Tap(Tile(1003).transform.Find("Tap").gameObject);
             TestApp.RunUntil(() => Popup == L10N.Get("downloadLimit_message"));
             Assert.Equal(State.ToDownload, State(1003));
             Assert.True(Video(1001).IsDownloading() && Video(1002).IsDownloading());
