@@ -20,6 +20,7 @@ namespace LansaTo.Example
             EngineHost.RealTime = true;
             Boot.InstallPackage();
             Boot.RegisterScenes();
+            Shell.RegisterScenes();
             var result = Boot.Run(60 * 50);
             Console.WriteLine(result == 0 ? "#EXAMPLE# \"Loading\" is the active scene" : result == 1 ? "#EXAMPLE# Stopped on an error panel" : "#EXAMPLE# Frame limit reached");
             return result;
