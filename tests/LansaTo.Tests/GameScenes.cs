@@ -1,4 +1,4 @@
-// Issue 7 helpers: game scenes are built in code as their scene files would hold them (placeholder clips and
+// Game-scene helpers: game scenes are built in code as their scene files would hold them (placeholder clips and
 // sprites), opened as the app opens them, and played with the taps and drags a player makes.
 using System;
 using System.Collections.Generic;
