@@ -41,6 +41,16 @@ namespace Es.InkPainter.Sample
 		{
 			if (isPressed)
 			{
+				PaintAtPointer(brush, useMethodType, erase);
+			}
+		}
+
+		/// <summary>
+		/// Paints, or erases, on the InkCanvas under the mouse position; MousePainter paints the same way.
+		/// </summary>
+		internal static void PaintAtPointer(Brush brush, UseMethodType useMethodType, bool erase)
+		{
+			{
 				// Step1. Get Raycast to 3D-object.
 				//*We recommend you create Layer for ink and set up it.
 				Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
@@ -82,7 +92,7 @@ namespace Es.InkPainter.Sample
 		}
 
 		[System.Serializable]
-		enum UseMethodType : byte
+		internal enum UseMethodType : byte
 		{
 			RaycastHitInfo,
 			WorldPoint,
