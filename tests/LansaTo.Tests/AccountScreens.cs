@@ -27,24 +27,7 @@ namespace LansaTo.Tests
             App.Instance.Configuration = AppConfig.FromJson(Server("GET", "config"));
             System.IO.File.WriteAllText(PathUtil.Instance.GetDocumentFilePath("pt"), Server("GET", "languages/pt"));
             Boot.BuildCamera();
-            var gate = Boot.BuildNotificationPanels().transform.Find("SecurityPanel");
-            if (gate.GetComponentInChildren<SecurityPanelConfig>(true) == null)
-                EngineHost.Build(() =>
-                {
-                    var buttons = Enumerable.Range(0, 3).Select(i => Child<Button>(gate, "Option" + i)).ToArray();
-                    foreach (var button in buttons) Child<TextMeshProUGUI>(button.transform, "Label");
-                    Child<SecurityPanelConfig>(gate, "Config").Set("_explanationText", Child<TextMeshProUGUI>(gate, "Explanation"))
-                        .Set("_operationText", Child<TextMeshProUGUI>(gate, "Operation")).Set("_buttons", buttons);
-                });
-        }
-
-        /// <summary>Answers the parental gate right, as an adult would.</summary>
-        public static void PassGate()
-        {
-            var config = TestApp.Find<SecurityPanelConfig>();
-            var answer = (int)typeof(SecurityPanelConfig).GetField("_productIndex", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(config);
-            config.OnClickOption(answer);
-            config.OnClickSubmit();
+            Boot.BuildNotificationPanels();
         }
 
         public static T Child<T>(Transform parent, string name, bool active = true) where T : Component

@@ -8,7 +8,7 @@ namespace LansaTo.Tests
 {
     public class AnalyticsTests
     {
-        public AnalyticsTests() => ShellApp.Reset();
+        public AnalyticsTests() => TestApp.Reset();
 
         [Fact]
         public void EveryScreenIsLoggedAndAGameLogsItsPlayTimeWithoutPauses()

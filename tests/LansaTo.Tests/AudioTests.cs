@@ -9,7 +9,7 @@ namespace LansaTo.Tests
 {
     public class AudioTests
     {
-        public AudioTests() => ShellApp.Reset();
+        public AudioTests() => TestApp.Reset();
 
         static GameManagerSingleton Game => GameManagerSingleton.Instance;
         static string Mixer => Game.MasterMixer.CurrentSnapshot?.name;

@@ -70,7 +70,6 @@ public class BalloonGamesTests
         Assert.True(GameObject.Find("Back") == null && GameObject.Find("Clock") == null);
         Assert.InRange(camera.position.y, 27.9f, 28.2f);
         Assert.Empty(Exceptions);
-        MainSceneOverrideController.IsNoScripts = false;
     }
 
     [Fact]

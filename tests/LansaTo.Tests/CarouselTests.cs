@@ -9,7 +9,7 @@ namespace LansaTo.Tests
 {
     public class CarouselTests
     {
-        public CarouselTests() => ShellApp.Reset();
+        public CarouselTests() => TestApp.Reset();
 
         [Fact]
         public void TheCarouselSpinsAndATappedFrameOpensItsGame()

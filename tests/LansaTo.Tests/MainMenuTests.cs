@@ -13,7 +13,7 @@ namespace LansaTo.Tests
 {
     public class MainMenuTests
     {
-        public MainMenuTests() => ShellApp.Reset();
+        public MainMenuTests() => TestApp.Reset();
 
         static CabinButton Cabin(int slot) => ShellApp.Find<CabinButton>("Cabin_" + slot);
 

@@ -11,7 +11,7 @@ namespace LansaTo.Tests
 {
     public class NavigationTests
     {
-        public NavigationTests() => ShellApp.Reset();
+        public NavigationTests() => TestApp.Reset();
 
         static SceneNavigation Nav => SceneNavigation.Instance;
 

@@ -1,5 +1,5 @@
 // Test helpers for the subscription offer, the news and the gift-card redeem: their screens built in code as their
-// scenes hold them, a signed-in account, and the parental gate answered as a parent would.
+// scenes hold them and a signed-in account.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -15,14 +15,6 @@ namespace LansaTo.Tests
     static class OfferScreens
     {
         public const string Yearly = "com.melvodor.lansato.assinatura.yearly";
-
-        public static T Get<T>(object target, string field)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
-                    return (T)f.GetValue(target);
-            throw new MissingFieldException(target.GetType().Name, field);
-        }
 
         static GameObject Child(Transform parent, string name, bool active = true, params Type[] components)
         {
@@ -81,31 +73,10 @@ namespace LansaTo.Tests
             }).ToArray());
             Child(config.transform, "Subscribe", true, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(config.OnClickSubscribe);
 
-            var gate = Get<GameObject>(TestApp.Find<SecurityPanel>(), "_securityPanel");
-            if (gate.GetComponentInChildren<SecurityPanelConfig>(true) == null)
-            {
-                var buttons = Enumerable.Range(0, 3).Select(i =>
-                {
-                    var button = Child(gate.transform, "Option" + i, true, typeof(Image), typeof(Button)).GetComponent<Button>();
-                    Text(button.transform, "Label");
-                    return button;
-                }).ToArray();
-                Child(gate.transform, "Question", true).AddComponent<SecurityPanelConfig>().Set("_buttons", buttons)
-                    .Set("_explanationText", Text(gate.transform, "Explanation")).Set("_operationText", Text(gate.transform, "Operation"));
-            }
             return config;
         }
 
         public static Button Button(Component screen, string name) => screen.transform.Find(name).GetComponent<Button>();
-
-        /// <summary>Picks the right product on the open parental gate and submits it.</summary>
-        public static void AnswerGate()
-        {
-            var gate = TestApp.Find<SecurityPanelConfig>();
-            var product = Get<TextMeshProUGUI>(gate, "_operationText").text.Split(" X ").Select(int.Parse).Aggregate((a, b) => a * b);
-            gate.OnClickOption(Array.FindIndex(Get<Button[]>(gate, "_buttons"), b => b.GetComponentInChildren<TextMeshProUGUI>().text == product.ToString()));
-            gate.OnClickSubmit();
-        }
 
         /// <summary>The Main scene's news canvas (panel, list, an inactive window template) and the news button with its badge.</summary>
         public static (NewsCanvasManager, ButtonNews) BuildNews()

@@ -13,7 +13,7 @@ namespace LansaTo.Tests
 
         public PanelTests()
         {
-            ShellApp.Reset();
+            TestApp.Reset();
             EngineHost.Build(() =>
             {
                 Boot.BuildCamera();

@@ -48,7 +48,7 @@ namespace LansaTo.Tests
 
             scene.Row("Ana").editButton.onClick.Invoke();
             scene.Press(Step.ToProfileEdit);
-            PassGate();
+            ShellApp.AnswerGate(true);
             Assert.Equal("Ana", scene.EditName.text);
             scene.EditName.text = "Aninha";
             scene.Press(Step.ToProfilePictureEdit);
@@ -59,7 +59,7 @@ namespace LansaTo.Tests
             TestApp.RunUntil(() => scene.Manager.gameObject.activeSelf);
 
             scene.Row("Beto").deleteButton.onClick.Invoke();
-            PassGate();
+            ShellApp.AnswerGate(true);
             EngineHost.Run(3);
             Assert.Equal(new[] { "Aninha" }, User.Profiles.Select(p => p.Name));
             Assert.Equal(1, scene.Rows.childCount);

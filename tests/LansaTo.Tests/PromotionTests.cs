@@ -24,7 +24,7 @@ namespace LansaTo.Tests
         static void Subscribe(PromotionPanelConfig config)
         {
             OfferScreens.Button(config, "Subscribe").onClick.Invoke();
-            OfferScreens.AnswerGate();
+            ShellApp.AnswerGate(true);
         }
 
         static Transform ErrorPanel => GameObject.Find("ErrorPanel").transform;
@@ -121,7 +121,7 @@ namespace LansaTo.Tests
             ErrorPanel.Find("Toggle").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
             ErrorPanel.Find("Confirm").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             Assert.True(GameManagerSingleton.Instance.IsEnabledMobileData);
-            OfferScreens.AnswerGate();
+            ShellApp.AnswerGate(true);
             TestApp.RunUntil(() => Panels.ErrorPanelIsOpen);
             Assert.Equal("error", ErrorPanel.Find("Icon").GetComponent<UnityEngine.UI.Image>().sprite.name);
         }

@@ -12,14 +12,6 @@ namespace LansaTo.Tests
     public static class ShellApp
     {
         /// <summary>TestApp.Reset, plus the statics the shell keeps between runs (the back-key event, the flags).</summary>
-        public static void Reset()
-        {
-            TestApp.Reset();
-            typeof(BackButtonInput).GetField("OnBackButtonDown", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
-            MainSceneOverrideController.IsNoScripts = false;
-            GameManagerSingleton.isPlayingTutorial = false;
-        }
-
         /// <summary>Boots from "Loader" to the splash and waits until the content is loaded and the balloon shown.</summary>
         public static LoadingBalloonButton BootToSplash()
         {

@@ -8,7 +8,7 @@ namespace LansaTo.Tests
 {
     public class SplashTests
     {
-        public SplashTests() => ShellApp.Reset();
+        public SplashTests() => TestApp.Reset();
 
         [Fact]
         public void TheSplashLoadsTheContentAndItsBalloonPoppedGoesToMain()

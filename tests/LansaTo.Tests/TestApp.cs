@@ -28,6 +28,10 @@ namespace LansaTo.Tests
             StandInServer.Reset();
             if (Directory.Exists(Application.DataRoot)) Directory.Delete(Application.DataRoot, true);
             EngineHost.Reset();
+            // Static state the app keeps across scenes: the back-key handlers of objects dropped without OnDisable, flags.
+            typeof(BackButtonInput).GetField("OnBackButtonDown", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            LansaTo.BalloonGame.MainSceneOverrideController.IsNoScripts = false;
+            GameManagerSingleton.isPlayingTutorial = false;
         }
 
         /// <summary>Runs frames until the condition holds, failing the test when it never does.</summary>

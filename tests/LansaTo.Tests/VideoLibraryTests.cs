@@ -27,8 +27,6 @@ namespace LansaTo.Tests
         {
             TestApp.Reset();
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            // Objects of earlier tests were dropped without OnDisable, so their back-key handlers are too.
-            typeof(BackButtonInput).GetField("OnBackButtonDown", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         }
 
         static GameManagerSingleton Gms => GameManagerSingleton.Instance;
