@@ -18,7 +18,6 @@ namespace UnityEngine
         public int shortNameHash => (stateName ?? "").GetHashCode();
         public int fullPathHash => shortNameHash;
         public float normalizedTime => length > 0 ? time / length : 1f;
-        public float length_ => length;
     }
 
     /// <summary>Keeps parameters and the current state; the host (a test) moves it with Play or SetState.</summary>

@@ -382,7 +382,6 @@ namespace UnityEngine
 
         public static void print(object message) => Debug.Log(message);
 
-        internal override void ResetRuntimeState() { base.ResetRuntimeState(); }
         internal override Object CloneObject(Dictionary<object, object> map)
         {
             var copy = (MonoBehaviour)base.CloneObject(map);

@@ -211,7 +211,7 @@ namespace UnityEngine
         static void Send(Collider2D to, string message, object arg)
         {
             if (to == null || to.gameObject == null) return;
-            foreach (var mb in to.gameObject.GetComponents<MonoBehaviour>().Where(m => m.isActiveAndEnabled || message.StartsWith("OnTrigger") || message.StartsWith("OnCollision")))
+            foreach (var mb in to.gameObject.GetComponents<MonoBehaviour>())
                 EngineHost.Invoke(mb, message, arg);
             var body = to.attachedRigidbody;
             if (body != null && body.gameObject != to.gameObject)
