@@ -23,6 +23,7 @@ namespace LansaTo.Example
                 File.WriteAllText(Path.Combine(assets, scene.ToLower() + "-scene"), "Assets/Scenes/" + scene + ".unity\n");
         }
 
+        /// <summary>Registers the builders of every scene: "Loader" and those the app's navigation opens.</summary>
         public static void RegisterScenes()
         {
             if (!SceneManager.BuildScenes.Contains("Loader")) SceneManager.BuildScenes.Add("Loader");
@@ -32,6 +33,11 @@ namespace LansaTo.Example
                 BuildNotificationPanels();
                 new GameObject("Loader").AddComponent<Loader.Loader>();
             });
+            Shell.RegisterScenes();
+            Accounts.RegisterScenes();
+            Videos.RegisterScenes();
+            LearningGames.RegisterScenes();
+            ActionGames.RegisterScenes();
         }
 
         public static Camera BuildCamera()

@@ -16,7 +16,12 @@ namespace LansaTo.Example
 {
     public static class Shell
     {
-        public static readonly string[] Games = { "BalloonGame", "MemoryGame", "JigsawGame", "PaintingGame", "MusicGame" };
+        public static readonly string[] Games =
+        {
+            "BalloonGame", "MemoryGame", "JigsawGame", "PaintingGame", "MusicGame", "WritingGame", "WordGame", "TowerGame",
+            "ShootTheDuckGame", "ShapeGame", "PieGame", "SaveTheCookieGame", "ClickerGame", "ClickerCarouselGame",
+            "SteeringWheelGame", "CarGame",
+        };
 
         public static void RegisterScenes()
         {
@@ -154,7 +159,34 @@ namespace LansaTo.Example
 
             var back = new GameObject("BackButton", typeof(Image), typeof(Button));
             back.AddComponent<PlaySoundWithButton>().Set("_audioClip", Clip("back_click"));
-            back.AddComponent<ButtonGoToScene>();
+            back.AddComponent<ButtonGoToScene>().SetEnum("sceneName", 1);
+        }
+
+        /// <summary>From the splash (the app booted to "Loading"): taps the balloon to "Main", then goes to the scene
+        /// through SceneNavigation as the app's buttons end up doing, and runs a few seconds there. 0 when the scene is
+        /// active with its objects and nothing was thrown, 1 otherwise, 2 at the frame limit.</summary>
+        public static int Open(string scene, int maxFrames)
+        {
+            bool Ready() => GetBalloon() is var b && b != null && b.gameObject.activeInHierarchy && b.GetComponent<Renderer>().enabled;
+            LoadingBalloonButton GetBalloon() => UnityEngine.Object.FindObjectOfType<LoadingBalloonButton>();
+            if (!EngineHost.RunUntil(Ready, maxFrames)) return 2;
+            EngineHost.RunFor(0.5f);
+            GetBalloon().GetComponent<TapGesture>().Tap();
+            if (!EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "Main", maxFrames)) return 2;
+            EngineHost.RunFor(0.5f);
+            var navigation = SceneNavigation.Instance;
+            switch (scene)
+            {
+                case "Main": break;
+                case "Videos": navigation.GoToVideos(GameManagerSingleton.Instance.CartoonsList.Cartoons[0].Id); break;
+                case "VideosLibrary": navigation.GoToVideoLibrary(); break;
+                case "BalloonGame": navigation.GoTo(scene, new Dictionary<string, bool> { { "no-scripts", true } }); break;
+                default: navigation.GoTo(scene); break;
+            }
+            if (!EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == scene, maxFrames)) return 2;
+            EngineHost.RunFor(3f);
+            bool held = SceneManager.GetActiveScene().GetRootGameObjects().Length > 0;
+            return held && EngineHost.Exceptions.Count == 0 ? 0 : 1;
         }
 
         /// <summary>The parental gate inside the security panel: a question, four answers, submit and close.</summary>

@@ -25,6 +25,8 @@ namespace UnityEngine
     {
         byte[] _encoded;
         public TextureFormat format { get; }
+        /// <summary>A blank 64x64 texture, as an asset bundle or Resources gives a Texture2D placeholder.</summary>
+        Texture2D() : this(64, 64) { }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { this.width = width; this.height = height; format = textureFormat; }
         public static Texture2D whiteTexture => new Texture2D(4, 4) { name = "white" };

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using LansaTo.Example;
 using static LansaTo.Tests.Kit;
 using static LansaTo.Tests.TestApp;
 using static UnityEngine.EngineHost;

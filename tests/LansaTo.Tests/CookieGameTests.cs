@@ -4,6 +4,7 @@ using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using LansaTo.Example;
 using static LansaTo.Tests.Kit;
 using static LansaTo.Tests.TestApp;
 using static UnityEngine.EngineHost;
@@ -17,7 +18,7 @@ public class CookieGameTests
     /// <summary>A plate of five cookies in the middle, five ants waiting at the edges, the wave banner and the score.</summary>
     static void Build()
     {
-        Score();
+        GameParts.Score();
         var banner = Obj("WavePanel");
         var bannerBg = Image("Dim", banner.transform).gameObject;
         var waveObj = Obj("Wave", banner.transform);
@@ -36,7 +37,7 @@ public class CookieGameTests
             cookie.AddComponent<SweetController>().Set("CookieParticle", crumbs);
         }
         var cookies = plate.AddComponent<CookieController>();
-        var manager = Add<SaveTheCookieManager>("Manager").Set("_victoryWindow", Victory()).Set("_buttonBack", Obj("Back"));
+        var manager = Add<SaveTheCookieManager>("Manager").Set("_victoryWindow", GameParts.Victory()).Set("_buttonBack", Obj("Back"));
         manager.CookieController = cookies;
 
         var feedback = Obj("PointsFeedB");

@@ -50,36 +50,6 @@ public static class GameScenes
         EngineHost.Step();
     }
 
-    // The result screen prefab: three stars with their particles, the jumping character, win and lose clips.
-    public static VictoryCanvasController Victory()
-    {
-        var go = Obj("VictoryCanvas", null, true, typeof(Canvas), typeof(AudioSource), typeof(VictoryCanvasView), typeof(VictoryCanvasAudioController));
-        var stars = Enumerable.Range(0, 3).Select(i => Obj("Star" + i, go.transform).transform).ToArray();
-        var particles = Enumerable.Range(0, 3).Select(i => Obj("StarParticles" + i, go.transform, false).transform).ToArray();
-        go.GetComponent<VictoryCanvasView>().Set("_stars", stars).Set("_starsParticles", particles)
-            .Set("_pimpGameObject", Obj("Pimp", go.transform, true, typeof(Animator)));
-        go.GetComponent<VictoryCanvasAudioController>().Set("_winSoundList", new List<AudioClip> { Clip("win") })
-            .Set("_loseSoundList", new List<AudioClip> { Clip("lose") });
-        return go.AddComponent<VictoryCanvasController>();
-    }
-
-    // A scene's tutorial: narrator source, background, tap catcher, and one clip and pose a step.
-    public static T Tutorial<T>(params GameObject[] highlighted) where T : TutorialController => Tutorial<T>(highlighted.Length, highlighted);
-    public static T Tutorial<T>(int steps, params GameObject[] highlighted) where T : TutorialController
-    {
-        var go = Obj(typeof(T).Name, null, true, typeof(AudioSource));
-        var tutorial = go.AddComponent<T>();
-        tutorial.background = Obj("Background", go.transform, false);
-        Obj("Tap", go.transform, true, typeof(TapGesture));
-        for (int i = 0; i < Math.Max(1, steps); i++)
-        {
-            tutorial.tutorialTracks.Add(Clip("tutorial-step" + i));
-            tutorial.pimpaoPoses.Add(Obj("Pose" + i, go.transform, false));
-        }
-        tutorial.highlightedItems.AddRange(highlighted);
-        return tutorial;
-    }
-
     public static void TapThrough(TutorialController tutorial)
     {
         var tap = tutorial.GetComponentInChildren<TapGesture>();

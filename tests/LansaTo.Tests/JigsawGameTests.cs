@@ -27,7 +27,7 @@ public class JigsawGameTests
         Boot.BuildCamera();
         if (AnalyticsManager.Instance == null) Add<AnalyticsManager>("AnalyticsManager");
         Add<GameAnalytics>("GameAnalytics");
-        victory = Victory();
+        victory = GameParts.Victory();
         selection = Obj("ThemeSelection");
         blocker = Obj("BlockThemeSelection", selection.transform);
         back = Obj("Back");
@@ -46,7 +46,7 @@ public class JigsawGameTests
         jigsaw = Obj("Jigsaw").AddComponent<JigsawController>().Set("allPiecesContainer", pieces).Set("selectionWindow", selection)
             .Set("_victoryWindow", victory).Set("buttonBack", back).Set("controller", grid).Set("pieceCamera", Obj("PieceCamera"))
             .Set("connector", new Texture2D(8, 8)).Set("invertedConnector", new Texture2D(8, 8)).Set("wallRound", new Texture2D(8, 8)).Set("wallFlat", new Texture2D(8, 8));
-        tutorial = Tutorial<JigsawTutorialController>(selection);
+        tutorial = GameParts.Tutorial<JigsawTutorialController>(selection);
         tutorial.blockThemeSelection = blocker;
     }
 

@@ -20,7 +20,7 @@ public class MemoryGameTests
     void Build()
     {
         Boot.BuildCamera();
-        victory = Victory();
+        victory = GameParts.Victory();
         back = Obj("Back");
         var particle = Obj("MatchParticles");
         Obj("P0", particle.transform, false); Obj("P1", particle.transform, false);

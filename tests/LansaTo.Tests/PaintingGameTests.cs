@@ -80,7 +80,7 @@ public class PaintingGameTests
         mechanics.paintingNameText = Add<Text>("PaintingName");
         if (!withTutorial) return null;
         mechanics.enabled = false;
-        var tutorial = Tutorial<PaintingGameTutorialController>(palette, buttons["Eraser"].gameObject);
+        var tutorial = GameParts.Tutorial<PaintingGameTutorialController>(palette, buttons["Eraser"].gameObject);
         tutorial.controller = mechanics;
         return tutorial;
     }

@@ -4,6 +4,7 @@ using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using LansaTo.Example;
 using static LansaTo.Tests.Kit;
 using static LansaTo.Tests.TestApp;
 using static UnityEngine.EngineHost;
@@ -58,7 +59,7 @@ public class ShapeGameTests
         }
         deposits.container = conveyor;
         var manager = Add<ShapeGameManager>("Manager").Set("shapeContainer", conveyor).Set("depositContainer", deposits)
-            .Set("_victoryCanvas", Victory()).Set("buttonBack", Obj("Back"));
+            .Set("_victoryCanvas", GameParts.Victory()).Set("buttonBack", Obj("Back"));
         var tutorial = Obj("Tutorial", null, typeof(AudioSource));
         Obj("Tap", tutorial.transform, typeof(TapGesture));
         tutorial.AddComponent<ShapeGameTutorialController>().controller = manager;

@@ -1,3 +1,4 @@
+using LansaTo.Example;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,7 +15,7 @@ public class SharedGamePartsTests
     public void ResultScreenPopsOneStarAStepAndCloseResetsIt()
     {
         VictoryCanvasController victory = null;
-        Load("PieGame", () => victory = Victory());
+        Load("PieGame", () => victory = GameParts.Victory());
         victory.Close();
         victory.Show(false, 2);
         var stars = Enumerable.Range(0, 3).Select(i => victory.transform.Find("Star" + i)).ToArray();

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using LansaTo.Example;
 using static LansaTo.Tests.Kit;
 using static LansaTo.Tests.TestApp;
 using static UnityEngine.EngineHost;
@@ -17,8 +18,8 @@ public class ThrowingGamesTests
     /// <summary>Ten ducks (every third a flower) on the conveyor, and a water balloon to throw.</summary>
     static void BuildDucks()
     {
-        Clock();
-        Score();
+        GameParts.Clock();
+        GameParts.Score();
         var row = Obj("Ducks", new Vector3(0, 2, 0), null).AddComponent<DuckContainer>();
         for (int i = 0; i < 10; i++)
         {
@@ -31,7 +32,7 @@ public class ThrowingGamesTests
         balloon.AddComponent<CircleCollider2D>().isTrigger = true;
         balloon.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
         balloon.AddComponent<WaterBalloonController>().Set("waterSplash", Particles("Water")).Set("_ballonSplash", Particles("Splash"));
-        Add<ShootTheDuckManager>("Manager").Set("duckContainers", new List<DuckContainer> { row }).Set("_victoryCanvas", Victory()).Set("backButton", Obj("Back"));
+        Add<ShootTheDuckManager>("Manager").Set("duckContainers", new List<DuckContainer> { row }).Set("_victoryCanvas", GameParts.Victory()).Set("backButton", Obj("Back"));
     }
 
     [Fact]
@@ -75,8 +76,8 @@ public class ThrowingGamesTests
     /// <summary>The character walking between two spots, and three pies coming to the table.</summary>
     static void BuildPies()
     {
-        Clock();
-        var score = Score();
+        GameParts.Clock();
+        var score = GameParts.Score();
         var character = Obj("Character", new Vector3(0, 2, 0), null);
         character.tag = "Player";
         var face = character.AddComponent<CircleCollider2D>();
@@ -91,7 +92,7 @@ public class ThrowingGamesTests
             (controller.pieAnimSheet, controller.mySpot) = (Enumerable.Range(0, 5).Select(i => Sprite("pie" + i)).ToList(), new Vector2(x, -2.75f));
             handler.pies.Add(pie);
         }
-        Add<PieGameManager>("Manager").Set("_victoryWindow", Victory()).Set("_buttonBack", Obj("Back")).Set("canvasScore", score)
+        Add<PieGameManager>("Manager").Set("_victoryWindow", GameParts.Victory()).Set("_buttonBack", Obj("Back")).Set("canvasScore", score)
             .Set("character", character.GetComponent<PieFaceCharMovement>());
     }
 

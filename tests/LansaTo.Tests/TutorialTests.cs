@@ -59,7 +59,7 @@ public class TutorialTests
             videos = Obj("Videos", null, true, typeof(Image), typeof(Button)).GetComponent<Button>();
             gamesItem = Obj("GamesItem");
             games = Obj("GamesButton", gamesItem.transform, true, typeof(Image), typeof(Button)).GetComponent<Button>();
-            tutorial = Tutorial<MainTutorialController>(3, wheel);
+            tutorial = GameParts.Tutorial<MainTutorialController>(3, wheel);
             tutorial.extendedHighlightedItems.AddRange(new[] { videos.gameObject, gamesItem });
         });
         EngineHost.Step();

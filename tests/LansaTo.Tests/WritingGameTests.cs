@@ -46,7 +46,7 @@ public class WritingGameTests
         manager = Obj("GameManager", null, false).AddComponent<GameManager>().Set("lettersList", letters).Set("palette", new List<Color> { Color.red, Color.green, Color.blue })
             .Set("pencil", brush.GetComponent<BrushController>()).Set("tracer", tracer).Set("correct", correct).Set("audioManager", voice.GetComponent<AudioManager>())
             .Set("callNextLetterButton", next).Set("callPreviousLetterButton", previous).Set("pLauncher", brush.GetComponent<ParticleLauncher>());
-        Tutorial<WritingGameTutorialController>().controller = manager;
+        GameParts.Tutorial<WritingGameTutorialController>().controller = manager;
     }
 
     static void PointAt(Component dot)
