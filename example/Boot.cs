@@ -2,6 +2,7 @@
 // holds (as the scene file would), and runs the player loop until "Loading" is the active scene.
 using System;
 using System.IO;
+using System.Linq;
 using TMPro;
 using TouchScript.Layers;
 using UnityEngine;
@@ -81,13 +82,36 @@ namespace LansaTo.Example
             controller.Set("_errorPanel", root.AddComponent<ErrorPanel>().Set("_errorPanel", DialogPanel(root.transform, "ErrorPanel")));
 
             var promotionPanel = Child(root.transform, "PromotionPanel", false);
-            Child(promotionPanel.transform, "Config", true).AddComponent<PromotionPanelConfig>().Set("_subscriptionItems", new PromotionSubscriptionItemController[0]);
-            controller.Set("_promotionHandler", root.AddComponent<PromotionHandler>().Set("promotionPanel", promotionPanel));
+            var promotionConfig = BuildPlans(Child(promotionPanel.transform, "Config", true).AddComponent<PromotionPanelConfig>());
+            controller.Set("_promotionHandler", root.AddComponent<PromotionHandler>().Set("promotionPanel", promotionPanel).Set("config", promotionConfig));
 
             var loadingPanel = Child(root.transform, "LoadingPanel", false);
             loadingPanel.AddComponent<LoadingPanelConfig>();
             controller.Set("_loadingPanel", root.AddComponent<LoadingPanel>().Set("loadingPanel", loadingPanel));
             return controller;
+        }
+
+        /// <summary>The promotion panel's plans (monthly, yearly), their shared terms text and the subscribe button.</summary>
+        static PromotionPanelConfig BuildPlans(PromotionPanelConfig config)
+        {
+            TextMeshProUGUI Text(Transform parent, string name, string text = "")
+            {
+                var label = Child(parent, name, true, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+                label.text = text;
+                return label;
+            }
+            var terms = Text(config.transform, "Terms", "Assine por # na $ após o período grátis de 7 dias.");
+            terms.gameObject.AddComponent<PromotionLocalStoreNaming>();
+            config.Set("_subscriptionItems", new[] { SubscriptionOption.Monthly, SubscriptionOption.Yearly }.Select(option =>
+            {
+                var plan = Child(config.transform, option.ToString(), true, typeof(Image), typeof(Button));
+                plan.AddComponent<PromotionSubscriptionItemView>().Set("_planDurationText", Text(plan.transform, "Duration"))
+                    .Set("_planPriceText", Text(plan.transform, "Price")).Set("_introductoryPriceText", Text(plan.transform, "Intro"))
+                    .Set("_selectedSprite", Placeholder.Create(typeof(Sprite), "selected"));
+                return plan.AddComponent<PromotionSubscriptionItemController>().Set("_type", option).Set("subscriptionEula", terms.gameObject);
+            }).ToArray());
+            Child(config.transform, "Subscribe", true, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(config.OnClickSubscribe);
+            return config;
         }
 
         /// <summary>A dialog with an icon, a text, an optional toggle and confirm and cancel buttons wired to its config.</summary>

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LansaTo.BalloonGame;
 using LansaTo.Loader;
+using LansaTo.PushNotificationService;
 using TMPro;
 using TouchScript.Gestures;
 using UnityEngine;
@@ -58,6 +59,9 @@ namespace LansaTo.Example
             new GameObject("BackButtonInput").AddComponent<BackButtonInput>();
             new GameObject("BgmHandler", typeof(AudioSource)).AddComponent<BgmHandler>();
             new GameObject("SFXController").AddComponent<SFXController>();
+            new GameObject("PurchaseHandler").AddComponent<PurchaseHandler>();
+            var push = new GameObject("PushActionController").AddComponent<PushActionController>();
+            Child(push.transform, "PushNotificationHandler").AddComponent<PushNotificationHandler>().Set("_pushActionController", push);
         }
 
         /// <summary>The splash: progress text on a canvas, and the balloon that leads to the main menu.</summary>

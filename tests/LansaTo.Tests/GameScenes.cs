@@ -36,6 +36,20 @@ public static class GameScenes
         EngineHost.Step();
     }
 
+    // Boots the app against the stand-in server (content and bundles downloaded), then opens the game scene, built by
+    // the example's builder, from its downloaded bundle through scene navigation, as its carousel frame does.
+    public static void OpenThroughApp(string scene)
+    {
+        Boot.InstallPackage();
+        Boot.RegisterScenes();
+        if (Boot.Run(20000) != 0) throw new InvalidOperationException("the app did not boot");
+        TestApp.RunUntil(() => ContentPatcher.Instance.IsReady);
+        EngineHost.RunFor(0.5f);
+        SceneNavigation.Instance.LoadSceneStack(scene);
+        TestApp.RunUntil(() => TestApp.ActiveScene == scene);
+        EngineHost.Step();
+    }
+
     // Boots the app against the stand-in server (content and bundles downloaded), then opens the game scene from its downloaded bundle through scene navigation, as a games-menu button does.
     public static void OpenThroughApp(string scene, Action build)
     {

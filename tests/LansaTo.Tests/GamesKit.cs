@@ -35,6 +35,17 @@ static class Kit
         throw new MissingFieldException(target.GetType().Name, field);
     }
 
+    /// <summary>Loads a game scene straight from the build list, built by the example's builder, with a fixed random
+    /// seed, and runs its first frame.</summary>
+    public static void Load(string scene)
+    {
+        Boot.RegisterScenes();
+        if (!SceneManager.BuildScenes.Contains(scene)) SceneManager.BuildScenes.Add(scene);
+        UnityEngine.Random.InitState(scene.Length);
+        SceneManager.LoadScene(scene);
+        EngineHost.Step();
+    }
+
     /// <summary>Loads a scene built by the code (after a camera), with a fixed random seed, and runs its first frame.</summary>
     public static void Load(string scene, Action build)
     {

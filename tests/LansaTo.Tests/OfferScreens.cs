@@ -56,25 +56,8 @@ namespace LansaTo.Tests
             return user;
         }
 
-        /// <summary>The promotion panel's plans (monthly, yearly), their shared terms text and the subscribe button.</summary>
-        public static PromotionPanelConfig BuildPlans()
-        {
-            var config = TestApp.Find<PromotionPanelConfig>();
-            TestApp.Find<PromotionHandler>().Set("config", config);
-            var terms = Text(config.transform, "Terms", "Assine por # na $ após o período grátis de 7 dias.");
-            terms.gameObject.AddComponent<PromotionLocalStoreNaming>();
-            config.Set("_subscriptionItems", new[] { SubscriptionOption.Monthly, SubscriptionOption.Yearly }.Select(option =>
-            {
-                var plan = Child(config.transform, option.ToString(), true, typeof(Image), typeof(Button));
-                plan.AddComponent<PromotionSubscriptionItemView>().Set("_planDurationText", Text(plan.transform, "Duration"))
-                    .Set("_planPriceText", Text(plan.transform, "Price")).Set("_introductoryPriceText", Text(plan.transform, "Intro"))
-                    .Set("_selectedSprite", Placeholder.Create(typeof(Sprite), "selected"));
-                return plan.AddComponent<PromotionSubscriptionItemController>().Set("_type", option).Set("subscriptionEula", terms.gameObject);
-            }).ToArray());
-            Child(config.transform, "Subscribe", true, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(config.OnClickSubscribe);
-
-            return config;
-        }
+        /// <summary>The promotion panel's config, with its plans as the notification panels prefab holds them.</summary>
+        public static PromotionPanelConfig BuildPlans() => TestApp.Find<PromotionPanelConfig>();
 
         public static Button Button(Component screen, string name) => screen.transform.Find(name).GetComponent<Button>();
 

@@ -34,23 +34,10 @@ namespace LansaTo.Tests
             SceneManager.Register("VideosLibrary", () => BuildVideos(true));
             SceneManager.Register("VideoPlayer", BuildPlayer);
             Assert.Equal(0, Boot.Run(20000));
-            BuildOffer();
             Node("AnalyticsManager", null, typeof(AnalyticsManager));
             TestApp.RunUntil(() => ContentPatcher.Instance.IsReady);
             ContentLoader.LoadContent();
             TestApp.RunUntil(() => GameManagerSingleton.Instance.PromotionParameters.RandomVideos);
-        }
-
-        /// <summary>The promotion panel's plan, as the notification panels prefab holds it.</summary>
-        static void BuildOffer()
-        {
-            var config = TestApp.Find<PromotionPanelConfig>();
-            TextMeshProUGUI Text(string name) => Node(name, config.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-            var plan = Node("Monthly", config.transform, typeof(Image), typeof(Button));
-            plan.AddComponent<PromotionSubscriptionItemView>().Set("_planDurationText", Text("Duration")).Set("_planPriceText", Text("Price")).Set("_introductoryPriceText", Text("Intro"));
-            var item = plan.AddComponent<PromotionSubscriptionItemController>().Set("subscriptionEula", Node("Eula", config.transform, typeof(TextMeshProUGUI), typeof(PromotionLocalStoreNaming)));
-            config.Set("_subscriptionItems", new[] { item });
-            TestApp.Find<PromotionHandler>().Set("config", config);
         }
 
         /// <summary>Navigates; the random promotion of the videos screen shows always or never.</summary>
