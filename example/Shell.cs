@@ -112,6 +112,8 @@ namespace LansaTo.Example
                 .Set("onSound", Sprite("sound_on")).Set("onSoundPressed", Sprite("sound_on_pressed"))
                 .Set("offSound", Sprite("sound_off")).Set("offSoundPressed", Sprite("sound_off_pressed"));
             Child(canvas, "Version", typeof(Text)).AddComponent<VersionDisplay>();
+            GameParts.Tutorial<MainTutorialController>(4, GameObject.Find("FerrisWheel"), GameObject.Find("GamesButton"))
+                .extendedHighlightedItems.AddRange(new[] { profile, canvas.Find("ConfigButton").gameObject });
         }
 
         /// <summary>Eight cabins around a wheel below the screen's centre: slots 0 to 2 are in view at first, and
