@@ -224,7 +224,8 @@ namespace LansaTo.Example
             }
             var spots = Enumerable.Range(0, Colours.Length + 7).Select(i => Obj("Spot" + i, new Vector3(-6.5f, (i - 7) * 0.9f - 4, 0), palette.transform).transform).ToList();
             palette.GetComponent<PaletteScrollController>().Set("spots", spots)
-                .Set("scrollUpButton", Control<TapGesture>("Up", game.transform, typeof(SpriteRenderer))).Set("scrollDownButton", Control<TapGesture>("Down", game.transform, typeof(SpriteRenderer)));
+                .Set("scrollUpButton", Obj("Up", game.transform, true, typeof(SpriteRenderer), typeof(TapGesture)).GetComponent<TapGesture>())
+                .Set("scrollDownButton", Obj("Down", game.transform, true, typeof(SpriteRenderer), typeof(TapGesture)).GetComponent<TapGesture>());
             var eraser = Control<EraserButtonController>("Eraser", game.transform, typeof(SpriteRenderer)).Set("normal", Shell.Sprite("eraser")).Set("pressed", Shell.Sprite("eraser_pressed"));
             var sizes = Obj("Sizes", game.transform, true, typeof(PencilSizeController));
             foreach (var size in new[] { PencilSizeController.Size.Pencil, PencilSizeController.Size.Brush, PencilSizeController.Size.Atomic })

@@ -128,16 +128,16 @@ public class LearnToWriteManager : MonoBehaviour
         if (lb.myType == LetterBehavior.Type.Interactible)
         {
             Collider[] col = Physics.OverlapSphere(lb.transform.position, 5);
-            // A match needs exactly two colliders within radius 5, compared by their text, so each
-            // tile needs a 3D collider and a single-character text for char.Parse. Either way, the
-            // dragged tile then goes back to its start.
+            // A match needs exactly two colliders within radius 5, one of them a Static word tile,
+            // compared by their text, so each tile needs a 3D collider and a single-character text
+            // for char.Parse. Either way, the dragged tile then goes back to its start.
             if (col.Length == 2)
             {
                 LetterBehavior other = col[1].GetComponent<LetterBehavior>();
                 LetterBehavior main = col[0].GetComponent<LetterBehavior>();
                 Debug.LogFormat("#ROBIN# Main: {0}, Other: {1}. {2}", other.letter.text, main.letter.text,
                     other.letter.text == main.letter.text ? "Completed." : "Nope.");
-                if (other.letter.text == main.letter.text)
+                if (other.letter.text == main.letter.text && (other.myType == LetterBehavior.Type.Static || main.myType == LetterBehavior.Type.Static))
                 {
                     listOfChars.Remove(char.Parse(other.letter.text));
                     other.Completed();

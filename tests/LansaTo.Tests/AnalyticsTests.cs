@@ -1,7 +1,6 @@
 using System.Linq;
 using Firebase.Analytics;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace LansaTo.Tests
@@ -13,7 +12,6 @@ namespace LansaTo.Tests
         [Fact]
         public void EveryScreenIsLoggedAndAGameLogsItsPlayTimeWithoutPauses()
         {
-            SceneManager.Register("MemoryGame", () => new GameObject("GameAnalytics").AddComponent<GameAnalytics>());
             ShellApp.BootToMain();
             ShellApp.Navigate(() => SceneNavigation.Instance.GoTo("MemoryGame"), "MemoryGame");
             EngineHost.RunFor(4.3f);

@@ -1,5 +1,5 @@
-// Game-scene helpers: game scenes are built in code as their scene files would hold them (placeholder clips and
-// sprites), opened as the app opens them, and played with the taps and drags a player makes.
+// Game-scene helpers: game scenes, built by the example's builders, opened as the app opens them, a few objects for
+// a test of one component, and the taps a player makes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,11 +23,10 @@ public static class GameScenes
 
     public static T Add<T>(string name, Transform parent = null) where T : Component => Obj(name, parent, true, typeof(T)).GetComponent<T>();
     public static AudioClip Clip(string name) => new AudioClip { name = name };
-    public static Sprite Sprite(string name) => (Sprite)Placeholder.Create(typeof(Sprite), name);
     public static Vector3 ScreenOf(Component c) => Camera.main.WorldToScreenPoint(c.transform.position);
     public static void Tap(Component c) => c.GetComponent<TapGesture>().Tap();
 
-    // Loads a game scene straight from the build list.
+    // Loads a scene of a few objects built by the test straight from the build list.
     public static void Load(string scene, Action build)
     {
         if (!SceneManager.BuildScenes.Contains(scene)) SceneManager.BuildScenes.Add(scene);
@@ -45,20 +44,6 @@ public static class GameScenes
         if (Boot.Run(20000) != 0) throw new InvalidOperationException("the app did not boot");
         TestApp.RunUntil(() => ContentPatcher.Instance.IsReady);
         EngineHost.RunFor(0.5f);
-        SceneNavigation.Instance.LoadSceneStack(scene);
-        TestApp.RunUntil(() => TestApp.ActiveScene == scene);
-        EngineHost.Step();
-    }
-
-    // Boots the app against the stand-in server (content and bundles downloaded), then opens the game scene from its downloaded bundle through scene navigation, as a games-menu button does.
-    public static void OpenThroughApp(string scene, Action build)
-    {
-        Boot.InstallPackage();
-        Boot.RegisterScenes();
-        if (Boot.Run(20000) != 0) throw new InvalidOperationException("the app did not boot");
-        TestApp.RunUntil(() => ContentPatcher.Instance.IsReady);
-        EngineHost.RunFor(0.5f);
-        SceneManager.Register(scene, build);
         SceneNavigation.Instance.LoadSceneStack(scene);
         TestApp.RunUntil(() => TestApp.ActiveScene == scene);
         EngineHost.Step();

@@ -1,4 +1,3 @@
-using LansaTo.Example;
 using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,24 +16,23 @@ public class TutorialTests
     [Fact]
     public void FirstVisitPlaysTheStepsThenStartsTheGameALaterVisitStartsItAtOnce()
     {
-        var painting = new PaintingGameTests();
         PaintingGameTutorialController tutorial = null;
-        void Visit() { Load("PaintingGame", () => tutorial = painting.Build(true)); EngineHost.Step(); }
-        (bool, bool, bool, int) State() => (tutorial.background.activeSelf, tutorial.GetComponent<AudioSource>().isPlaying, painting.pictures[0].gameObject.activeSelf, Flag("PaintingGame"));
+        void Visit() { Kit.Load("PaintingGame"); EngineHost.Step(); tutorial = Object.FindObjectOfType<PaintingGameTutorialController>(); }
+        (bool, bool, bool, int) State() => (tutorial.background.activeSelf, tutorial.GetComponent<AudioSource>().isPlaying, PaintingGameTests.Showing("House"), Flag("PaintingGame"));
 
         Visit();
-        var (palette, eraser) = (tutorial.highlightedItems[0], tutorial.highlightedItems[1]);
+        var (palette, sizes) = (tutorial.highlightedItems[0], tutorial.highlightedItems[1]);
         Assert.Equal((true, true, false, 0), State());  // the game waits for the tutorial
         Assert.Equal(("tutorial-step0", true), (tutorial.GetComponent<AudioSource>().clip.name, tutorial.pimpaoPoses[0].activeSelf));
         Assert.All(palette.GetComponentsInChildren<Transform>(), t => Assert.Equal(TutorialLayer, t.gameObject.layer));
         tutorial.GetComponentInChildren<TapGesture>().Tap();
-        Assert.Equal((0, TutorialLayer, "tutorial-step1"), (palette.layer, eraser.layer, tutorial.GetComponent<AudioSource>().clip.name));
+        Assert.Equal((0, TutorialLayer, "tutorial-step1"), (palette.layer, sizes.layer, tutorial.GetComponent<AudioSource>().clip.name));
         TapThrough(tutorial);
-        Assert.Equal((false, false, true, 2), State());
-        Assert.Equal("Casa", painting.mechanics.paintingNameText.text);
+        Assert.Equal((false, false, true, 4), State());
+        Assert.Equal("Casa", PaintingGameTests.Name);
 
         Visit();  // seen: skipped, the game starts at once
-        Assert.Equal((false, false, true, 2), State());
+        Assert.Equal((false, false, true, 4), State());
         Assert.False(tutorial.GetComponentInChildren<TapGesture>(true).gameObject.activeSelf);
 
         Singleton<GameManagerSingleton>.Instance.ResetAllTutorials();  // the settings button
@@ -49,43 +47,35 @@ public class TutorialTests
     [Fact]
     public void MainMenuTutorialEnablesOneMenuButtonAStep()
     {
-        MainTutorialController tutorial = null;
-        GameObject wheel = null, gamesItem = null;
-        Button videos = null, games = null;
-        Load("Main", () =>
-        {
-            Boot.BuildCamera();
-            wheel = Obj("Wheel");
-            videos = Obj("Videos", null, true, typeof(Image), typeof(Button)).GetComponent<Button>();
-            gamesItem = Obj("GamesItem");
-            games = Obj("GamesButton", gamesItem.transform, true, typeof(Image), typeof(Button)).GetComponent<Button>();
-            tutorial = GameParts.Tutorial<MainTutorialController>(3, wheel);
-            tutorial.extendedHighlightedItems.AddRange(new[] { videos.gameObject, gamesItem });
-        });
-        EngineHost.Step();
-        Assert.Equal(TutorialLayer, wheel.layer);
-        Assert.Equal((false, false, false), (videos.interactable, games.interactable, gamesItem.activeSelf));
+        ShellApp.BootToMain();
+        var tutorial = TestApp.Find<MainTutorialController>();
+        var (wheel, games) = (tutorial.highlightedItems[0], tutorial.highlightedItems[1]);
+        var (profile, config) = (ShellApp.Find<Button>("ProfileButton"), ShellApp.Find<Button>("ConfigButton"));
+        Assert.Equal((TutorialLayer, 0), (wheel.layer, games.layer));
+        Assert.Equal((false, false), (profile.interactable, config.interactable));
         var tap = tutorial.GetComponentInChildren<TapGesture>();
         tap.Tap();
         Assert.Equal((false, true), (tutorial.pimpaoPoses[0].activeSelf, tutorial.pimpaoPoses[1].activeSelf));
-        Assert.Equal((0, true, false), (wheel.layer, videos.interactable, games.interactable));
+        Assert.Equal((0, TutorialLayer), (wheel.layer, games.layer));
         tap.Tap();
-        Assert.Equal((false, true, true), (videos.interactable, games.interactable, gamesItem.activeSelf));
+        Assert.Equal((true, false), (profile.interactable, config.interactable));
+        tap.Tap();
+        Assert.Equal((false, true), (profile.interactable, config.interactable));
         tap.Tap();
         Assert.False(tap.gameObject.activeSelf);
-        Assert.Equal(3, Flag("Main"));
+        Assert.Equal(4, Flag("Main"));
         Assert.Empty(EngineHost.Exceptions);
     }
 
     [Fact]
     public void SlideInTutorialHoldsTheMenuOnceThenGivesItBack()
     {
+        // A few objects in the scene open at the start: the slide-in tutorial alone (no scene of the app holds it).
         TutorialCaller caller = null;
         GameObject canvas = null, back = null;
         Button next = null;
-        void Visit() => Load("Main", () =>
+        void Build()
         {
-            Boot.BuildCamera();
             canvas = Obj("TutorialCanvas", null, false);
             var anchor = Obj("Anchor", canvas.transform);
             anchor.transform.localPosition = new Vector3(0, -200, 0);
@@ -99,9 +89,9 @@ public class TutorialTests
                 caller.pimpsAudios.Add(Clip("caller" + i));
             }
             next.onClick.AddListener(caller.NextStep);
-        });
+        }
 
-        Visit();
+        Build();
         EngineHost.RunFor(0.6f);
         Assert.Equal((true, false, true), (canvas.activeSelf, back.activeSelf, GameManagerSingleton.isPlayingTutorial));
         Assert.Equal(-200, caller.pimpsPoses[0].transform.localPosition.y, 2);
@@ -109,11 +99,11 @@ public class TutorialTests
         Assert.Equal((false, true), (caller.pimpsPoses[0].activeSelf, caller.pimpsPoses[1].activeSelf));
         Assert.Equal(new[] { "caller0", "caller1" }, caller.GetComponent<AudioSource>().OneShots.ConvertAll(c => c.name));
         next.onClick.Invoke();
-        Assert.Equal((true, false, 1), (back.activeSelf, GameManagerSingleton.isPlayingTutorial, Flag("Main")));
+        Assert.Equal((true, false, 1), (back.activeSelf, GameManagerSingleton.isPlayingTutorial, Flag(TestApp.ActiveScene)));
         EngineHost.RunFor(0.6f);
         Assert.False(canvas.activeSelf);
 
-        Visit();
+        Build();  // a later visit
         EngineHost.Step();
         Assert.Equal((false, true), (canvas.activeSelf, back.activeSelf));
         Assert.Empty(caller.GetComponent<AudioSource>().OneShots);

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using TouchScript.Behaviors;
-using TouchScript.Gestures;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
-using static LansaTo.Tests.GameScenes;
 
 namespace LansaTo.Tests;
 
@@ -13,30 +9,7 @@ public class WordTilesTests
 {
     public WordTilesTests() => TestApp.Reset();
 
-    GameObject victory, back;
-    List<LetterBehavior> tiles, deposit;
-
-    static List<LetterBehavior> Row(string name, int count) => Enumerable.Range(0, count).Select(i =>
-    {
-        var tile = Obj(name + i, GameObject.Find(name).transform, true, typeof(BoxCollider), typeof(TransformGesture), typeof(Transformer), typeof(LetterBehavior)).GetComponent<LetterBehavior>();
-        tile.GetComponent<BoxCollider>().size = new Vector3(100, 100, 1);
-        tile.bg = Add<RawImage>("Background", tile.transform);
-        tile.letter = Add<Text>("Letter", tile.transform);
-        return tile;
-    }).ToList();
-
-    // The word scene (a screen-space canvas, positions in pixels): four draggable tiles, four word tiles.
-    void Build()
-    {
-        victory = Obj("Victory");
-        back = Obj("Back");
-        Obj("Container");
-        Obj("Deposit");
-        tiles = Row("Container", 4);
-        deposit = Row("Deposit", 4);
-        Obj("LearnToWrite").AddComponent<LearnToWriteManager>().Set("listOfWords", new List<string> { "CASA" }).Set("victoryCanvas", victory)
-            .Set("backButton", back).Set("container_obj", GameObject.Find("Container").transform).Set("deposit_obj", GameObject.Find("Deposit").transform);
-    }
+    static List<LetterBehavior> Row(string name) => ShellApp.Find<Transform>(name).GetComponentsInChildren<LetterBehavior>().ToList();
 
     static void Drop(LetterBehavior tile, Vector3 at)
     {
@@ -49,8 +22,10 @@ public class WordTilesTests
     [Fact]
     public void LettersDroppedOnTheSameWordLetterStayAWrongDropReturnsAllPlacedEndsTheRound()
     {
-        Load("WordGame", Build);
+        Kit.Load("WordGame");
         EngineHost.Step();
+        var (tiles, deposit) = (Row("Container"), Row("Deposit"));
+        var (victory, back) = (TestApp.Find<VictoryCanvasController>().gameObject, TestApp.Find<ButtonGoToScene>().gameObject);
         Assert.Equal("CASA", string.Concat(deposit.Select(t => t.letter.text)));
         Assert.Equal("AACS", string.Concat(tiles.Select(t => t.letter.text)));
         Assert.All(deposit, t => Assert.False(t.gesture.enabled));
@@ -64,6 +39,8 @@ public class WordTilesTests
         Assert.Equal(LetterBehavior.Type.Static, deposit[1].myType);
         Drop(c, new Vector3(100, 900, 0));  // on nothing
         Assert.Equal((start.x, start.y), (c.transform.position.x, c.transform.position.y));
+        Drop(tiles[0], tiles[1].transform.position);  // an A on the other A: not a word letter, both stay to place
+        Assert.Equal((LetterBehavior.Type.Interactible, LetterBehavior.Type.Interactible, "A"), (tiles[0].myType, tiles[1].myType, tiles[1].letter.text));
 
         foreach (var tile in tiles)
         {

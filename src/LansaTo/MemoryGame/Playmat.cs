@@ -250,7 +250,7 @@ namespace LansaTo.MemoryGame {
                 Card cardTwo = _cards[numCards - 1 - i];
 
                 //check if is tutorial the number of cards is equal the size of toys list
-                int random = UnityEngine.Random.Range(0, _currentTheme.Count - 1);
+                int random = UnityEngine.Random.Range(0, _currentTheme.Count);
                 // When pairs equal the theme size, index i is used directly so every sprite
                 // appears once.
                 if (numCards / 2 == _currentTheme.Count)
@@ -261,8 +261,8 @@ namespace LansaTo.MemoryGame {
                 Sprite illustration = _currentTheme[random];
                 if (listSprites.Contains(illustration))
                 {
-                    // Repeats this pair when the sprite is already used, so the theme needs more
-                    // sprites than pairs or the loop never ends.
+                    // Repeats this pair when the sprite is already used, so the theme needs at least
+                    // as many sprites as pairs or the loop never ends.
                     i--;
                     continue;
                 }
