@@ -2,6 +2,7 @@
 // navigation loads it from its bundle.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Es.InkPainter;
 using Es.InkPainter.Sample;
@@ -222,14 +223,17 @@ namespace LansaTo.Example
                 (swatch.portugueseClip, swatch.englishClip, swatch.spanishClip) = (Shell.Clip(name + "_pt"), Shell.Clip(name + "_en"), Shell.Clip(name + "_es"));
                 Obj("Splatter", swatch.transform, true, typeof(ParticleSystem));
             }
-            var spots = Enumerable.Range(0, Colours.Length + 7).Select(i => Obj("Spot" + i, new Vector3(-6.5f, (i - 7) * 0.9f - 4, 0), palette.transform).transform).ToList();
+            var spots = Enumerable.Range(0, Colours.Length + 7)
+                .Select(i => Obj("Spot" + i, new Vector3(-6.5f, (i - 7) * 0.9f - 4, 0), palette.transform).transform).ToList();
             palette.GetComponent<PaletteScrollController>().Set("spots", spots)
                 .Set("scrollUpButton", Obj("Up", game.transform, true, typeof(SpriteRenderer), typeof(TapGesture)).GetComponent<TapGesture>())
                 .Set("scrollDownButton", Obj("Down", game.transform, true, typeof(SpriteRenderer), typeof(TapGesture)).GetComponent<TapGesture>());
-            var eraser = Control<EraserButtonController>("Eraser", game.transform, typeof(SpriteRenderer)).Set("normal", Shell.Sprite("eraser")).Set("pressed", Shell.Sprite("eraser_pressed"));
+            var eraser = Control<EraserButtonController>("Eraser", game.transform, typeof(SpriteRenderer))
+                .Set("normal", Shell.Sprite("eraser")).Set("pressed", Shell.Sprite("eraser_pressed"));
             var sizes = Obj("Sizes", game.transform, true, typeof(PencilSizeController));
             foreach (var size in new[] { PencilSizeController.Size.Pencil, PencilSizeController.Size.Brush, PencilSizeController.Size.Atomic })
-                Control<PencilSizeButtonController>(size.ToString(), sizes.transform, typeof(SpriteRenderer), typeof(Animator)).Set("mySize", size).Set("startPencil", size == PencilSizeController.Size.Pencil);
+                Control<PencilSizeButtonController>(size.ToString(), sizes.transform, typeof(SpriteRenderer), typeof(Animator))
+                    .Set("mySize", size).Set("startPencil", size == PencilSizeController.Size.Pencil);
             var languages = Obj("Languages", game.transform, true, typeof(LanguageController));
             foreach (var language in new[] { LanguageController.Language.PT_BR, LanguageController.Language.US_EN, LanguageController.Language.ES_SP })
                 Control<LanguageButtonController>(language.ToString(), languages.transform, typeof(SpriteRenderer))
@@ -278,7 +282,7 @@ namespace LansaTo.Example
             var letters = Vowels.Select(v =>
             {
                 var letter = Obj(v.letter, container.transform, true, typeof(SpriteRenderer)).AddComponent<Letter>();
-                foreach (var dot in v.dots.Split(' ').Select(d => d.Split(',').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray()))
+                foreach (var dot in v.dots.Split(' ').Select(d => d.Split(',').Select(n => float.Parse(n, CultureInfo.InvariantCulture)).ToArray()))
                     Obj("Dot", new Vector3(dot[0], dot[1], 0), letter.transform, typeof(LetterDot));
                 return letter;
             }).ToList();

@@ -52,6 +52,9 @@ public class WordTilesTests
         }
         Assert.True(victory.activeSelf);
         Assert.False(back.activeSelf);
+        ShellApp.Find<UnityEngine.UI.Button>("Next").onClick.Invoke();  // a new word
+        Assert.Equal((false, true, 4), (victory.activeSelf, back.activeSelf, deposit.Count(d => d.myType == LetterBehavior.Type.Static && d.letter.text.Length == 1)));
+        Assert.All(tiles, t => Assert.True(t.gesture.enabled));
         Assert.Empty(EngineHost.Exceptions);
     }
 }
