@@ -86,6 +86,7 @@ namespace LansaTo.Example
             new GameObject("MainSceneOverride").AddComponent<MainSceneOverrideController>();
             new GameObject("Bgm").AddComponent<BgmController>().Set("clip", Clip("main_theme"));
             BuildWheel();
+            Videos.BuildLibraryButton();
             new GameObject("Background", typeof(Image)).AddComponent<BackgroundImageSwitcher>()
                 .Set("spritesList", new List<Sprite> { Sprite("park_morning"), Sprite("park_afternoon"), Sprite("park_sunset") });
             new GameObject("Night", typeof(SpriteRenderer)).AddComponent<DateHour>().Set("startNight", 19).Set("endNight", 5);

@@ -233,7 +233,7 @@ namespace LansaTo.Tests
         {
             BootToContent();
             Open(SceneNavigation.Instance.GoToMain, "Main");
-            var button = Obj("Library");
+            var button = Obj("ButtonVideoLibrary");
             Assert.False(button.activeSelf);
             Download(1001, 1004);
             Assert.True(button.activeSelf);
@@ -328,7 +328,7 @@ namespace LansaTo.Tests
 
             Gms.IsEnabledBabyMode = true;
             EngineHost.Step();
-            Assert.False(Obj("Play").activeSelf || Obj("Progress").activeSelf || Obj("Back").activeSelf || Obj("Next").GetComponent<Image>().enabled);
+            Assert.False(Obj("Play").activeSelf || Obj("Progress").activeSelf || Obj("BackButton").activeSelf || Obj("Next").GetComponent<Image>().enabled);
             Gms.IsEnabledBabyMode = false;
 
             Obj("Progress").GetComponent<Slider>().value = 0.5f;
@@ -410,23 +410,28 @@ namespace LansaTo.Tests
             Assert.True(Obj("SleepMode").GetComponent<AudioSource>().isPlaying);
             Assert.False(Camera.main.GetComponent<CameraLayerBase>().enabled);
 
-            SleepMode.Instance.DisplaySecurityPanel();
+            Tap(Obj("Wake"));
             Assert.True(NotificationPanelController.Instance.SecurityPanelIsOpen);
+            ShellApp.AnswerGate(true);
             Obj("Minutes").GetComponent<InputField>().text = "1";
-            SleepMode.Instance.ExtendTimer();
+            Tap(Obj("Extend"));
             Assert.False(Obj("SleepBackground").activeSelf);
             Assert.True(vp.isPlaying && Gms.IsSleepTimerEnabled);
             Assert.Equal(60, Gms.SleepTimerTime);
 
-            SleepMode.Instance.CancelTimer();
-            Assert.False(Gms.IsSleepTimerEnabled);
+            Gms.StartSleepTimer(0.01f);
+            TestApp.RunUntil(() => Obj("SleepBackground").activeSelf);
+            Tap(Obj("Wake"));
+            ShellApp.AnswerGate(true);
+            Tap(Obj("Stop"));
+            Assert.False(Obj("SleepBackground").activeSelf || Gms.IsSleepTimerEnabled);
+            Assert.True(vp.isPlaying);
         }
 
         [Fact]
         public void TheVideosTutorialSpeaksEachStepAndSavesHowFarItGot()
         {
-            BootToContent();
-            SceneManager.Register("Videos", () => { BuildVideos(false); BuildTutorial(); });
+            BootToContent(true);
             Open(() => SceneNavigation.Instance.GoToVideos(1), "Videos");
             var tutorial = TestApp.Find<VideosTutorialController>();
             var voice = tutorial.GetComponent<AudioSource>();
