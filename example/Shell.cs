@@ -184,7 +184,7 @@ namespace LansaTo.Example
             {
                 case "Main": break;
                 case "Videos": navigation.GoToVideos(GameManagerSingleton.Instance.CartoonsList.Cartoons[0].Id); break;
-                case "VideosLibrary": navigation.GoToVideoLibrary(); break;
+                case "VideosLibrary": case "VideoPlayer": if (!Videos.Reach(scene, maxFrames)) return 2; break;
                 case "BalloonGame": navigation.GoTo(scene, new Dictionary<string, bool> { { "no-scripts", true } }); break;
                 default: navigation.GoTo(scene); break;
             }

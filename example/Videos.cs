@@ -24,6 +24,32 @@ namespace LansaTo.Example
             SceneManager.Register("VideoPlayer", BuildPlayer);
         }
 
+        /// <summary>From "Main", as a user reaches "VideosLibrary" or "VideoPlayer": in the first cartoon's Videos screen taps the
+        /// first season and its first video, which downloads; then taps that video again to play it, or goes back to Main and
+        /// taps the library button. False at the frame limit.</summary>
+        public static bool Reach(string scene, int maxFrames)
+        {
+            SceneNavigation.Instance.GoToVideos(GameManagerSingleton.Instance.CartoonsList.Cartoons[0].Id);
+            SeasonManager seasons = null;
+            if (!EngineHost.RunUntil(() => (seasons = UnityEngine.Object.FindObjectOfType<SeasonManager>()) != null && seasons.Thumbnails[0].SeasonInfo != null, maxFrames)) return false;
+            seasons.Thumbnails[0].GetComponent<Button>().onClick.Invoke();
+            var tile = UnityEngine.Object.FindObjectsOfType<VideoThumbnailHandler>().First(t => t.Video != null);
+            var tap = tile.GetComponentInChildren<Button>();
+            tap.onClick.Invoke();
+            Debug.Log("#EXAMPLE# Downloading " + tile.Video.Title);
+            if (!EngineHost.RunUntil(() => tile.GetComponentInChildren<ControlStateButtons>().CurrentState == ControlStateButtons.StateVideo.ToPlay, maxFrames)) return false;
+            if (scene == "VideoPlayer")
+            {
+                tap.onClick.Invoke();
+                return true;
+            }
+            SceneNavigation.Instance.GoToMain();
+            if (!EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<ButtonVideoLibrary>() is var b && b != null && b.gameObject.activeSelf, maxFrames)) return false;
+            EngineHost.RunFor(0.5f);
+            UnityEngine.Object.FindObjectOfType<ButtonVideoLibrary>().GetComponent<Button>().onClick.Invoke();
+            return true;
+        }
+
         /// <summary>Main's library button: shown while a downloaded video exists; a click opens the library.</summary>
         public static void BuildLibraryButton() => Obj("ButtonVideoLibrary", null, true, typeof(Image), typeof(Button)).AddComponent<ButtonVideoLibrary>();
 
