@@ -10,6 +10,7 @@ public class DynamicContentCache : Singleton<DynamicContentCache> {
 	private Dictionary<string, Sprite> cachedSeasonsFromCartoon;
 	private Dictionary<string, Sprite> cachedCartoonSeasonThumbnails;
 	private Dictionary<string, Sprite> cachedVideoLibrary;
+	private string cachedSeasonsBundle, cachedThumbnailsBundle;
 	protected override void ConfigureClass () { }
 	
 	public void LoadAllCartoonThumbnailMenu (Action<Dictionary<string, Sprite>> onSuccess) {
@@ -19,12 +20,11 @@ public class DynamicContentCache : Singleton<DynamicContentCache> {
 	}
 
 	public void LoadAllSeasonsFromCartoon (Cartoon cartoon, Action<Dictionary<string, Sprite>> onSuccess) {
-		// The cache is not keyed by cartoon. Once it holds sprites, any cartoon gets the cached
-		// set until it is cleared.
-		if (cachedSeasonsFromCartoon == null || cachedSeasonsFromCartoon.Count == 0) {
+		if (cachedSeasonsFromCartoon == null || cachedSeasonsFromCartoon.Count == 0 || cachedSeasonsBundle != cartoon.AssetBundle.Key) {
 			AssetBundleDynamicContentLoader.Instance.LoadAllSeasonsFromCartoon (cartoon, (response) => {
 				cachedSeasonsFromCartoon = null;
 				cachedSeasonsFromCartoon = response;
+				cachedSeasonsBundle = cartoon.AssetBundle.Key;
 				onSuccess?.Invoke (cachedSeasonsFromCartoon);
 			});
 		}
@@ -35,12 +35,11 @@ public class DynamicContentCache : Singleton<DynamicContentCache> {
 	}
 
 	public void LoadAllThumbnailsFromSeason (Season season, Action<Dictionary<string, Sprite>> onSuccess) {
-		// This cache is not keyed by season either. A different season gets the cached thumbnails
-		// until the cache is cleared.
-		if (cachedCartoonSeasonThumbnails == null || cachedCartoonSeasonThumbnails.Count == 0) {
+		if (cachedCartoonSeasonThumbnails == null || cachedCartoonSeasonThumbnails.Count == 0 || cachedThumbnailsBundle != season.AssetBundle.Key) {
 			AssetBundleDynamicContentLoader.Instance.LoadAllThumbnailsFromSeason (season, (response) => {
 				cachedCartoonSeasonThumbnails = null;
 				cachedCartoonSeasonThumbnails = response;
+				cachedThumbnailsBundle = season.AssetBundle.Key;
 				onSuccess?.Invoke (cachedCartoonSeasonThumbnails);
 			});
 		}

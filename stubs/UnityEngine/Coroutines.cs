@@ -42,7 +42,7 @@ namespace UnityEngine
                 case WaitForSeconds _: return phase == EngineHost.Phase.Coroutines && Time.timeAsDouble >= _resumeAt;
                 case WaitForSecondsRealtime _: return phase == EngineHost.Phase.Coroutines && Time.realtimeSinceStartupAsDouble >= _resumeAt;
                 case Coroutine c: return phase == EngineHost.Phase.Coroutines && c.finished;
-                case AsyncOperation op: return phase == EngineHost.Phase.Coroutines && op.isDone;
+                case AsyncOperation op: return (phase == EngineHost.Phase.Coroutines || phase == EngineHost.Phase.Loading) && op.isDone;
                 default: return phase == EngineHost.Phase.Coroutines && Time.frameCount > _yieldFrame;
             }
         }

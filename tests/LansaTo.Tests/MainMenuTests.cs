@@ -41,10 +41,25 @@ namespace LansaTo.Tests
             ShellApp.Navigate(() => tap.Tap(), "Videos");
             Assert.Equal(2, GameManagerSingleton.Instance.CartoonsList.CurrentCartoonID);
             Assert.Equal(2, GameManagerSingleton.Instance.firstCabinId);
+            SeasonsShowTheirPictures("estrelinhas");
 
-            ShellApp.Navigate(() => SceneNavigation.Instance.GoToMain(), "Main");
-            Assert.Equal(2, Cabin(0).CartoonID);
+            ShellApp.Navigate(() => VideoScreens.Tap(ShellApp.Find<Button>("BackButton").gameObject), "Main");
+            Assert.Equal(new[] { 2, 1 }, new[] { Cabin(0).CartoonID, Cabin(1).CartoonID });
+            OpenWindow(Cabin(1));
+            ShellApp.Navigate(() => Cabin(1).Tap.Tap(), "Videos");
+            VideoScreens.Tap(SeasonsShowTheirPictures("turma-do-lago").Thumbnails[1].gameObject);
+            EngineHost.Run(5);
+            Assert.Equal("turma-do-lago_lago-t2_season_section", ShellApp.Find<Image>("VideosSection").sprite.name);
+            Assert.Equal("turma-do-lago_lago-t2_lago-t2-e1", VideoScreens.Tile(1004).transform.Find("Thumb").GetComponent<Image>().sprite.name);
             Assert.Empty(EngineHost.Exceptions);
+        }
+
+        static SeasonManager SeasonsShowTheirPictures(string cartoon)
+        {
+            var seasons = TestApp.Find<SeasonManager>();
+            TestApp.RunUntil(() => seasons.Thumbnails[1].ImageThumb.sprite != null, 100);
+            Assert.All(seasons.Thumbnails.Take(2), t => Assert.Equal(cartoon + "_" + t.SeasonInfo.Key + "_season_thumbnail", t.ImageThumb.sprite.name));
+            return seasons;
         }
 
         [Fact]

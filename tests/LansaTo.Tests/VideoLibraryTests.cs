@@ -340,6 +340,11 @@ namespace LansaTo.Tests
             Tap(Obj("Next"));
             TestApp.RunUntil(() => TestApp.Find<VideoPlayer>()?.url == Video(1002).VideoFullPath && TestApp.Find<VideoPlayer>().isPlaying);
             TestApp.RunUntil(() => TestApp.ActiveScene == "Videos");
+            var seasons = TestApp.Find<SeasonManager>();
+            TestApp.RunUntil(() => seasons.Thumbnails[1].SeasonInfo != null);
+            Tap(seasons.Thumbnails[1].gameObject);
+            EngineHost.Run(5);
+            Assert.Equal("turma-do-lago_lago-t2_lago-t2-e1", Thumb(1004).name);
         }
 
         [Fact]
