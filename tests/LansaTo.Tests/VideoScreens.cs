@@ -1,21 +1,14 @@
 // Video library helpers: the app booted to its content (its scenes built by the example), navigation, downloads,
 // taps and lookups.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using EvvaRo;
 using LansaTo.Core;
 using LansaTo.Example;
-using LansaTo.UnityVideoPlayer;
 using TMPro;
-using TouchScript.Gestures;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Events;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
-using UnityEngine.Video;
 using Xunit;
 
 namespace LansaTo.Tests
