@@ -86,6 +86,7 @@ namespace LansaTo.Example
             new GameObject("MainSceneOverride").AddComponent<MainSceneOverrideController>();
             new GameObject("Bgm").AddComponent<BgmController>().Set("clip", Clip("main_theme"));
             BuildWheel();
+            Videos.BuildLibraryButton();
             new GameObject("Background", typeof(Image)).AddComponent<BackgroundImageSwitcher>()
                 .Set("spritesList", new List<Sprite> { Sprite("park_morning"), Sprite("park_afternoon"), Sprite("park_sunset") });
             new GameObject("Night", typeof(SpriteRenderer)).AddComponent<DateHour>().Set("startNight", 19).Set("endNight", 5);
@@ -185,7 +186,7 @@ namespace LansaTo.Example
             {
                 case "Main": break;
                 case "Videos": navigation.GoToVideos(GameManagerSingleton.Instance.CartoonsList.Cartoons[0].Id); break;
-                case "VideosLibrary": navigation.GoToVideoLibrary(); break;
+                case "VideosLibrary": case "VideoPlayer": if (!Videos.Reach(scene, maxFrames)) return 2; break;
                 case "BalloonGame": navigation.GoTo(scene, new Dictionary<string, bool> { { "no-scripts", true } }); break;
                 default: navigation.GoTo(scene); break;
             }
