@@ -92,6 +92,7 @@ namespace LansaTo.Example
             new GameObject("RollerCoaster", typeof(Animator), typeof(AudioSource)).AddComponent<RollerCoasterControl>().som = Clip("coaster_ride");
             new GameObject("RollerCoasterCars", typeof(AudioSource)).AddComponent<RollerCoasterControl2>().som = Clip("coaster_rattle");
             new GameObject("GamesButton", typeof(SpriteRenderer), typeof(TapGesture)).AddComponent<CarouselButton>();
+            Accounts.BuildNews();
 
             var canvas = new GameObject("MenuCanvas", typeof(Canvas)).transform;
             var top = Child(canvas, "TopPanel");
@@ -185,6 +186,11 @@ namespace LansaTo.Example
                 case "Videos": navigation.GoToVideos(GameManagerSingleton.Instance.CartoonsList.Cartoons[0].Id); break;
                 case "VideosLibrary": navigation.GoToVideoLibrary(); break;
                 case "BalloonGame": navigation.GoTo(scene, new Dictionary<string, bool> { { "no-scripts", true } }); break;
+                case "ProfileManager":
+                    if (!Accounts.LogIn("familia@lansato.test", "senha123", maxFrames)) return 2;
+                    EngineHost.RunFor(4f);
+                    navigation.GoToProfileManger();
+                    break;
                 default: navigation.GoTo(scene); break;
             }
             if (!EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == scene, maxFrames)) return 2;
