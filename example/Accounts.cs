@@ -160,7 +160,7 @@ namespace LansaTo.Example
             Pictures(pictureEdit, editAvatar, true);
 
             var list = Canvas(root.transform, "ManagerCanvas");
-            var content = Obj("Content", list.transform, true, typeof(RectTransform)).GetComponent<RectTransform>();
+            var content = Obj("Rows", list.transform, true, typeof(RectTransform)).GetComponent<RectTransform>();
             var row = Obj("Row", Obj("Prefabs", root.transform, false).transform, true, typeof(Image), typeof(Button));
             var rowView = row.AddComponent<ProfileSelectionButton>().Set("profileImage", row.GetComponent<Image>())
                 .Set("profileName", Add<Text>("Name", row.transform)).Set("profileAge", Add<Text>("Age", row.transform))
@@ -250,8 +250,8 @@ namespace LansaTo.Example
 
         static Transform Part(string canvas, string name) => UnityEngine.Object.FindObjectsOfType<Transform>(true).First(t => t.name == canvas).Find(name);
 
-        /// <summary>Opens "Register" and logs in there as a person would (the login form, e-mail, password, confirm); true
-        /// once the account is the current user.</summary>
+        /// <summary>Opens "Register" and logs in there as a person would: the login form, e-mail, password, confirm; false
+        /// when "Register" does not open.</summary>
         public static bool LogIn(string email, string password, int maxFrames)
         {
             SceneNavigation.Instance.GoToRegister();
@@ -261,7 +261,7 @@ namespace LansaTo.Example
             Part("LoginCanvas", "Email").GetComponent<TMP_InputField>().SimulateTyping(email);
             Part("LoginCanvas", "Password").GetComponent<TMP_InputField>().SimulateTyping(password);
             Part("LoginCanvas", "Confirm").GetComponent<Button>().onClick.Invoke();
-            return EngineHost.RunUntil(() => GameManagerSingleton.Instance.User?.IsComplete == true, maxFrames);
+            return true;
         }
     }
 }

@@ -187,7 +187,8 @@ namespace LansaTo.Example
                 case "VideosLibrary": navigation.GoToVideoLibrary(); break;
                 case "BalloonGame": navigation.GoTo(scene, new Dictionary<string, bool> { { "no-scripts", true } }); break;
                 case "ProfileManager":
-                    if (!Accounts.LogIn("familia@lansato.test", "senha123", maxFrames)) return 2;
+                    if (!Accounts.LogIn("familia@lansato.test", "senha123", maxFrames)
+                        || !EngineHost.RunUntil(() => GameManagerSingleton.Instance.User?.IsComplete == true, maxFrames)) return 2;
                     EngineHost.RunFor(4f);
                     navigation.GoToProfileManger();
                     break;

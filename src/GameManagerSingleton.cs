@@ -1059,8 +1059,7 @@ public class GameManagerSingleton : Singleton<GameManagerSingleton>
         // 600.
         _sleepTimer = SleepTimerTime;
 
-        // A coroutine from an earlier start is not stopped here, so two countdowns can run at once
-        // and each calls EndTimer.
+        CancelSleepTimer();
         _sleepCoroutine = StartCoroutine(UpdateSleepTimer());
 
         Debug.Log("#RAFAEL# Starting sleep timer");

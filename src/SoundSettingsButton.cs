@@ -82,6 +82,7 @@ public class SoundSettingsButton : MonoBehaviour
         Debug.LogFormat("#NORA# Status Click Button {0}", status);
         instance.IsEnabledBGM = status;
         instance.IsEnabledSFX = status;
+        instance.SavePlayerPrefsUserSettings();
 
         // Applies the new flags to the audio at once.
         instance.UpdateAudio();

@@ -45,25 +45,19 @@ public class UserSettings
     public void CheckVideoFilters(List<Cartoon> cartoons)
     {
         // Pruning runs only when the catalogue holds fewer cartoons than there are filter entries;
-        // for each cartoon, the first entry equal to its Id is removed. Example: filters [3,7,9,4]
-        // and cartoons 7 and 2 give 2 < 4, leaving [3,9,4].
+        // every entry that is the Id of no cartoon is removed. Example: filters [3,7,9,4] and
+        // cartoons 7 and 2 give 2 < 4, leaving [7].
         if (cartoons.Count < VideoFilters.Count)
         {
             UnityEngine.Debug.Log("#ALEX# There's content to be removed from Video Filters");
 
-            foreach (var cartoon in cartoons)
+            for (int i = VideoFilters.Count - 1; i >= 0; i--)
             {
-                for (int i = 0, size = VideoFilters.Count; i < size; i++)
+                var filterId = VideoFilters[i];
+                if (!cartoons.Exists(cartoon => cartoon.Id == filterId))
                 {
-                    var filterId = VideoFilters[i];
-                    if (cartoon.Id == filterId)
-                    {
-                        VideoFilters.Remove(filterId);
-                        UnityEngine.Debug.LogFormat("#ALEX# Removed {0} from Filters",cartoon.Name);
-                        // The break is needed because size was read before Remove shortened the
-                        // list.
-                        break;
-                    }
+                    VideoFilters.RemoveAt(i);
+                    UnityEngine.Debug.LogFormat("#ALEX# Removed {0} from Filters", filterId);
                 }
             }
         }

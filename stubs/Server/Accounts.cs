@@ -287,11 +287,11 @@ namespace StandIn
         private static IResult UpdateProfiles(JsonObject body, Session session, HttpContext context)
         {
             var account = session.Account;
+            // The app sends its whole profile list: the server keeps what it sends.
+            account.Profiles.Clear();
             foreach (var profile in (Http.Get(body, "profiles") as JsonArray ?? new JsonArray()).OfType<JsonObject>())
             {
-                string id = Http.Str(profile, "Id"), name = Http.Str(profile, "Name");
-                // A profile made on the device has no id until the server gives it one: it is known by its name.
-                account.Profiles.RemoveAll(p => id != null ? Http.Str(p, "Id") == id : Http.Str(p, "Name") == name);
+                string id = Http.Str(profile, "Id");
                 if (Http.Bool(profile, "Delete")) continue;
                 var stored = (JsonObject)profile.DeepClone();
                 if (string.IsNullOrEmpty(id)) Http.Set(stored, "id", "profile-" + Guid.NewGuid().ToString("N").Substring(0, 12));

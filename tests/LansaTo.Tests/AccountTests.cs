@@ -7,69 +7,68 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static LansaTo.Tests.AccountScreens;
+using Kind = LoginInputField.Type;
 
 namespace LansaTo.Tests
 {
     public class AccountTests
     {
-        public AccountTests()
-        {
-            TestApp.Reset();
-            Online();
-        }
+        public AccountTests() => TestApp.Reset();
 
         static UserForm User => GameManagerSingleton.Instance.User;
 
         [Fact]
         public void RegisterCreatesTheAccountAndLogsIntoIt()
         {
-            var scene = LoginScene.Build();
-            scene.Flow.ToRegister();
-            scene.RegisterEmail.SimulateTyping("nova@lansato.test");
-            scene.RegisterPassword.SimulateTyping("segredo1");
-            scene.RegisterName.SimulateTyping("Nova Família");
-            scene.RegisterBirthday.SimulateTyping("03/02/1991");
-            scene.Flow.RegisterConditionalNavigation();
+            Open("Register");
+            Press("LoginRegisterCanvas", "Register");
+            Field("RegisterCanvas", Kind.Email).SimulateTyping("nova@lansato.test");
+            Field("RegisterCanvas", Kind.Password).SimulateTyping("segredo1");
+            Field("RegisterCanvas", Kind.Name).SimulateTyping("Nova Família");
+            Field("RegisterCanvas", Kind.Birthday).SimulateTyping("03/02/1991");
+            Press("RegisterCanvas", "Confirm");
 
             WaitPopup("loginSucessfully_message");
             Assert.Equal("Nova Família", User.Information.name);
             Assert.Equal("1991-02-03", (string)JObject.Parse(Server("POST", "user/get", new { email = "nova@lansato.test" }, User.IdToken))["data"]["user"]["Birthday"]);
-            TestApp.RunUntil(() => scene.FirstProfile.gameObject.activeSelf);
+            TestApp.RunUntil(() => Shown("FirstProfileCanvas"));
 
-            scene.Flow.ToProfileCreation();
-            scene.ProfileName.SimulateTyping("Lia");
-            scene.ProfileAge.SimulateTyping("3");
-            scene.Flow.ToProfilePicture();
-            EngineHost.Step();
-            scene.Hippo.onClick.Invoke();
-            scene.Flow.ToProfileConfirmation();
+            Press("FirstProfileCanvas", "Create");
+            Field("ProfileCreationCanvas", Kind.ProfileName).SimulateTyping("Lia");
+            Field("ProfileCreationCanvas", Kind.ProfileAge).SimulateTyping("3");
+            Press("ProfileCreationCanvas", "Avatar");
+            Press("PictureCanvas", "Hippo");
+            Press("ProfileCreationCanvas", "Confirm");
             WaitPopup("registerProfileSucessfull_message");
             Assert.Equal(("Lia", 3, EvvaRo.Profile.Picture.Hippo), (User.ActiveProfile.Name, User.ActiveProfile.Age, User.ActiveProfile.PictureEnum));
             TestApp.RunUntil(() => Server("GET", "user/profiles/" + User.UserId, token: User.IdToken).Contains("\"name\":\"Lia\""));
+            TestApp.RunUntil(() => TestApp.ActiveScene == "Main");
         }
 
         [Fact]
         public void RegisterRefusesAnEmptyFieldAnExistingAccountAndNoInternet()
         {
-            var scene = LoginScene.Build();
-            scene.Flow.ToRegister();
-            scene.RegisterEmail.SimulateTyping("familia@lansato.test");
-            scene.RegisterPassword.SimulateTyping(Password);
-            scene.RegisterBirthday.SimulateTyping("03/02/1991");
-            scene.Flow.RegisterConditionalNavigation();
+            Open("Register");
+            Press("LoginRegisterCanvas", "Register");
+            Field("RegisterCanvas", Kind.Email).SimulateTyping("familia@lansato.test");
+            Field("RegisterCanvas", Kind.Password).SimulateTyping(Password);
+            Field("RegisterCanvas", Kind.Birthday).SimulateTyping("03/02/1991");
+            Press("RegisterCanvas", "Confirm");
             EngineHost.Run(100);
-            Assert.True(scene.Register.gameObject.activeSelf);
+            Assert.True(Shown("RegisterCanvas"));
+            Assert.True(Part<Transform>("Name", "Error").gameObject.activeSelf);
             Assert.Null(Popup);
 
-            scene.RegisterName.SimulateTyping("Família");
-            scene.Flow.RegisterConditionalNavigation();
+            Field("RegisterCanvas", Kind.Name).SimulateTyping("Família");
+            Press("RegisterCanvas", "Confirm");
             WaitPopup("accountAlreadyExist_message");
-            Assert.True(scene.Login.gameObject.activeSelf);
+            Assert.True(Shown("LoginCanvas"));
             Assert.Null(User);
 
             StandInServer.Online = false;
-            scene.Flow.ToRegister();
-            scene.Flow.RegisterConditionalNavigation();
+            Press("LoginCanvas", "Back");
+            Press("LoginRegisterCanvas", "Register");
+            Press("RegisterCanvas", "Confirm");
             TestApp.RunUntil(() => GameObject.Find("ErrorPanel") != null);
         }
 
@@ -78,7 +77,7 @@ namespace LansaTo.Tests
         {
             Server("POST", "user/profiles", new { profiles = new[] { new { name = "Ana", age = 5, picture = 2, active = true } } }, LoginElsewhere("familia@lansato.test"));
 
-            var scene = LogIn("familia@lansato.test");
+            LogIn("familia@lansato.test");
 
             TestApp.RunUntil(() => Popup == "Olá, Família Silva! Boas-vindas ao Lansato!");
             var saved = UserForm.FromJson(PlayerPrefs.GetString(APIConfig.USER_KEY));
@@ -86,6 +85,7 @@ namespace LansaTo.Tests
             Assert.NotNull(GameManagerSingleton.Instance.PlayerPrefsUserSettings);
             var devices = JObject.Parse(Server("POST", "user/devices-list", new { email = "familia@lansato.test" }, User.IdToken))["data"];
             Assert.Equal(SystemInfo.deviceUniqueIdentifier, (string)devices[0]["DeviceId"]["S"]);
+            TestApp.RunUntil(() => TestApp.ActiveScene == "Main");
         }
 
         [Theory]
@@ -94,56 +94,55 @@ namespace LansaTo.Tests
         [InlineData("lotado@lansato.test", Password, "devicesLimit_message")]
         public void LoginRefusesWithItsReason(string email, string password, string message)
         {
-            var scene = LoginScene.Build();
-            scene.Flow.ToLogin();
-            scene.LoginEmail.SimulateTyping(email);
-            scene.LoginPassword.SimulateTyping(password);
-            scene.Flow.LoginConditionalNavigation();
+            ShellApp.BootToMain();
+            Assert.True(LansaTo.Example.Accounts.LogIn(email, password, 20000));
 
             WaitPopup(message);
             Assert.Null(User);
-            Assert.Equal("", scene.LoginPassword.text);
+            Assert.Equal("", Field("LoginCanvas", Kind.Password).text);
         }
-            [Fact]
+
+        [Fact]
         public void FacebookLoginSendsTheTokenMadeHereAndLogsIn()
         {
-            var scene = LoginScene.Build();
-            LoginManager.Instance.FacebookLogin();
+            Open("Register");
+            Press("LoginRegisterCanvas", "Facebook");
 
             TestApp.RunUntil(() => Popup == "Olá, Família Facebook! Boas-vindas ao Lansato!");
             Assert.Equal(Facebook.Unity.AccessToken.CurrentAccessToken.TokenString, PlayerPrefs.GetString("AUTH_TOKEN_FB"));
             Assert.Equal("facebook@lansato.test", User.Email);
             Assert.Contains("\"status\":true", Server("POST", "user/get", new { email = User.Email }, User.IdToken));
-            TestApp.RunUntil(() => scene.FirstProfile.gameObject.activeSelf);
+            TestApp.RunUntil(() => Shown("FirstProfileCanvas"));
         }
 
         [Fact]
         public void LostPasswordSendsTheRecoveryOrSaysTheAccountIsUnknown()
         {
-            var scene = LoginScene.Build();
-            scene.Flow.ToRecoverPassword();
-            scene.RecoverEmail.SimulateTyping("ninguem@lansato.test");
-            scene.Flow.RecoverPasswordConfirm();
+            Open("Register");
+            Press("LoginRegisterCanvas", "Login");
+            Press("LoginCanvas", "LostPassword");
+            Field("RecoverCanvas", Kind.Email).SimulateTyping("ninguem@lansato.test");
+            Press("RecoverCanvas", "Confirm");
             WaitPopup("userNotFound_message");
 
-            scene.RecoverEmail.text = "familia@lansato.test";
-            scene.Flow.RecoverPasswordConfirm();
+            Field("RecoverCanvas", Kind.Email).text = "familia@lansato.test";
+            Press("RecoverCanvas", "Confirm");
             WaitPopup("recoverPassword_message");
-            TestApp.RunUntil(() => scene.Login.gameObject.activeSelf);
+            TestApp.RunUntil(() => Shown("LoginCanvas"));
         }
 
         [Fact]
         public void GuestEntryNeedsAnAdultBirthday()
         {
-            var scene = LoginScene.Build();
-            scene.Flow.ToAgeConfirm();
-            scene.AgeBirthday.SimulateTyping("01/01/2015");
-            scene.Flow.AgeConfirmNavigation();
+            Open("Register");
+            Press("LoginRegisterCanvas", "Guest");
+            Field("AgeCanvas", Kind.Birthday).SimulateTyping("01/01/2015");
+            Press("AgeCanvas", "Confirm");
             EngineHost.Run(50);
             Assert.Null(User);
 
-            scene.AgeBirthday.text = "01/01/1980";
-            scene.Flow.AgeConfirmNavigation();
+            Field("AgeCanvas", Kind.Birthday).text = "01/01/1980";
+            Press("AgeCanvas", "Confirm");
             WaitPopup("loginSucessfully_message");
             Assert.Equal("Não registrado", UserForm.FromJson(PlayerPrefs.GetString(APIConfig.USER_KEY)).Information.name);
             Assert.False(User.IsComplete);
@@ -154,27 +153,18 @@ namespace LansaTo.Tests
         {
             LogIn("familia@lansato.test");
             var token = User.IdToken;
-            Text loggedAs = null;
-            SettingsButtonController logout = null;
-            EngineHost.Build(() =>
-            {
-                var settings = new GameObject("Settings").AddComponent<SettingsCanvasManager>();
-                loggedAs = Child<Text>(settings.transform, "LoggedAs");
-                settings.Set("loggedUserText", loggedAs);
-                logout = Child<Button>(Child<Image>(settings.transform, "LogoutRow").transform, "Logout").gameObject.AddComponent<SettingsButtonController>();
-                logout.myType = SettingsButtonController.Type.Logout;
-            });
-            EngineHost.Step();
+            ShellApp.Navigate(() => SceneNavigation.Instance.GoTo("Settings"), "Settings");
+            var loggedAs = Part<Text>("Settings", "LoggedAs");
             Assert.Equal("familia@lansato.test", loggedAs.text);
 
-            logout.GetComponent<Button>().onClick.Invoke();
-            Click("ConfirmationPanel", "Confirm");
+            Press("LogoutRow", "Logout");
+            Press("ConfirmationPanel", "Confirm");
 
             WaitPopup("confirmedLogout_message");
             Assert.Null(User);
             Assert.Equal("", PlayerPrefs.GetString(APIConfig.USER_KEY));
             Assert.Equal(L10N.Get("unregisteredUser_message"), loggedAs.text);
-            Assert.False(logout.transform.parent.gameObject.activeSelf);
+            Assert.False(Shown("LogoutRow"));
             Assert.Contains("\"errorCode\":401", Server("POST", "user/get", new { email = "familia@lansato.test" }, token));
             Assert.Contains("\"data\":[]", Server("POST", "user/devices-list", new { email = "familia@lansato.test" }, LoginElsewhere("familia@lansato.test")));
         }

@@ -14,15 +14,11 @@ namespace LansaTo.Tests
 
         static string Document(string name) => PathUtil.Instance.GetDocumentFilePath(name);
 
-        /// <summary>The Main scene as the app reaches it: the notification panels, the internet checked, then the news.</summary>
+        /// <summary>Main as the app reaches it, with its news canvas and news button.</summary>
         static (NewsCanvasManager, ButtonNews) OpenMain()
         {
-            Example.Boot.BuildCamera();
-            Example.Boot.BuildNotificationPanels();
-            bool pinged = false;
-            InternetChecker.Instance.StartPing(() => pinged = true);
-            TestApp.RunUntil(() => pinged);
-            return OfferScreens.BuildNews();
+            ShellApp.BootToMain();
+            return (TestApp.Find<NewsCanvasManager>(), TestApp.Find<ButtonNews>());
         }
 
         static NewsWindowManager[] Windows => Object.FindObjectsOfType<NewsWindowManager>(true).Where(w => w.gameObject.activeSelf).OrderBy(w => w.transform.GetSiblingIndex()).ToArray();
@@ -54,7 +50,6 @@ namespace LansaTo.Tests
             Assert.True(news.IsOpen);
             Assert.False(Badge(button, out _));
 
-            OfferScreens.BuildPlans();
             TestApp.RunUntil(() => PurchaseHandler.Instance.GetItem(SubscriptionOption.Monthly) != null);
             Windows[1].OnClick();
             Assert.True(NotificationPanelController.Instance.PromotionNotificationIsOpen);

@@ -2,19 +2,16 @@ using System.Linq;
 using LansaTo.API;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static LansaTo.Tests.AccountScreens;
-using Step = ProfileButton.Type;
+using Kind = LoginInputField.Type;
 
 namespace LansaTo.Tests
 {
     public class ProfileTests
     {
-        public ProfileTests()
-        {
-            TestApp.Reset();
-            Online();
-        }
+        public ProfileTests() => TestApp.Reset();
 
         static UserForm User => GameManagerSingleton.Instance.User;
 
@@ -22,53 +19,58 @@ namespace LansaTo.Tests
             JObject.Parse(Server("GET", "user/profiles/" + User.UserId, token: User.IdToken))["profiles"]
                 .Select(p => (string)p["name"] + ":" + (int)p["picture"]).OrderBy(p => p).ToArray();
 
+        static ProfileSelectionButton Row(string name) =>
+            ShellApp.Find<Transform>("Rows").GetComponentsInChildren<ProfileSelectionButton>().First(r => r.profile.Name == name);
+
         [Fact]
         public void ProfilesAreCreatedSelectedEditedAndRemovedAndSynced()
         {
             Server("POST", "user/profiles", new { profiles = new[] { new { name = "Ana", age = 5, picture = 0, active = true } } }, LoginElsewhere("familia@lansato.test"));
             LogIn("familia@lansato.test");
-            var scene = ProfileScene.Build();
-            Assert.True(scene.Manager.gameObject.activeSelf);
+            TestApp.RunUntil(() => TestApp.ActiveScene == "Main");
+            EngineHost.RunFor(0.2f);
+            ShellApp.Navigate(() => ShellApp.Find<Button>("ProfileButton").onClick.Invoke(), "ProfileManager");
+            Assert.True(Shown("ManagerCanvas"));
 
-            scene.Press(Step.ToProfileCreation);
-            scene.Name.SimulateTyping("Beto");
-            scene.Press(Step.ToProfileConfirmation);
+            Press("ManagerCanvas", "Add");
+            Field("ProfileCreationCanvas", Kind.ProfileName).SimulateTyping("Beto");
+            Press("ProfileCreationCanvas", "Confirm");
             Assert.Single(User.Profiles);
-            scene.Age.SimulateTyping("7");
-            scene.Press(Step.ToProfilePicture);
-            scene.Hippo.onClick.Invoke();
-            scene.Press(Step.ToProfileConfirmation);
+            Field("ProfileCreationCanvas", Kind.ProfileAge).SimulateTyping("7");
+            Press("ProfileCreationCanvas", "Avatar");
+            Press("PictureCanvas", "Hippo");
+            Press("ProfileCreationCanvas", "Confirm");
             WaitPopup("registerProfileSucessfull_message");
             Assert.Equal(("Beto", 7, EvvaRo.Profile.Picture.Hippo), (User.ActiveProfile.Name, User.ActiveProfile.Age, User.ActiveProfile.PictureEnum));
             TestApp.RunUntil(() => ServerProfiles().SequenceEqual(new[] { "Ana:0", "Beto:1" }));
-            TestApp.RunUntil(() => scene.Manager.gameObject.activeSelf && scene.Rows.childCount == 2);
+            TestApp.RunUntil(() => Shown("ManagerCanvas") && ShellApp.Find<Transform>("Rows").childCount == 2);
+            EngineHost.Step();
 
-            scene.Row("Ana").button.onClick.Invoke();
+            Row("Ana").button.onClick.Invoke();
             Assert.Equal("Ana", User.ActiveProfile.Name);
 
-            scene.Row("Ana").editButton.onClick.Invoke();
-            scene.Press(Step.ToProfileEdit);
+            // Beto was made on this device: the app holds it without the id the server gave it.
+            Row("Beto").editButton.onClick.Invoke();
             ShellApp.AnswerGate(true);
-            Assert.Equal("Ana", scene.EditName.text);
-            scene.EditName.text = "Aninha";
-            scene.Press(Step.ToProfilePictureEdit);
-            scene.Dog.onClick.Invoke();
-            scene.Press(Step.ToProfileConfirmation);
+            Assert.Equal("Beto", Field("ProfileEditCanvas", Kind.ProfileName).text);
+            Field("ProfileEditCanvas", Kind.ProfileName).text = "Betinho";
+            Press("ProfileEditCanvas", "Avatar");
+            Press("PictureEditCanvas", "Dog");
+            Press("ProfileEditCanvas", "Confirm");
             WaitPopup("editedProfileSucessfull_message");
-            TestApp.RunUntil(() => ServerProfiles().SequenceEqual(new[] { "Aninha:7", "Beto:1" }));
-            TestApp.RunUntil(() => scene.Manager.gameObject.activeSelf);
+            TestApp.RunUntil(() => ServerProfiles().SequenceEqual(new[] { "Ana:0", "Betinho:7" }));
+            TestApp.RunUntil(() => Shown("ManagerCanvas"));
 
-            scene.Row("Beto").deleteButton.onClick.Invoke();
+            Row("Ana").deleteButton.onClick.Invoke();
             ShellApp.AnswerGate(true);
             EngineHost.Run(3);
-            Assert.Equal(new[] { "Aninha" }, User.Profiles.Select(p => p.Name));
-            Assert.Equal(1, scene.Rows.childCount);
-            scene.Press(Step.Quit);
-            TestApp.RunUntil(() => ServerProfiles().SequenceEqual(new[] { "Aninha:7" }));
+            Assert.Equal(new[] { "Betinho" }, User.Profiles.Select(p => p.Name));
+            Assert.Equal(1, ShellApp.Find<Transform>("Rows").childCount);
+            ShellApp.Navigate(() => Press("ManagerCanvas", "Quit"), "Main");
+            TestApp.RunUntil(() => ServerProfiles().SequenceEqual(new[] { "Betinho:7" }));
 
-            scene.Root.SetActive(false);
             var saved = UserForm.FromJson(PlayerPrefs.GetString(APIConfig.USER_KEY));
-            Assert.Equal(("Aninha", EvvaRo.Profile.Picture.Dog), (saved.Profiles.Single().Name, saved.ActiveProfile.PictureEnum));
+            Assert.Equal(("Betinho", EvvaRo.Profile.Picture.Dog), (saved.Profiles.Single().Name, saved.ActiveProfile.PictureEnum));
         }
     }
 }

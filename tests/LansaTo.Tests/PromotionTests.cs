@@ -34,7 +34,7 @@ namespace LansaTo.Tests
         {
             OfferScreens.Boot();
             OfferScreens.SignIn("familia@lansato.test");
-            var config = OfferScreens.BuildPlans();
+            var config = TestApp.Find<PromotionPanelConfig>();
             UnityPurchasing.Paid = true;
             int succeeded = 0;
             Panels.DisplayPromotion(onSuccess: () => succeeded++);
@@ -62,7 +62,7 @@ namespace LansaTo.Tests
         {
             OfferScreens.Boot();
             OfferScreens.SignIn("familia@lansato.test");
-            var config = OfferScreens.BuildPlans();
+            var config = TestApp.Find<PromotionPanelConfig>();
             int succeeded = 0;
             Panels.DisplayPromotion(onSuccess: () => succeeded++);
             Subscribe(config);
@@ -86,7 +86,7 @@ namespace LansaTo.Tests
         public void GuestsGoToRegistrationAndPremiumUsersSkipTheStore()
         {
             OfferScreens.Boot();
-            var config = OfferScreens.BuildPlans();
+            var config = TestApp.Find<PromotionPanelConfig>();
             Panels.DisplayPromotion();
             Subscribe(config);
             TestApp.RunUntil(() => TestApp.ActiveScene == "Register");
@@ -105,7 +105,7 @@ namespace LansaTo.Tests
         {
             OfferScreens.Boot();
             OfferScreens.SignIn("familia@lansato.test");
-            var config = OfferScreens.BuildPlans();
+            var config = TestApp.Find<PromotionPanelConfig>();
             Panels.DisplayPromotion();
             StandInServer.Online = false;
             Subscribe(config);

@@ -1,31 +1,19 @@
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using StandIn;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static LansaTo.Tests.AccountScreens;
-using Kind = SettingsButtonController.Type;
 
 namespace LansaTo.Tests
 {
     public class SettingsTests
     {
-        public SettingsTests()
-        {
-            TestApp.Reset();
-            Online();
-        }
+        public SettingsTests() => TestApp.Reset();
 
         static GameManagerSingleton Game => GameManagerSingleton.Instance;
-
-        static Toggle Switch(Transform parent, SettingsToggleController.Type type)
-        {
-            var toggle = Child<Image>(parent, type.ToString()).gameObject.AddComponent<Toggle>();
-            toggle.gameObject.AddComponent<ScrollbarController>();
-            toggle.gameObject.AddComponent<SettingsToggleController>().myType = type;
-            return toggle;
-        }
 
         [Fact]
         public void SettingsAreChangedSavedSyncedAndReadBackAtTheNextStart()
@@ -33,55 +21,44 @@ namespace LansaTo.Tests
             LogIn("familia@lansato.test");
             var tutorialSeen = Constants.ListPrefsTutorial().First();
             PlayerPrefs.SetInt(tutorialSeen, 1);
-            Canvas filters = null, sleepCanvas = null;
-            Slider minutes = null;
-            Toggle baby = null, sleep = null;
-            var buttons = new System.Collections.Generic.Dictionary<Kind, Button>();
-            EngineHost.Build(() =>
-            {
-                var root = new GameObject("Settings").AddComponent<SettingsCanvasManager>();
-                filters = Child<Canvas>(root.transform, "Filters", false);
-                root.Set("filterContentCanvas", filters).Set("loggedUserText", Child<Text>(root.transform, "LoggedAs"));
-                baby = Switch(root.transform, SettingsToggleController.Type.BabyMode);
-                root.gameObject.AddComponent<ControllerPanelScroolbar>().Set("babyMode", baby.GetComponent<ScrollbarController>());
-                sleep = Switch(root.transform, SettingsToggleController.Type.SleepTimer);
-                sleepCanvas = Child<Canvas>(root.transform, "SleepTime", false);
-                minutes = Child<Image>(sleepCanvas.transform, "Minutes").gameObject.AddComponent<Slider>();
-                minutes.maxValue = 60;
-                new GameObject("SleepTimerTime").AddComponent<SleepTimerTimeCanvas>().Set("canvas", sleepCanvas).Set("minutes", minutes);
-                foreach (var kind in new[] { Kind.FilterContent, Kind.ResetTutorial, Kind.Quit })
-                {
-                    buttons[kind] = Child<Button>(root.transform, kind.ToString());
-                    buttons[kind].gameObject.AddComponent<SettingsButtonController>().myType = kind;
-                }
-            });
-            EngineHost.Step();
+            ShellApp.Navigate(() => SceneNavigation.Instance.GoTo("Settings"), "Settings");
 
-            buttons[Kind.FilterContent].onClick.Invoke();
-            Assert.True(filters.gameObject.activeSelf);
-            buttons[Kind.ResetTutorial].onClick.Invoke();
-            Click("ConfirmationPanel", "Confirm");
+            Press("Settings", "FilterContent");
+            Assert.True(Shown("FilterCanvas"));
+            Press("Settings", "ResetTutorial");
+            Press("ConfirmationPanel", "Confirm");
             Assert.False(PlayerPrefs.HasKey(tutorialSeen));
 
-            baby.isOn = true;
+            Part<Toggle>("Settings", "BabyMode").isOn = true;
             EngineHost.Step();
             Assert.True(Game.IsEnabledBabyMode);
-            sleep.isOn = true;
-            Assert.True(sleepCanvas.gameObject.activeSelf);
+
+            // Set twice, the sleep timer runs the time chosen last.
+            Part<Toggle>("Settings", "SleepTimer").isOn = true;
+            Assert.True(Shown("SleepTimeCanvas"));
+            var minutes = Part<Slider>("SleepTimeCanvas", "Minutes");
+            minutes.value = 2;
+            Press("SleepTimeCanvas", "Confirm");
+            SleepTimerTimeCanvas.Instance.Show();
             minutes.value = 1;
-            SleepTimerTimeCanvas.Instance.Confirm();
-            var ended = false;
-            Game.OnSleepTimerEnd += () => ended = true;
-            EngineHost.Run(60);
-            Assert.False(ended);
-            TestApp.RunUntil(() => ended);
+            Press("SleepTimeCanvas", "Confirm");
+            var ended = 0;
+            Game.OnSleepTimerEnd += () => ended++;
+            EngineHost.RunFor(45f);
+            Assert.Equal(0, ended);
+            TestApp.RunUntil(() => ended > 0);
+            EngineHost.Run(3);
+            Assert.Equal(1, ended);
             Assert.False(Game.IsSleepTimerEnabled);
 
-            buttons[Kind.Quit].onClick.Invoke();
+            ShellApp.Navigate(() => Press("Settings", "Quit"), "Main");
             TestApp.RunUntil(() => (bool)JObject.Parse(Server("GET", "user/settings", token: Game.User.IdToken))["settings"]["BabyMode"]);
+            Assert.Equal("Segure o botão para desativar o modo bebê.", ShellApp.Find<TextMeshProUGUI>("BabyModeInfo").text);
+            ShellApp.Find<Button>("SoundButton").onClick.Invoke();
 
             EngineHost.Reset();
             Assert.True(Game.IsEnabledBabyMode);
+            Assert.False(Game.IsEnabledBGM || Game.IsEnabledSFX);
             Assert.Equal("familia@lansato.test", Game.User.Email);
         }
 
