@@ -186,10 +186,10 @@ namespace LansaTo.Example
                 case "Videos": navigation.GoToVideos(GameManagerSingleton.Instance.CartoonsList.Cartoons[0].Id); break;
                 case "VideosLibrary": navigation.GoToVideoLibrary(); break;
                 case "BalloonGame": navigation.GoTo(scene, new Dictionary<string, bool> { { "no-scripts", true } }); break;
-                case "ProfileManager":
+                case "ProfileManager": // the profiles of an account: logs in on "Register" first
                     if (!Accounts.LogIn("familia@lansato.test", "senha123", maxFrames)
                         || !EngineHost.RunUntil(() => GameManagerSingleton.Instance.User?.IsComplete == true, maxFrames)) return 2;
-                    EngineHost.RunFor(4f);
+                    EngineHost.RunFor(4f); // past the welcome pop-up
                     navigation.GoToProfileManger();
                     break;
                 default: navigation.GoTo(scene); break;

@@ -1,4 +1,3 @@
-using System.Linq;
 using LansaTo.API;
 using LansaTo.Network;
 using Newtonsoft.Json.Linq;

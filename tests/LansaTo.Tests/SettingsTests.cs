@@ -39,7 +39,7 @@ namespace LansaTo.Tests
             var minutes = Part<Slider>("SleepTimeCanvas", "Minutes");
             minutes.value = 2;
             Press("SleepTimeCanvas", "Confirm");
-            SleepTimerTimeCanvas.Instance.Show();
+            SleepTimerTimeCanvas.Instance.Show(); // asked again, as the sleep switch asks
             minutes.value = 1;
             Press("SleepTimeCanvas", "Confirm");
             var ended = 0;
