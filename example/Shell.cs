@@ -93,6 +93,7 @@ namespace LansaTo.Example
             new GameObject("RollerCoaster", typeof(Animator), typeof(AudioSource)).AddComponent<RollerCoasterControl>().som = Clip("coaster_ride");
             new GameObject("RollerCoasterCars", typeof(AudioSource)).AddComponent<RollerCoasterControl2>().som = Clip("coaster_rattle");
             new GameObject("GamesButton", typeof(SpriteRenderer), typeof(TapGesture)).AddComponent<CarouselButton>();
+            Accounts.BuildNews();
 
             var canvas = new GameObject("MenuCanvas", typeof(Canvas)).transform;
             var top = Child(canvas, "TopPanel");
@@ -188,6 +189,12 @@ namespace LansaTo.Example
                 case "Videos": navigation.GoToVideos(GameManagerSingleton.Instance.CartoonsList.Cartoons[0].Id); break;
                 case "VideosLibrary": case "VideoPlayer": if (!Videos.Reach(scene, maxFrames)) return 2; break;
                 case "BalloonGame": navigation.GoTo(scene, new Dictionary<string, bool> { { "no-scripts", true } }); break;
+                case "ProfileManager": // the profiles of an account: logs in on "Register" first
+                    if (!Accounts.LogIn("familia@lansato.test", "senha123", maxFrames)
+                        || !EngineHost.RunUntil(() => GameManagerSingleton.Instance.User?.IsComplete == true, maxFrames)) return 2;
+                    EngineHost.RunFor(4f); // past the welcome pop-up
+                    navigation.GoToProfileManger();
+                    break;
                 default: navigation.GoTo(scene); break;
             }
             if (!EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == scene, maxFrames)) return 2;
