@@ -40,10 +40,12 @@ public class AirPumpControl : MonoBehaviour
     {
         bl = controller.BalloonContainer[controller.BalloonIndex];
         
-        // A balloon is subscribed only when it first becomes the selected one, so repeated taps do
-        // not stack handlers.
+        // A newly selected balloon is subscribed and the one before let go, so neither repeated taps
+        // nor coming back to a balloon stack handlers.
         if (selectedBalloon == null || selectedBalloon != bl)
         {
+            if (selectedBalloon != null)
+                selectedBalloon.OnExploded -= OnBalloonExploded;
             selectedBalloon = bl;
             selectedBalloon.OnExploded += OnBalloonExploded;
             

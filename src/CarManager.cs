@@ -170,9 +170,9 @@ public class CarManager : MonoBehaviour {
     }
 
     private void Update () {
-        // Once gas falls under 0.3 while running, speed is forced to min a single time; slowDown
-        // stays set until AddGas clears it, so this does not refire every frame.
-        if (turnOn && slowDown == false && currentFillGas < 0.3f) {
+        // Once the gauge falls under 0.3 while driving above min, speed is forced to min a single
+        // time; slowDown stays set until AddGas clears it, so this does not refire every frame.
+        if (turnOn && slowDown == false && indicator > Speed.min && gasImg.fillAmount < 0.3f) {
             slowDown = true;
             indicator = Speed.min;
             wheelControlScript.AjustVelocity (indicator);

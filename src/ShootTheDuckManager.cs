@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -20,6 +21,8 @@ public class ShootTheDuckManager : MonoBehaviour
 
     int ducksHit;
     int stars;
+    // The ducks in the first container's queue; its flowers can't be hit, so they don't count.
+    int DuckCount => duckContainers[0].controllers.Count(duck => duck.myType == DuckController.Type.Duck);
     #region Init
     void Start()
     {
@@ -38,9 +41,9 @@ public class ShootTheDuckManager : MonoBehaviour
 
     public void CheckGameOver()
     {
-        // Every container is graded against the first one's duckCount, so all containers are
+        // Every container is graded against the first one's ducks, so all containers are
         // expected to hold the same count.
-        if (ducksHit == duckContainers[0].duckCount)
+        if (ducksHit == DuckCount)
         {
             gameOver = true;
             EndGame();
@@ -69,7 +72,7 @@ public class ShootTheDuckManager : MonoBehaviour
             }
         }
         
-        CanvasScore.canvas.WriteScore("0/" + duckContainers[0].duckCount);
+        CanvasScore.canvas.WriteScore("0/" + DuckCount);
         backButton.SetActive(true);
         _victoryCanvas.Close();
     }
@@ -116,16 +119,16 @@ public class ShootTheDuckManager : MonoBehaviour
 
     void ShowStars()
     {
-        // Example with duckCount 10: 10 hits give 3 stars, 5-9 give 2, 1-4 give 1.
+        // Example with 10 ducks: 10 hits give 3 stars, 5-9 give 2, 1-4 give 1.
         if (ducksHit > 0)
         {
             stars = 3;
 
-            if (ducksHit < duckContainers[0].duckCount && ducksHit >= duckContainers[0].duckCount * 0.5f)
+            if (ducksHit < DuckCount && ducksHit >= DuckCount * 0.5f)
             {
                 stars = 2;
             }
-            else if (ducksHit < duckContainers[0].duckCount * 0.5f)
+            else if (ducksHit < DuckCount * 0.5f)
             {
                 stars = 1;
             }
@@ -148,6 +151,6 @@ public class ShootTheDuckManager : MonoBehaviour
         // This runs before the score text is written, so the final hit can open the victory canvas
         // before the label reads 10/10.
         CheckGameOver();
-        CanvasScore.canvas.WriteScore(ducksHit + "/" + duckContainers[0].duckCount);
+        CanvasScore.canvas.WriteScore(ducksHit + "/" + DuckCount);
     }
 }

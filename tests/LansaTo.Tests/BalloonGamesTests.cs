@@ -4,7 +4,6 @@ using LansaTo.BalloonGame;
 using LansaTo.ClickerGame;
 using TouchScript.Gestures;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static LansaTo.Tests.Kit;
 using static LansaTo.Tests.TestApp;
@@ -16,39 +15,15 @@ public class BalloonGamesTests
 {
     public BalloonGamesTests() => TestApp.Reset();
 
-    /// <summary>The main menu's scenery without its scripts, a camera that rises, and rows of balloons with their HUD.</summary>
-    static void BuildBalloonPop()
-    {
-        Add<MainSceneOverrideController>("Override");
-        var hud = Obj("Hud");
-        var clock = Obj("Clock", hud.transform);
-        var camera = Camera.main.gameObject;
-        camera.AddComponent<Animator>();
-        var balloons = Obj("Balloons");
-        for (int i = 0; i < 6; i++)
-        {
-            var balloon = Obj("Balloon" + i, new Vector3(-5 + 2 * i, -6, 0), balloons.transform, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(TapGesture), typeof(AudioSource));
-            Particles("Pop", balloon.transform);
-            balloon.AddComponent<LoadingBalloonController>();
-        }
-        var cameraController = camera.AddComponent<BalloonGameCameraController>().Set("balloonContainers", balloons).Set("hudCanvas", hud).Set("_game", true);
-        var manager = balloons.AddComponent<BalloonContainerManager>().Set("timerImage", Image("Fill", clock.transform)).Set("timerPointer", Obj("Hand", clock.transform, typeof(RectTransform)).transform)
-            .Set("victoryWindow", Obj("Victory")).Set("cameraController", cameraController).Set("_clock", clock);
-        (manager.pointsBoard, manager.pointsBoardAdded, manager.mainBackBtn) = (Text("Points", hud.transform), Text("Added", hud.transform), Obj("Back"));
-        balloons.SetActive(false);
-        hud.SetActive(false);
-    }
-
     [Fact]
     public void PoppingBalloonsScoresWhileTheCameraRisesForSixtySeconds()
     {
         Singleton<SceneNavigation>.Instance.SceneParameters = new Dictionary<string, bool> { ["no-scripts"] = true };
-        Load("BalloonGame", BuildBalloonPop);
+        Load("BalloonGame");
         Assert.True(MainSceneOverrideController.IsNoScripts);
-        var camera = Camera.main.transform;
-        camera.GetComponent<BalloonGameCameraController>().StartGame();
+        var (camera, manager) = (Camera.main.transform, Find<BalloonContainerManager>());
+        TestApp.RunUntil(() => manager.gameObject.activeInHierarchy, 150);  // when the camera's intro ends
         Run(300);
-        var manager = Find<BalloonContainerManager>();
         var balloons = Object.FindObjectsOfType<LoadingBalloonController>();
         void Pop() => balloons.First(b => b.GetComponent<SpriteRenderer>().enabled).GetComponent<TapGesture>().Tap();
 
@@ -67,21 +42,15 @@ public class BalloonGamesTests
         TestApp.RunUntil(() => manager.gameEnded, 1600);
         Assert.Equal(3, manager.points);
         Assert.True(manager.Get<GameObject>("victoryWindow").activeSelf);
-        Assert.True(GameObject.Find("Back") == null && GameObject.Find("Clock") == null);
+        Assert.True(GameObject.Find("BackButton") == null && GameObject.Find("BalloonClock") == null);
         Assert.InRange(camera.position.y, 27.9f, 28.2f);
         Assert.Empty(Exceptions);
     }
 
     [Fact]
-    public void EachPumpInflatesTheBalloonUntilItBurstsAndANewOneComes()
+    public void EachPumpInflatesTheChosenBalloonUntilItBurstsAndTheChoiceComesBack()
     {
-        Load("ClickerGame", () =>
-        {
-            var game = Add<PumpControl>("Game", null, typeof(AudioSource));
-            Obj("Choice", game.transform, typeof(SpriteRenderer), typeof(TapGesture)).AddComponent<BalloonButton>().mySprites = Enumerable.Range(0, 4).Select(n => Sprite("b" + n)).ToList();
-            (game.balloon, game.pump, game.handler) = (Obj("Balloon", null, typeof(SpriteRenderer)).AddComponent<BalloonController>(), Obj("Pump", null, typeof(TapGesture)), Obj("Handler"));
-            (game.airpumping, game.puff) = (Particles("Air"), Particles("Puff"));
-        });
+        Load("ClickerGame");
         var control = Find<PumpControl>();
         var (balloon, pump, choice) = (control.balloon.transform, control.pump.GetComponent<TapGesture>(), Find<BalloonButton>());
         var exploded = 0;
@@ -108,32 +77,6 @@ public class BalloonGamesTests
         Assert.True(control.handler.activeSelf && balloon.localScale == size);
         choice.GetComponent<TapGesture>().Tap();
         Assert.Equal(1, control.balloon.GetComponent<SpriteRenderer>().color.a);
-
-        // The carousel version: the pump bursts the front balloon and then stops; a swipe brings the next one to fill.
-        Load("ClickerCarousel", () =>
-        {
-            var carousel = Obj("Carousel");
-            for (int i = 0; i < 4; i++)
-            {
-                var b = Obj("Balloon" + i, Obj("Seat" + i, carousel.transform).transform, typeof(SpriteRenderer)).AddComponent<NewBalloonController>();
-                (b.transform.localScale, b.normalBalloon, b.fatBalloon) = (Vector3.one * 0.8f, Sprite("normal"), Sprite("fat" + i));
-            }
-            var controller = Add<ClickerCarouselController>("Controller").Set("_carousel", carousel.transform).Set("_btnContainer", Obj("Buttons").transform);
-            (controller.BalloonContainer, controller.NormalSprites, controller.FatSprites) = (new List<NewBalloonController>(), Enumerable.Repeat(Sprite("n"), 6).ToList(), Enumerable.Repeat(Sprite("f"), 6).ToList());
-            controller.airpump = Add<AirPumpControl>("AirPump", null, typeof(AudioSource));
-            (controller.airpump.puff, controller.airpump.controller) = (Particles("Puff"), controller);
-        });
-        var (air, controller) = (Find<AirPumpControl>(), Find<ClickerCarouselController>());
-        for (int i = 0; i < 7; i++) air.PumpingAir();
-        Step();
-        air.PumpingAir();
-        Assert.True(!controller.BalloonContainer[0].gameObject.activeSelf && air.BalloonExploded && air.puff.isPlaying);
-        Assert.Equal(0.8f, controller.BalloonContainer[0].transform.localScale.x, 3);
-        Drag(new Vector3(-3, 0, 0), new Vector3(3, 0, 0));
-        Assert.True(controller.BalloonIndex == 1 && !air.BalloonExploded);
-        for (int i = 0; i < 4; i++) air.PumpingAir();
-        Step();
-        Assert.Equal("fat1", controller.BalloonContainer[1].GetComponent<SpriteRenderer>().sprite.name);
         Assert.Empty(Exceptions);
     }
 }

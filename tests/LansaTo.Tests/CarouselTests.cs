@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using LansaTo.Example;
 using TouchScript.Gestures;
@@ -46,49 +45,36 @@ namespace LansaTo.Tests
         }
 
         [Fact]
-        public void TheBalloonCarouselTurnsByItsButtonsAndBySwipes()
+        public void TheBalloonCarouselTurnsByItsButtonsAndSwipesAndThePumpBurstsTheBalloonInFront()
         {
-            ClickerCarouselController controller = null;
-            NavigationButton right = null;
-            WarningButton warning = null;
-            EngineHost.Build(() =>
-            {
-                var carousel = new GameObject("BalloonCarousel").transform;
-                for (int i = 0; i < 4; i++)
-                    Shell.Child(Shell.Child(carousel, "Slot_" + i).transform, "Balloon", typeof(SpriteRenderer)).AddComponent<NewBalloonController>();
-                var buttons = new GameObject("Buttons").transform;
-                var pump = new GameObject("Pump", typeof(AudioSource)).AddComponent<AirPumpControl>();
-                controller = new GameObject("Controller").AddComponent<ClickerCarouselController>()
-                    .Set("_carousel", carousel).Set("_btnContainer", buttons).Set("airpump", pump)
-                    .Set("BalloonContainer", new List<NewBalloonController>())
-                    .Set("NormalSprites", Enumerable.Range(0, 6).Select(i => Shell.Sprite("normal_" + i)).ToList())
-                    .Set("FatSprites", Enumerable.Range(0, 6).Select(i => Shell.Sprite("fat_" + i)).ToList());
-                pump.controller = controller;
-                right = Shell.Child(buttons, "Right", typeof(SpriteRenderer), typeof(TapGesture), typeof(PressGesture), typeof(ReleaseGesture))
-                    .AddComponent<NavigationButton>().Set("_controller", controller);
-                right.myType = NavigationButton.Type.Right;
-                warning = new GameObject("Hazard", typeof(SpriteRenderer), typeof(TapGesture)).AddComponent<WarningButton>();
-                warning.ligado = Color.yellow;
-                warning.desligado = Color.gray;
-            });
-            EngineHost.Step();
-            var carouselTransform = GameObject.Find("BalloonCarousel").transform;
+            Kit.Load("ClickerCarouselGame");
+            var (controller, air, warning) = (TestApp.Find<ClickerCarouselController>(), TestApp.Find<AirPumpControl>(), TestApp.Find<WarningButton>());
+            var (carousel, right, pump) = (GameObject.Find("BalloonCarousel").transform, GameObject.Find("Right"), GameObject.Find("PumpButton").GetComponent<TapGesture>());
+            void Pump(int times) { for (int i = 0; i < times; i++) pump.Tap(); EngineHost.Step(); }
 
+            // The first balloon takes a pump; the right button turns to the second (the buttons hide while it turns), and pumps fatten that one.
+            Pump(1);
             right.GetComponent<TapGesture>().Tap();
-            Assert.False(right.gameObject.activeSelf);
+            Assert.False(right.activeSelf);
             EngineHost.RunFor(1.1f);
-            Assert.True(right.gameObject.activeSelf);
-            Assert.Equal(270f, carouselTransform.eulerAngles.y, 1);
-            Assert.Equal(1, controller.BalloonIndex);
-            Assert.Equal("normal_3", controller.BalloonContainer[3].normalBalloon.name);
+            Assert.Equal((true, 1), (right.activeSelf, controller.BalloonIndex));
+            Assert.Equal(270f, carousel.eulerAngles.y, 1);
+            Pump(4);
+            Assert.Equal("fat_1", controller.BalloonContainer[1].GetComponent<SpriteRenderer>().sprite.name);
 
+            // A swipe to the left turns back to the first and repaints the balloon behind; pumped fast the first bursts, once, and the pump stops.
             Input.SetMouse(new Vector3(800, 300), true);
             EngineHost.Step();
             Input.SetMouse(new Vector3(500, 300), false);
             EngineHost.Step();
             EngineHost.RunFor(1.1f);
-            Assert.Equal(0f, carouselTransform.eulerAngles.y, 1);
-            Assert.Equal(0, controller.BalloonIndex);
+            Assert.Equal(0f, carousel.eulerAngles.y, 1);
+            Assert.Equal((0, "normal_5"), (controller.BalloonIndex, controller.BalloonContainer[3].normalBalloon.name));
+            Pump(7);
+            pump.Tap();
+            Assert.True(!controller.BalloonContainer[0].gameObject.activeSelf && air.BalloonExploded && air.puff.isPlaying);
+            Assert.Single(controller.BalloonContainer[0].OnExploded.GetInvocationList());
+            Assert.Equal(0.8f, controller.BalloonContainer[0].transform.localScale.x, 3);
 
             warning.GetComponent<TapGesture>().Tap();
             Assert.Equal(Color.gray, warning.GetComponent<SpriteRenderer>().color);

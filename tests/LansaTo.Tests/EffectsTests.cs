@@ -15,8 +15,9 @@ public class EffectsTests
     [Fact]
     public void TheLauncherSpraysWhileHeldWhereAllowedAndTheFlareRunsAlongItsPath()
     {
-        Load("Effects", () =>
+        Build(() =>
         {
+            LansaTo.Example.Boot.BuildCamera();
             var emitter = Add<DrawEmitterControl>("Emitter");
             Add<ParticleLauncher>("Launcher", emitter.transform).Set("particleLauncher", Particles("Launch")).Set("emitterControl", emitter)
                 .Set("splatDecal", Add<PaintSplatter>("Splatter")).pSystem = Particles("Spray");
@@ -24,6 +25,7 @@ public class EffectsTests
             Particles("Spark", flare.transform);
             Particles("Glow", flare.transform);
         });
+        Step();
         var launcher = Find<ParticleLauncher>();
         var emitter = Find<DrawEmitterControl>();
         Assert.Equal(1, launcher.Get<ParticleSystem>("particleLauncher").EmittedCount);

@@ -1,5 +1,5 @@
-// Helpers for the mini-game tests: objects built as a game scene holds them, the pointer at world points, and the
-// shared clock, score and result canvases.
+// Helpers for the mini-game tests: a game scene loaded through the example's builder, a few objects, the pointer at
+// world points, and the shared score and result canvases.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -21,12 +21,7 @@ static class Kit
     }
     public static GameObject Obj(string name, Transform parent = null, params Type[] components) => Obj(name, parent ? parent.position : Vector3.zero, parent, components);
     public static T Add<T>(string name, Transform parent = null, params Type[] components) where T : Component => Obj(name, parent, components).AddComponent<T>();
-    public static Sprite Sprite(string name) => Resources.Load<Sprite>(name);
-    public static AudioClip Clip(string name) => Resources.Load<AudioClip>(name);
-    public static Text Text(string name, Transform parent = null) => Add<Text>(name, parent);
-    public static Image Image(string name, Transform parent = null) => Add<Image>(name, parent);
     public static ParticleSystem Particles(string name, Transform parent = null) => Add<ParticleSystem>(name, parent);
-    public static T Box<T>(this T collider, float w, float h) where T : BoxCollider2D { collider.size = new Vector2(w, h); return collider; }
 
     public static T Get<T>(this object target, string field)
     {
@@ -40,16 +35,6 @@ static class Kit
     public static void Load(string scene)
     {
         Boot.RegisterScenes();
-        if (!SceneManager.BuildScenes.Contains(scene)) SceneManager.BuildScenes.Add(scene);
-        UnityEngine.Random.InitState(scene.Length);
-        SceneManager.LoadScene(scene);
-        EngineHost.Step();
-    }
-
-    /// <summary>Loads a scene built by the code (after a camera), with a fixed random seed, and runs its first frame.</summary>
-    public static void Load(string scene, Action build)
-    {
-        SceneManager.Register(scene, () => { Boot.BuildCamera(); build(); });
         if (!SceneManager.BuildScenes.Contains(scene)) SceneManager.BuildScenes.Add(scene);
         UnityEngine.Random.InitState(scene.Length);
         SceneManager.LoadScene(scene);

@@ -15,56 +15,6 @@ public class ShapeGameTests
 {
     public ShapeGameTests() => TestApp.Reset();
 
-    static SpriteRenderer Face(string name, Transform parent) => Add<SpriteRenderer>(name, parent);
-
-    /// <summary>Eight shapes on the conveyor, a pool of dragged copies, five bins below, and the tutorial (already seen).</summary>
-    static void Build()
-    {
-        var deposits = Add<ShapeDepositContainer>("Bins", null, typeof(AudioSource));
-        var types = new[] { ShapeDepositController.Type.Circle, ShapeDepositController.Type.Cross, ShapeDepositController.Type.Square, ShapeDepositController.Type.Star, ShapeDepositController.Type.Triangle };
-        for (int id = 0; id < 5; id++)
-        {
-            var bin = Obj("Bin" + types[id], new Vector3(-6 + 3 * id, -2.5f, 0), deposits.transform, typeof(SpriteRenderer));
-            bin.tag = "Deposit";
-            bin.AddComponent<BoxCollider2D>().Box(2, 1).isTrigger = true;
-            Particles("Match", bin.transform);
-            var slider = Add<Slider>("Progress", bin.transform);
-            Image("Fill", slider.transform);
-            var deposit = bin.AddComponent<ShapeDepositController>();
-            deposit.myType = types[id];
-            deposit.myId = id;
-        }
-        var conveyor = Add<ShapeContainer>("Conveyor");
-        var pool = new List<GameObject>();
-        for (int i = 0; i < 2; i++)
-        {
-            var copy = Obj("Dragged", null, typeof(SpriteRenderer), typeof(AudioSource));
-            copy.AddComponent<BoxCollider2D>().isTrigger = true;
-            copy.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-            var extra = copy.AddComponent<ExtraShapeController>();
-            extra.happyFace = Face("Happy", copy.transform);
-            extra.sadFace = Face("Sad", copy.transform);
-            pool.Add(copy);
-        }
-        conveyor.Set("tempShapeList", pool);
-        for (int i = 0; i < 8; i++)
-        {
-            var slot = Obj("Slot" + i, conveyor.transform);
-            var shape = Obj("Shape", new Vector3(-3.7f, -0.33f, 0.6f), slot.transform, typeof(SpriteRenderer), typeof(AudioSource), typeof(BoxCollider2D), typeof(TapGesture));
-            var controller = shape.AddComponent<ShapeController>().Set("happyFace", Face("Happy", shape.transform)).Set("sadFace", Face("Sad", shape.transform));
-            controller.deposit = deposits;
-            controller.shapes = Enumerable.Range(0, 5).Select(n => Sprite("shape" + n)).ToList();
-            controller.happy = controller.shapes;
-            controller.sad = new List<Sprite> { Sprite("sad"), Sprite("sad_triangle") };
-        }
-        deposits.container = conveyor;
-        var manager = Add<ShapeGameManager>("Manager").Set("shapeContainer", conveyor).Set("depositContainer", deposits)
-            .Set("_victoryCanvas", GameParts.Victory()).Set("buttonBack", Obj("Back"));
-        var tutorial = Obj("Tutorial", null, typeof(AudioSource));
-        Obj("Tap", tutorial.transform, typeof(TapGesture));
-        tutorial.AddComponent<ShapeGameTutorialController>().controller = manager;
-    }
-
     static ShapeDepositController.Type TypeOf(ShapeController shape) => (ShapeDepositController.Type)shape.Get<ShapeController.Type>("myType");
 
     /// <summary>Waits for a bin as picked and a shape on the conveyor of its type (or of another), taps the shape
@@ -89,7 +39,7 @@ public class ShapeGameTests
     public void ShapesDroppedIntoTheMatchingOpenBinFillItUntilAllBinsAreFull()
     {
         PlayerPrefs.SetInt(Constants.PrefsConcatNameTutorial("ShapeGame"), 1);
-        Load("ShapeGame", Build);
+        Load("ShapeGame");
         var bins = Object.FindObjectsOfType<ShapeDepositController>();
         var victory = Find<VictoryCanvasController>();
         TestApp.RunUntil(() => bins.Count(b => b.Active) == 1, 10);
@@ -107,7 +57,7 @@ public class ShapeGameTests
         }
         Assert.All(bins, b => Assert.True(b.IsFilled));
         Assert.Equal(3, victory.Stars());
-        Assert.Null(GameObject.Find("Back"));
+        Assert.Null(GameObject.Find("BackButton"));
         Assert.Empty(Exceptions);
     }
 }

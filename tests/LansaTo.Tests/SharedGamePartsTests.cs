@@ -15,7 +15,7 @@ public class SharedGamePartsTests
     public void ResultScreenPopsOneStarAStepAndCloseResetsIt()
     {
         VictoryCanvasController victory = null;
-        Load("PieGame", () => victory = GameParts.Victory());
+        EngineHost.Build(() => victory = GameParts.Victory());
         victory.Close();
         victory.Show(false, 2);
         var stars = Enumerable.Range(0, 3).Select(i => victory.transform.Find("Star" + i)).ToArray();
@@ -38,7 +38,7 @@ public class SharedGamePartsTests
     public void ClockCountsDownSixtySecondsPausesAndCallsBackOnceAtZero()
     {
         ClockTimer clock = null;
-        Load("ShootTheDuckGame", () =>
+        EngineHost.Build(() =>
         {
             clock = Obj("Clock").AddComponent<ClockTimer>().Set("_clock", Obj("Dial", null, false))
                 .Set("timerImage", Add<Image>("Fill")).Set("timerPointer", Obj("Pointer", null, true, typeof(RectTransform)).GetComponent<RectTransform>());

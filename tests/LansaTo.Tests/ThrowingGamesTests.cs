@@ -1,6 +1,6 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using LansaTo.Example;
 using static LansaTo.Tests.Kit;
@@ -13,93 +13,60 @@ public class ThrowingGamesTests
 {
     public ThrowingGamesTests() => TestApp.Reset();
 
-    static readonly Vector3 BalloonSpot = new Vector3(0, -4, 0);
-
-    /// <summary>Ten ducks (every third a flower) on the conveyor, and a water balloon to throw.</summary>
-    static void BuildDucks()
-    {
-        GameParts.Clock();
-        GameParts.Score();
-        var row = Obj("Ducks", new Vector3(0, 2, 0), null).AddComponent<DuckContainer>();
-        for (int i = 0; i < 10; i++)
-        {
-            var duck = Obj("Duck" + i, row.transform, typeof(SpriteRenderer), typeof(AudioSource));
-            duck.AddComponent<BoxCollider2D>().Box(1.5f, 1.5f);
-            duck.GetComponent<SpriteRenderer>().sprite = Sprite("duck");
-            duck.AddComponent<DuckController>().Set("wasShotSprite", Sprite("shot")).myType = i % 3 == 2 ? DuckController.Type.Flower : DuckController.Type.Duck;
-        }
-        var balloon = Obj("WaterBalloon", BalloonSpot, null, typeof(SpriteRenderer), typeof(AudioSource));
-        balloon.AddComponent<CircleCollider2D>().isTrigger = true;
-        balloon.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-        balloon.AddComponent<WaterBalloonController>().Set("waterSplash", Particles("Water")).Set("_ballonSplash", Particles("Splash"));
-        Add<ShootTheDuckManager>("Manager").Set("duckContainers", new List<DuckContainer> { row }).Set("_victoryCanvas", GameParts.Victory()).Set("backButton", Obj("Back"));
-    }
-
     [Fact]
-    public void ThrownBalloonsScoreOnDucksAndTheClockEndsTheRoundWithStars()
+    public void ThrownBalloonsScoreOnDucksAndTheRoundEndsWhenAllAreHitOrWithTheClock()
     {
-        Load("ShootTheDuck", BuildDucks);
+        PlayerPrefs.SetInt(Constants.PrefsConcatNameTutorial("ShootTheDuckGame"), 1);
+        Load("ShootTheDuckGame");
         var victory = Find<VictoryCanvasController>();
         var balloon = Find<WaterBalloonController>();
-        void Throw(Vector3 at) => Drag(BalloonSpot, at - new Vector3(0, 0.5f, 0));
-        DuckController InSight(DuckController.Type type) => Object.FindObjectsOfType<DuckController>()
-            .First(d => d.myType == type && d.IsVisible && !(d.ShotDown && type == DuckController.Type.Duck) && Mathf.Abs(d.transform.position.x) < 5);
-        void BackInHand() => TestApp.RunUntil(() => balloon.transform.position == BalloonSpot && balloon.GetComponent<Collider2D>().enabled, 200);
-        Assert.Equal("0/10", Points);
-        Assert.False(victory.IsOpen);
-
-        // Five throws at ducks in sight score (aimed ahead of the moving row); each splash brings the balloon back.
-        for (int n = 1; n <= 5; n++)
+        var spot = ActionGames.WaterBalloonSpot;
+        void Throw(Vector3 at) => Drag(spot, at - new Vector3(0, 0.5f, 0));
+        DuckController InSight(DuckController.Type type)
         {
-            var duck = InSight(DuckController.Type.Duck);
-            Throw(duck.transform.position + new Vector3(0.5f, 0, 0));
-            TestApp.RunUntil(() => Points == n + "/10", 50);
-            Assert.True(duck.ShotDown && duck.GetComponent<SpriteRenderer>().sprite.name == "shot");
-            BackInHand();
+            DuckController target = null;
+            TestApp.RunUntil(() => (target = Object.FindObjectsOfType<DuckController>().FirstOrDefault(d => d.myType == type && d.IsVisible
+                && !(d.ShotDown && type == DuckController.Type.Duck) && Mathf.Abs(d.transform.position.x) < 5)) != null, 800);
+            return target;
         }
+        void BackInHand() => TestApp.RunUntil(() => balloon.transform.position == spot && balloon.GetComponent<Collider2D>().enabled, 200);
+        Assert.Equal("0/7", Points);  // ten in the queue, three of them flowers
+        Assert.False(victory.IsOpen);
 
         // A throw into the sky misses; a flower is no duck.
         Throw(new Vector3(3, -1, 0));
         BackInHand();
         Throw(InSight(DuckController.Type.Flower).transform.position + new Vector3(0.5f, 0, 0));
         BackInHand();
-        Assert.Equal("5/10", Points);
+        Assert.Equal("0/7", Points);
 
-        // Sixty seconds after the start the round ends: half of the ducks is two stars.
-        TestApp.RunUntil(() => victory.IsOpen, 3100);
-        Assert.InRange(Time.time, 59.9f, 60.2f);
-        Assert.Equal(2, victory.Stars());
-        Assert.Null(GameObject.Find("Back"));
-        Assert.Empty(Exceptions);
-    }
-
-    /// <summary>The character walking between two spots, and three pies coming to the table.</summary>
-    static void BuildPies()
-    {
-        GameParts.Clock();
-        var score = GameParts.Score();
-        var character = Obj("Character", new Vector3(0, 2, 0), null);
-        character.tag = "Player";
-        var face = character.AddComponent<CircleCollider2D>();
-        face.radius = 1;
-        character.AddComponent<PieFaceCharMovement>().Set("positions", new List<Vector2> { new Vector2(-0.5f, 2), new Vector2(0.5f, 2) });
-        var handler = Add<PieHandler>("Pies");
-        foreach (var x in new[] { -3.19f, 1.31f, 5.81f })
+        // Throws at ducks in sight score (aimed ahead of the moving row); the last duck ends the round at once, three stars.
+        for (int n = 1; n <= 7; n++)
         {
-            var pie = Obj("Pie", new Vector3(x, -6, 0), handler.transform, typeof(SpriteRenderer), typeof(AudioSource), typeof(CircleCollider2D));
-            Particles("Splash", pie.transform);
-            var controller = pie.AddComponent<PieController>().Set("canvasScore", score).Set("playerCol", face);
-            (controller.pieAnimSheet, controller.mySpot) = (Enumerable.Range(0, 5).Select(i => Sprite("pie" + i)).ToList(), new Vector2(x, -2.75f));
-            handler.pies.Add(pie);
+            var duck = InSight(DuckController.Type.Duck);
+            Throw(duck.transform.position + new Vector3(0.5f, 0, 0));
+            TestApp.RunUntil(() => Points == n + "/7", 50);
+            Assert.True(duck.ShotDown && duck.GetComponent<SpriteRenderer>().sprite.name == "duck_shot");
+            BackInHand();
         }
-        Add<PieGameManager>("Manager").Set("_victoryWindow", GameParts.Victory()).Set("_buttonBack", Obj("Back")).Set("canvasScore", score)
-            .Set("character", character.GetComponent<PieFaceCharMovement>());
+        Assert.True(victory.IsOpen && Time.time < 60);
+        Assert.Equal(3, victory.Stars());
+        Assert.Null(GameObject.Find("BackButton"));
+
+        // Played again at the next level, twelve in the queue; sixty seconds without a hit end it with no star.
+        victory.transform.Find("AgainButton").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(("0/8", false), (Points, victory.IsOpen));
+        var start = Time.time;
+        TestApp.RunUntil(() => victory.IsOpen, 3100);
+        Assert.InRange(Time.time - start, 59.9f, 60.2f);
+        Assert.Equal(0, victory.Stars());
+        Assert.Empty(Exceptions);
     }
 
     [Fact]
     public void PiesThatHitTheCharacterScoreAndTheClockEndsTheRoundWithMedals()
     {
-        Load("PieGame", BuildPies);
+        Load("PieGame");
         var character = Find<PieFaceCharMovement>().transform;
         var victory = Find<VictoryCanvasController>();
         var pies = Object.FindObjectsOfType<PieController>();
