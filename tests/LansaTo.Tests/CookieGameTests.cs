@@ -4,7 +4,6 @@ using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using LansaTo.Example;
 using static LansaTo.Tests.Kit;
 using static LansaTo.Tests.TestApp;
 using static UnityEngine.EngineHost;

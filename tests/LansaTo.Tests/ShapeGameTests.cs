@@ -1,10 +1,6 @@
-using System.Collections.Generic;
 using System.Linq;
-using TouchScript.Gestures;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
-using LansaTo.Example;
 using static LansaTo.Tests.Kit;
 using static LansaTo.Tests.TestApp;
 using static UnityEngine.EngineHost;

@@ -64,9 +64,9 @@ public class ThrowingGamesTests
     }
 
     [Fact]
-    public void PiesThatHitTheCharacterScoreAndTheClockEndsTheRoundWithMedals()
+    public void PiesThatHitTheCharacterScoreTheClockEndsTheRoundWithMedalsAndItCanBePlayedAgain()
     {
-        Load("PieGame");
+        GameScenes.OpenThroughApp("PieGame");
         var character = Find<PieFaceCharMovement>().transform;
         var victory = Find<VictoryCanvasController>();
         var pies = Object.FindObjectsOfType<PieController>();
@@ -92,6 +92,11 @@ public class ThrowingGamesTests
         Drag(last.transform.position, character.position);
         Run(50);
         Assert.Equal((Vector2)last.transform.position, last.mySpot);
+
+        // Played again, the scene starts over.
+        victory.transform.Find("AgainButton").GetComponent<Button>().onClick.Invoke();
+        TestApp.RunUntil(() => victory == null && Find<VictoryCanvasController>() is var again && again != null && !again.IsOpen, 300);
+        Assert.Equal((0, "PieGame"), (CanvasScore.canvas.score, ActiveScene));
         Assert.Empty(Exceptions);
     }
 }
