@@ -50,7 +50,7 @@ namespace LansaTo.Example
             var victory = GameParts.Victory();
             Obj("AgainButton", victory.transform, true, typeof(Image), typeof(Button)).GetComponent<Button>().onClick
                 .AddListener(again ?? victory.GetComponent<VictoryCanvasView>().ResetGameScene);
-            Obj("GamesButton", victory.transform, true, typeof(Image), typeof(Button)).AddComponent<ButtonGoToScene>().SetEnum("sceneName", 2);
+            Obj("ToGamesButton", victory.transform, true, typeof(Image), typeof(Button)).AddComponent<ButtonGoToScene>().SetEnum("sceneName", 2);
             return victory;
         }
 
