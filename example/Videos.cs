@@ -32,14 +32,20 @@ namespace LansaTo.Example
             SceneNavigation.Instance.GoToVideos(GameManagerSingleton.Instance.CartoonsList.Cartoons[0].Id);
             SeasonManager seasons = null;
             if (!EngineHost.RunUntil(() => (seasons = UnityEngine.Object.FindObjectOfType<SeasonManager>()) != null && seasons.Thumbnails[0].SeasonInfo != null, maxFrames)) return false;
+            EngineHost.RunFor(0.5f); // as a person looks before tapping (navigation drops taps for 0.15 s)
             seasons.Thumbnails[0].GetComponent<Button>().onClick.Invoke();
             var tile = UnityEngine.Object.FindObjectsOfType<VideoThumbnailHandler>().First(t => t.Video != null);
             var tap = tile.GetComponentInChildren<Button>();
-            tap.onClick.Invoke();
-            Debug.Log("#EXAMPLE# Downloading " + tile.Video.Title);
-            if (!EngineHost.RunUntil(() => tile.GetComponentInChildren<ControlStateButtons>().CurrentState == ControlStateButtons.StateVideo.ToPlay, maxFrames)) return false;
+            bool Downloaded() => tile.GetComponentInChildren<ControlStateButtons>().CurrentState == ControlStateButtons.StateVideo.ToPlay;
+            if (!Downloaded())
+            {
+                tap.onClick.Invoke();
+                Debug.Log("#EXAMPLE# Downloading " + tile.Video.Title);
+                if (!EngineHost.RunUntil(Downloaded, maxFrames)) return false;
+            }
             if (scene == "VideoPlayer")
             {
+                EngineHost.RunFor(0.5f);
                 tap.onClick.Invoke();
                 return true;
             }
