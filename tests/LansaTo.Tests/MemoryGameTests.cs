@@ -4,6 +4,7 @@ using LansaTo.MemoryGame;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static LansaTo.Example.GameParts;
 using static LansaTo.Tests.GameScenes;
 
 namespace LansaTo.Tests;

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static LansaTo.Example.GameParts;
 using static LansaTo.Tests.GameScenes;
 
 namespace LansaTo.Tests;

@@ -2,6 +2,7 @@ using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static LansaTo.Example.GameParts;
 using static LansaTo.Tests.GameScenes;
 
 namespace LansaTo.Tests;
