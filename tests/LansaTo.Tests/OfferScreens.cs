@@ -11,7 +11,7 @@ namespace LansaTo.Tests
     {
         public const string Yearly = "com.melvodor.lansato.assinatura.yearly";
 
-        /// <summary>Boots from "Loader" (configuration, content); the store opens as the singleton scene does.</summary>
+        /// <summary>Boots from "Loader" (configuration, content); the store opens in the singletons scene.</summary>
         public static void Boot()
         {
             UnityPurchasing.Prices[Yearly] = 89.90m;
@@ -19,7 +19,7 @@ namespace LansaTo.Tests
             LansaTo.Example.Boot.RegisterScenes();
             Assert.Equal(0, LansaTo.Example.Boot.Run(20000));
             EngineHost.RunFor(0.5f);
-            TestApp.RunUntil(() => PurchaseHandler.Instance.GetItem(SubscriptionOption.Monthly) != null);
+            TestApp.RunUntil(() => TestApp.Find<PurchaseHandler>().GetItem(SubscriptionOption.Monthly) != null);
         }
 
         /// <summary>Signs in through WebServices and keeps the account as the current user.</summary>
