@@ -23,13 +23,6 @@ namespace LansaTo.Example
             SceneManager.Register("Settings", BuildSettings);
         }
 
-        static Button Button(Component parent, string name, UnityAction onClick = null)
-        {
-            var button = Obj(name, parent.transform, true, typeof(Image), typeof(Button)).GetComponent<Button>();
-            if (onClick != null) button.onClick.AddListener(onClick);
-            return button;
-        }
-
         static Canvas Canvas(Component parent, string name, bool active = false) => Obj(name, parent.transform, active, typeof(Canvas)).GetComponent<Canvas>();
 
         static Canvas Form<T>(Component parent, string name) where T : FormCanvasManager

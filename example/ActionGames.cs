@@ -48,8 +48,7 @@ namespace LansaTo.Example
         static VictoryCanvasController Victory(UnityAction again = null)
         {
             var victory = GameParts.Victory();
-            Obj("AgainButton", victory.transform, true, typeof(Image), typeof(Button)).GetComponent<Button>().onClick
-                .AddListener(again ?? victory.GetComponent<VictoryCanvasView>().ResetGameScene);
+            Button(victory, "AgainButton", again ?? victory.GetComponent<VictoryCanvasView>().ResetGameScene);
             Obj("ToGamesButton", victory.transform, true, typeof(Image), typeof(Button)).AddComponent<ButtonGoToScene>().SetEnum("sceneName", 2);
             return victory;
         }

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using TouchScript.Gestures;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace LansaTo.Example
@@ -72,12 +73,21 @@ namespace LansaTo.Example
 
         public static GameAnalytics Analytics() => Add<GameAnalytics>("GameAnalytics");
 
-        /// <summary>The back button of a game: back to the games carousel, on a tap or the back key, with its click.</summary>
-        public static ButtonGoToScene BackButton()
+        /// <summary>A button whose click runs the given methods, as the scene file wires its onClick.</summary>
+        public static Button Button(Component parent, string name, params UnityAction[] onClick)
         {
-            var back = Obj("BackButton", null, true, typeof(Image), typeof(Button));
+            var button = Obj(name, parent == null ? null : parent.transform, true, typeof(Image), typeof(Button)).GetComponent<Button>();
+            foreach (var action in onClick) button.onClick.AddListener(action);
+            return button;
+        }
+
+        /// <summary>A back button, on a tap or the back key, with its click: back (0), to Main (1) or, a game's, to the
+        /// games carousel (2).</summary>
+        public static ButtonGoToScene BackButton(Transform parent = null, int scene = 2)
+        {
+            var back = Obj("BackButton", parent, true, typeof(Image), typeof(Button));
             back.AddComponent<PlaySoundWithButton>().Set("_audioClip", Shell.Clip("back_click"));
-            return back.AddComponent<ButtonGoToScene>().SetEnum("sceneName", 2);
+            return back.AddComponent<ButtonGoToScene>().SetEnum("sceneName", scene);
         }
 
         /// <summary>Fills a component's empty serialized references to objects, transforms, images, texts, particles and

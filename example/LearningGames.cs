@@ -36,20 +36,12 @@ namespace LansaTo.Example
             SceneManager.Register("WordGame", BuildWord);
         }
 
-        /// <summary>A button whose click runs the given methods, as the scene file wires its onClick.</summary>
-        static Button UiButton(string name, Transform parent, params UnityAction[] onClick)
-        {
-            var button = Obj(name, parent, true, typeof(Image), typeof(Button)).GetComponent<Button>();
-            foreach (var action in onClick) button.onClick.AddListener(action);
-            return button;
-        }
-
         /// <summary>The result screen with its buttons: replay (the scene starts over) and next (the game's next round).</summary>
         static VictoryCanvasController Victory(UnityAction next)
         {
             var victory = GameParts.Victory();
-            UiButton("Replay", victory.transform, victory.GetComponent<VictoryCanvasView>().ResetGameScene);
-            UiButton("Next", victory.transform, next);
+            Button(victory.transform, "Replay", victory.GetComponent<VictoryCanvasView>().ResetGameScene);
+            Button(victory.transform, "Next", next);
             return victory;
         }
 
@@ -132,9 +124,9 @@ namespace LansaTo.Example
             }
             var selection = Obj("ThemeSelection", null, true, typeof(Canvas));
             foreach (var theme in Enum.GetNames(typeof(JigsawController.GameThemes)).Skip(1))
-                UiButton(theme, selection.transform, () => jigsaw.SetCurrentTheme(theme));
+                Button(selection.transform, theme, () => jigsaw.SetCurrentTheme(theme));
             var blocker = Obj("BlockThemeSelection", selection.transform, true, typeof(Image));
-            var back = UiButton("BackButton", null);
+            var back = Button(null, "BackButton");
             back.onClick.AddListener(back.gameObject.AddComponent<PlaySoundWithButton>().Set("_audioClip", Shell.Clip("back_click")).PlaySound);
             back.onClick.AddListener(jigsaw.OnBackButtonClick);
             var grid = Add<GridController>("Grid").Set("_backgroundPiecesContainer", tiles).Set("background", Obj("GridBackground", null, true, typeof(SpriteRenderer)));
@@ -169,7 +161,7 @@ namespace LansaTo.Example
                     key.GetComponent<BoxCollider2D>().size = new Vector2(width * 0.9f, 4);
                     key.AddComponent<InstrumentTouch>().Set("_index", i);
                 }
-                var button = UiButton(instrument + "Button", canvas);
+                var button = Button(canvas, instrument + "Button");
                 var select = button.gameObject.AddComponent<InstrumentSelectionButton>().Set("_instrument", instrument)
                     .Set("_selectionGameObject", Obj("Selected", button.transform, true, typeof(Image)));
                 button.onClick.AddListener(select.OnClick);
@@ -177,7 +169,7 @@ namespace LansaTo.Example
             }
             Add<InstrumentSelectionController>("Instruments").Set("_instruments", new[] { Keys<InstrumentController>(Instrument.Piano, notes.Length, 1.8f),
                 Keys<DrumsController>(Instrument.Drums, pads.Length, 3.6f) });
-            var theme = UiButton("DefaultTheme", canvas);
+            var theme = Button(canvas, "DefaultTheme");
             var themeButton = theme.gameObject.AddComponent<ThemeSelectionButton>().Set("_theme", MusicThemes.Default)
                 .Set("_selectionGameObject", Obj("Selected", theme.transform, true, typeof(Image)));
             theme.onClick.AddListener(themeButton.OnClick);
@@ -290,10 +282,10 @@ namespace LansaTo.Example
             var canvas = Obj("Canvas", null, true, typeof(Canvas)).transform;
             manager.Set("lettersList", letters).Set("lettersContainer", container).Set("palette", new List<Color> { Color.red, Color.green, Color.blue, Color.yellow, Color.magenta })
                 .Set("pencil", brush.GetComponent<BrushController>()).Set("tracer", tracer).Set("correct", Add<ParticleSystem>("Correct")).Set("audioManager", voice)
-                .Set("callNextLetterButton", UiButton("Next", canvas, () => manager.ButtonControl(true)).gameObject)
-                .Set("callPreviousLetterButton", UiButton("Previous", canvas, () => manager.ButtonControl(false)).gameObject)
+                .Set("callNextLetterButton", Button(canvas, "Next", () => manager.ButtonControl(true)).gameObject)
+                .Set("callPreviousLetterButton", Button(canvas, "Previous", () => manager.ButtonControl(false)).gameObject)
                 .Set("pLauncher", brush.GetComponent<ParticleLauncher>());
-            UiButton("Redo", canvas, manager.RestartLetter);
+            Button(canvas, "Redo", manager.RestartLetter);
             Tutorial<WritingGameTutorialController>().controller = manager;
         }
 

@@ -59,21 +59,6 @@ namespace LansaTo.Example
         /// <summary>Main's library button: shown while a downloaded video exists; a click opens the library.</summary>
         public static void BuildLibraryButton() => Obj("ButtonVideoLibrary", null, true, typeof(Image), typeof(Button)).AddComponent<ButtonVideoLibrary>();
 
-        /// <summary>A back button (and the back key) that goes to Main (1) or back (0), with its click.</summary>
-        static void BackButton(Transform parent, int scene)
-        {
-            var back = Obj("BackButton", parent, true, typeof(Image), typeof(Button));
-            back.AddComponent<PlaySoundWithButton>().Set("_audioClip", Shell.Clip("back_click"));
-            back.AddComponent<ButtonGoToScene>().SetEnum("sceneName", scene);
-        }
-
-        static Button Wired(string name, Transform parent, UnityAction action)
-        {
-            var button = Obj(name, parent, true, typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
-            button.onClick.AddListener(action);
-            return button;
-        }
-
         static Image Img(string name, Transform parent, bool active = true) => Obj(name, parent, active, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
 
         static GameObject LoadingIcon(Transform parent) => Obj("Loading", parent, true, typeof(Animator));
@@ -167,9 +152,9 @@ namespace LansaTo.Example
             var sleep = Obj("SleepMode", null, true, typeof(AudioSource)).AddComponent<SleepMode>();
             var sleepBackground = Obj("SleepBackground", sleep.transform, true, typeof(Canvas));
             var addTimer = Obj("AddTimer", sleep.transform, true, typeof(Canvas));
-            Wired("Wake", sleepBackground.transform, sleep.DisplaySecurityPanel);
-            Wired("Extend", addTimer.transform, sleep.ExtendTimer);
-            Wired("Stop", addTimer.transform, sleep.CancelTimer);
+            Button(sleepBackground.transform, "Wake", sleep.DisplaySecurityPanel);
+            Button(addTimer.transform, "Extend", sleep.ExtendTimer);
+            Button(addTimer.transform, "Stop", sleep.CancelTimer);
             sleep.Set("background", sleepBackground.GetComponent<Canvas>()).Set("addTimerCanvas", addTimer.GetComponent<Canvas>())
                 .Set("inputfield", Obj("Minutes", addTimer.transform, true, typeof(InputField)).GetComponent<InputField>());
 
@@ -182,12 +167,12 @@ namespace LansaTo.Example
             var manager = player.AddComponent<VideoPlayerManager>();
             var ui = player.AddComponent<VideoPlayerInterfaceController>();
             BackButton(canvas, 0);
-            var loop = Wired("Replay", canvas, () => manager.Looping = true);
+            var loop = Button(canvas, "Replay", () => manager.Looping = true);
             var loopSprite = loop.gameObject.AddComponent<SimpleSpriteSwitcher>().Set("isALoopingButton", true);
             loopSprite.targetSprite = Shell.Sprite("replay_on");
             loop.onClick.AddListener(loopSprite.SpriteSwitch);
-            ui.Set("_playButton", Wired("Play", canvas, ui.TogglePause).gameObject).Set("_pauseButton", Wired("Pause", canvas, ui.TogglePause).gameObject)
-                .Set("_nextClipButton", Wired("Next", canvas, () => ui.NavigateVideo(1)).gameObject).Set("_previousClipButton", Wired("Previous", canvas, () => ui.NavigateVideo(-1)).gameObject)
+            ui.Set("_playButton", Button(canvas, "Play", ui.TogglePause).gameObject).Set("_pauseButton", Button(canvas, "Pause", ui.TogglePause).gameObject)
+                .Set("_nextClipButton", Button(canvas, "Next", () => ui.NavigateVideo(1)).gameObject).Set("_previousClipButton", Button(canvas, "Previous", () => ui.NavigateVideo(-1)).gameObject)
                 .Set("_backButton", canvas.Find("BackButton").gameObject).Set("_replayButton", loop.gameObject)
                 .Set("_progressSlider", Obj("Progress", canvas, true, typeof(Slider)).GetComponent<Slider>())
                 .Set("_canvasAnimator", canvas.GetComponent<Animator>()).Set("_canvasButton", Control("CanvasTap").GetComponent<Button>())
