@@ -41,7 +41,6 @@ namespace LansaTo.Example
             return box;
         }
 
-        static ParticleSystem Particles(string name, Transform parent = null) => Add<ParticleSystem>(name, parent);
 
         /// <summary>The result screen with its buttons: play again (the scene's own call, or the screen's reload of the
         /// scene) and back to the games carousel.</summary>

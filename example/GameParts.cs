@@ -32,6 +32,8 @@ namespace LansaTo.Example
         public static T Add<T>(string name, Transform parent = null, params Type[] components) where T : Component =>
             Obj(name, parent, true, components).AddComponent<T>();
 
+        public static ParticleSystem Particles(string name, Transform parent = null) => Add<ParticleSystem>(name, parent);
+
         /// <summary>The result screen prefab: three stars with their particles, the jumping character, win and lose clips.</summary>
         public static VictoryCanvasController Victory()
         {

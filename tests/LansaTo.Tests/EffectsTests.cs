@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using LansaTo.PaintingGame;
 using UnityEngine;
 using Xunit;
+using static LansaTo.Example.GameParts;
 using static LansaTo.Tests.Kit;
 using static LansaTo.Tests.TestApp;
 using static UnityEngine.EngineHost;

@@ -1,4 +1,4 @@
-// Helpers for the mini-game tests: a game scene loaded through the example's builder, a few objects, the pointer at
+// Helpers for the mini-game tests: a game scene loaded through the example's builder, the pointer at
 // world points, and the shared score and result canvases.
 using System;
 using System.Linq;
@@ -12,17 +12,6 @@ namespace LansaTo.Tests;
 
 static class Kit
 {
-    public static GameObject Obj(string name, Vector3 position, Transform parent, params Type[] components)
-    {
-        var go = new GameObject(name, components);
-        go.transform.SetParent(parent, false);
-        go.transform.position = position;
-        return go;
-    }
-    public static GameObject Obj(string name, Transform parent = null, params Type[] components) => Obj(name, parent ? parent.position : Vector3.zero, parent, components);
-    public static T Add<T>(string name, Transform parent = null, params Type[] components) where T : Component => Obj(name, parent, components).AddComponent<T>();
-    public static ParticleSystem Particles(string name, Transform parent = null) => Add<ParticleSystem>(name, parent);
-
     public static T Get<T>(this object target, string field)
     {
         for (var t = target.GetType(); t != null; t = t.BaseType)
