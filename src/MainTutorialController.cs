@@ -103,6 +103,7 @@ public class MainTutorialController : TutorialController
         tutorialCounter++;
         if (tutorialCounter >= highlightedItems.Count + extendedHighlightedItems.Count)
         {
+            extendedHighlightedButtons.ForEach(b => b.interactable = true);
             EndTutorial();
             return;
         }

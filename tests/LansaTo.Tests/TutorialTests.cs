@@ -46,7 +46,7 @@ public class TutorialTests
     }
 
     [Fact]
-    public void MainMenuTutorialEnablesOneMenuButtonAStep()
+    public void MainMenuTutorialEnablesOneMenuButtonAStepThenGivesBackAll()
     {
         ShellApp.BootToMain();
         var tutorial = TestApp.Find<MainTutorialController>();
@@ -65,6 +65,9 @@ public class TutorialTests
         tap.Tap();
         Assert.False(tap.gameObject.activeSelf);
         Assert.Equal(4, Flag("Main"));
+        Assert.Equal((true, true), (profile.interactable, config.interactable));
+        VideoScreens.Tap(profile.gameObject);  // the menu is the player's again: the profile button opens the gate
+        Assert.True(NotificationPanelController.Instance.SecurityPanelIsOpen);
         Assert.Empty(EngineHost.Exceptions);
     }
 
