@@ -91,6 +91,9 @@ public class DuckController : MonoBehaviour
 	public void InitGame(int _level)
 	{
         initialized = true;
+        // A move still running from an earlier round would finish at its old spot.
+        tweener.Kill();
+        isMoving = false;
         if (spriteRenderer == null)
 			{
 				spriteRenderer = GetComponent<SpriteRenderer>();

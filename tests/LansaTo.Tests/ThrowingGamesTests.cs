@@ -16,9 +16,21 @@ public class ThrowingGamesTests
     [Fact]
     public void ThrownBalloonsScoreOnDucksAndTheRoundEndsWhenAllAreHitOrWithTheClock()
     {
-        PlayerPrefs.SetInt(Constants.PrefsConcatNameTutorial("ShootTheDuckGame"), 1);
         Load("ShootTheDuckGame");
         var victory = Find<VictoryCanvasController>();
+        var row = Find<DuckContainer>();
+        // The row keeps moving, a spot (2.25 apart) to each duck.
+        void Moving()
+        {
+            var before = row.controllers.Select(d => d.transform.position.x).ToArray();
+            RunFor(3f);
+            var spots = row.controllers.Select(d => Mathf.RoundToInt(d.transform.position.x / 2.25f)).Distinct().Count();
+            Assert.Equal((row.controllers.Count, true), (spots, row.controllers.Select(d => d.transform.position.x).ToArray().Where((x, i) => x != before[i]).Any()));
+        }
+        // The round starts behind the tutorial; the tutorial's end starts it over.
+        RunFor(2f);
+        GameScenes.TapThrough(Find<ShootTheDuckGameTutorialController>());
+        Moving();
         var balloon = Find<WaterBalloonController>();
         var spot = ActionGames.WaterBalloonSpot;
         void Throw(Vector3 at) => Drag(spot, at - new Vector3(0, 0.5f, 0));
@@ -57,6 +69,7 @@ public class ThrowingGamesTests
         victory.transform.Find("AgainButton").GetComponent<Button>().onClick.Invoke();
         Assert.Equal(("0/8", false), (Points, victory.IsOpen));
         var start = Time.time;
+        Moving();
         TestApp.RunUntil(() => victory.IsOpen, 3100);
         Assert.InRange(Time.time - start, 59.9f, 60.2f);
         Assert.Equal(0, victory.Stars());
