@@ -18,13 +18,18 @@ public class CookieGameTests
     public void WavesOfAntsTakeCookiesUnlessTappedAndTheCookiesLeftGiveStars()
     {
         Load("SaveTheCookieGame");
-        GameScenes.TapThrough(Find<SaveTheCookieTutorialController>());
         var manager = SaveTheCookieManager.Instance;
         var victory = Find<VictoryCanvasController>();
         var waveText = Find<WavePanel>().GetComponentInChildren<Text>();
         var ants = Object.FindObjectsOfType<AntController>();
-        Step();
-        Assert.Equal("FASE 1", waveText.text);
+
+        // Wave 1 runs behind the tutorial; its end starts the wave over, every cookie on the plate and none carried.
+        TestApp.RunUntil(() => ants.Any(a => a.Get<SweetController>("_cookie") != null), 1000);
+        GameScenes.TapThrough(Find<SaveTheCookieTutorialController>());
+        Run(2);
+        Assert.Equal((5, "FASE 1"), (manager.CookieController.GetCookiesCount(), waveText.text));
+        TestApp.RunUntil(() => ants.All(a => a.gameObject.activeSelf), 200);
+        Assert.All(ants, a => Assert.Null(a.Get<SweetController>("_cookie")));
 
         // One ant is smashed on its way in (+1), another is robbed of its cookie (+2); three get away with a cookie.
         TestApp.RunUntil(() => Mathf.Abs(ants[0].transform.position.x) < 8.5f, 400);

@@ -151,6 +151,8 @@ namespace LansaTo.SaveTheCookieGame
             WasKilled = false;
             _carryingSweet = false;
             _enteredScreen = false;
+            _cookie = null;
+            _rb.velocity = Vector2.zero;
             // The spawn point is stored here and used as the return target by GoBack.
             _initialPosition = this.transform.position;
             Rotate(_plate.transform.position);

@@ -32,7 +32,11 @@ namespace LansaTo.SaveTheCookieGame
 
         public void InitGame()
         {
-            _manager.WaveCounter = 0;
+            // A wave already under way is called off: its ants leave the table at once, at the
+            // first wave's speed.
+            StopAllCoroutines();
+            _ants.ForEach(ant => ant.gameObject.SetActive(false));
+            ResetWave();
             CanvasScore.canvas.ResetScore();
             StartCoroutine(NextWave());
         }

@@ -54,13 +54,14 @@ namespace LansaTo.SaveTheCookieGame
         public void InitGame()
         {
             Debug.Log("OI!");
+            var waveRunning = Initialized;
             Initialized = true;
             _victoryWindow.Close();
             _buttonBack.SetActive(true);
             
-            // First call sets up the ant manager; later calls only move to the next wave, and only
-            // if the last was won.
-            if (StartedGame) {
+            // The first call, or one while a wave runs, sets up the ant manager anew; a call after a
+            // wave only moves to the next wave, and only if the last was won.
+            if (StartedGame && !waveRunning) {
 
                 NextWave();
                 Debug.Log("#COOKIEGAME# Next");
