@@ -156,8 +156,9 @@ namespace LansaTo.Example
                 (controller.sad, controller.rightSound) = (new List<Sprite> { Shell.Sprite("sad"), Shell.Sprite("sad_triangle") }, Shell.Clip("shape_pick"));
             }
             deposits.container = conveyor;
-            var manager = Add<ShapeGameManager>("ShapeGameManager").Set("shapeContainer", conveyor).Set("depositContainer", deposits)
-                .Set("_victoryCanvas", Victory()).Set("buttonBack", BackButton().gameObject);
+            var manager = Add<ShapeGameManager>("ShapeGameManager");
+            manager.Set("shapeContainer", conveyor).Set("depositContainer", deposits)
+                .Set("_victoryCanvas", Victory(manager.InitGame)).Set("buttonBack", BackButton().gameObject);
             Tutorial<ShapeGameTutorialController>(conveyor.gameObject, deposits.gameObject).controller = manager;
             Analytics();
         }

@@ -251,6 +251,8 @@ public class ShapeController : MonoBehaviour
     /// </summary>
     public void MoveInTrack( )
     {
+        // A shape picked up when a round ended, or before the scroll reached it, can be picked up again.
+        ResetSpawn();
         isVisible = false;
         Show();
         float timeCorrected = moveDuration;

@@ -57,8 +57,7 @@ public class ShapeDepositContainer : MonoBehaviour
             up = Mathf.Clamp(up, 0, 5);
             activeTime = 10f - up;
         }
-        if (controllers.Count == 0)
-            controllers = GetComponentsInChildren<ShapeDepositController>().ToList();
+        controllers = GetComponentsInChildren<ShapeDepositController>().ToList();
         for (int i = 0; i < controllers.Count; i++)
             controllers[i].InitLevel(level);
         ChangeContainer();

@@ -1,7 +1,7 @@
 /*
  * Controls the shape game's rounds. Start keeps one instance in the static field and starts a
  * round one frame later through UniRx's end-of-frame micro-coroutine. InitGame starts the shape
- * scroll only on level 0, opens the deposits for the current level and closes the victory canvas.
+ * scroll, opens the deposits for the current level and closes the victory canvas.
  * Setting end makes Update call EndGame, which stops both containers, shows the victory canvas and
  * raises the level for the next InitGame.
  */
@@ -64,10 +64,7 @@ public class ShapeGameManager : MonoBehaviour
         initialized = true;
 
 
-        if(level == 0)
-        {
-            shapeContainer.StarScroll();
-		}
+        shapeContainer.StarScroll();
 
         depositContainer.InitLevel(level);
 

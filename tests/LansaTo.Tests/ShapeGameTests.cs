@@ -32,7 +32,7 @@ public class ShapeGameTests
     }
 
     [Fact]
-    public void ShapesDroppedIntoTheMatchingOpenBinFillItUntilAllBinsAreFull()
+    public void ShapesDroppedIntoTheMatchingOpenBinFillItUntilAllBinsAreFullAndTheNextLevelOpensTwoAtATime()
     {
         PlayerPrefs.SetInt(Constants.PrefsConcatNameTutorial("ShapeGame"), 1);
         Load("ShapeGame");
@@ -46,14 +46,25 @@ public class ShapeGameTests
         Assert.Equal(0, bins.Sum(b => b.CollectedShapes));
 
         // The open bin takes its own shapes until it is full, and then another bin opens.
-        while (!victory.IsOpen)
+        void FillAll()
         {
-            var (bin, before) = Drop(b => b.Active && !b.IsFilled);
-            Assert.True(bin.CollectedShapes == before + 1 || !bin.Active);
+            while (!victory.IsOpen)
+            {
+                var (bin, before) = Drop(b => b.Active && !b.IsFilled);
+                Assert.True(bin.CollectedShapes == before + 1 || !bin.Active);
+            }
+            Assert.All(bins, b => Assert.True(b.IsFilled));
+            Assert.Equal(3, victory.Stars());
         }
-        Assert.All(bins, b => Assert.True(b.IsFilled));
-        Assert.Equal(3, victory.Stars());
+        FillAll();
         Assert.Null(GameObject.Find("BackButton"));
+
+        // Played again, level 1: the conveyor moves again, all five bins are back and two are open at a time.
+        victory.transform.Find("AgainButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.False(victory.IsOpen);
+        Assert.All(bins, b => Assert.Equal((0, 7f), (b.CollectedShapes, b.GetComponentInChildren<UnityEngine.UI.Slider>().maxValue)));
+        Assert.Equal(2, bins.Count(b => b.Active));
+        FillAll();
         Assert.Empty(Exceptions);
     }
 }
