@@ -8,6 +8,7 @@ using TMPro;
 using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -166,6 +167,13 @@ namespace LansaTo.Example
             player.AddComponent<VideoPlayerControl>().Set("vp", vp).Set("render", new Material(Shader.Find("Sprites/Default")));
             var manager = player.AddComponent<VideoPlayerManager>();
             var ui = player.AddComponent<VideoPlayerInterfaceController>();
+            var progress = Obj("Progress", canvas, true, typeof(Slider), typeof(EventTrigger));
+            foreach (var id in new[] { EventTriggerType.PointerDown, EventTriggerType.Drag })  // a press or drag on the bar seeks
+            {
+                var entry = new EventTrigger.Entry { eventID = id };
+                entry.callback.AddListener(_ => ui.OnSliderMoved());
+                progress.GetComponent<EventTrigger>().triggers.Add(entry);
+            }
             BackButton(canvas, 0);
             var loop = Button(canvas, "Replay", () => manager.Looping = true);
             var loopSprite = loop.gameObject.AddComponent<SimpleSpriteSwitcher>().Set("isALoopingButton", true);
@@ -174,7 +182,7 @@ namespace LansaTo.Example
             ui.Set("_playButton", Button(canvas, "Play", ui.TogglePause).gameObject).Set("_pauseButton", Button(canvas, "Pause", ui.TogglePause).gameObject)
                 .Set("_nextClipButton", Button(canvas, "Next", () => ui.NavigateVideo(1)).gameObject).Set("_previousClipButton", Button(canvas, "Previous", () => ui.NavigateVideo(-1)).gameObject)
                 .Set("_backButton", canvas.Find("BackButton").gameObject).Set("_replayButton", loop.gameObject)
-                .Set("_progressSlider", Obj("Progress", canvas, true, typeof(Slider)).GetComponent<Slider>())
+                .Set("_progressSlider", progress.GetComponent<Slider>())
                 .Set("_canvasAnimator", canvas.GetComponent<Animator>()).Set("_canvasButton", Control("CanvasTap").GetComponent<Button>())
                 .Set("_timeText", Obj("Time", canvas, true, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
         }

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.EventSystems: the event system, UIBehaviour, pointer event data, the handler interfaces and
-// ExecuteEvents, through which the host (tests) sends pointer events to an object.
+// Stand-in for UnityEngine.EventSystems: the event system, UIBehaviour, pointer event data, the handler interfaces,
+// EventTrigger, and ExecuteEvents, through which the host (tests) sends pointer events to an object.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -67,6 +67,23 @@ namespace UnityEngine.EventSystems
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+    public enum EventTriggerType { PointerDown, Drag }
+
+    /// <summary>Calls the callbacks listed for each pointer event it takes.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IDragHandler
+    {
+        public class TriggerEvent : UnityEvent<BaseEventData> { }
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+        public List<Entry> triggers = new List<Entry>();
+        void Execute(EventTriggerType id, BaseEventData eventData) { foreach (var entry in triggers.Where(e => e.eventID == id)) entry.callback.Invoke(eventData); }
+        public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+        public virtual void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
+    }
 
     public static class ExecuteEvents
     {

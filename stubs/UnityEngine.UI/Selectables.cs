@@ -41,7 +41,7 @@ namespace UnityEngine.UI
         public virtual void OnPointerClick(PointerEventData eventData) { if (Clickable(eventData)) isOn = !isOn; }
     }
 
-    public class Slider : Selectable
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
         public class SliderEvent : UnityEvent<float> { }
         float _minValue, _maxValue = 1f, _value;
@@ -57,6 +57,15 @@ namespace UnityEngine.UI
             if (v == _value) return;
             _value = v;
             onValueChanged.Invoke(v);
+        }
+        public virtual void OnPointerDown(PointerEventData eventData) { if (Clickable(eventData)) MoveTo(eventData.position); }
+        public virtual void OnDrag(PointerEventData eventData) { if (Clickable(eventData)) MoveTo(eventData.position); }
+        /// <summary>The pointer's place along the slider's width, from left to right, sets the value (the canvas's
+        /// points are the screen's).</summary>
+        void MoveTo(Vector2 screen)
+        {
+            var rect = (RectTransform)transform;
+            value = Mathf.Lerp(_minValue, _maxValue, Mathf.InverseLerp(rect.rect.xMin, rect.rect.xMax, rect.InverseTransformPoint(screen).x));
         }
     }
 

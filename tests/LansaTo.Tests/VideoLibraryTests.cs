@@ -330,12 +330,22 @@ namespace LansaTo.Tests
             EngineHost.Step();
             Assert.False(Obj("Play").activeSelf || Obj("Progress").activeSelf || Obj("BackButton").activeSelf || Obj("Next").GetComponent<Image>().enabled);
             Gms.IsEnabledBabyMode = false;
-
-            Obj("Progress").GetComponent<Slider>().value = 0.5f;
-            TestApp.Find<VideoPlayerInterfaceController>().OnSliderMoved();
-            Assert.Equal(2, vp.time, 3);
             EngineHost.Step();
+
+            // A finger on the bar, dragged to its middle: the video waits at 2 s of 4 while the finger is down, and plays on
+            // from there when it is lifted.
+            var bar = Obj("Progress");
+            var finger = new PointerEventData(EventSystem.current) { position = bar.transform.position + new Vector3(-40, 0) };
+            Input.SetTouches(new Touch { position = finger.position });
+            ExecuteEvents.Execute(bar, finger, ExecuteEvents.pointerDownHandler);
+            finger.position = bar.transform.position;
+            ExecuteEvents.Execute(bar, finger, ExecuteEvents.dragHandler);
+            EngineHost.Run(3);
+            Assert.Equal((2, false, 0.5f), (vp.time, vp.isPlaying, bar.GetComponent<Slider>().value));
+            Input.SetTouches();
+            EngineHost.Run(3);
             Assert.True(vp.isPlaying);
+            Assert.InRange(vp.time, 2, 2.1);
 
             Tap(Obj("Next"));
             TestApp.RunUntil(() => TestApp.Find<VideoPlayer>()?.url == Video(1002).VideoFullPath && TestApp.Find<VideoPlayer>().isPlaying);
