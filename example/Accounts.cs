@@ -230,7 +230,7 @@ namespace LansaTo.Example
         {
             var news = new GameObject("NewsCanvas", typeof(Canvas)).AddComponent<NewsCanvasManager>();
             var panel = Obj("Panel", news.transform);
-            var window = Obj("Window", Obj("List", panel.transform, true, typeof(RectTransform)).transform, false, typeof(RectTransform), typeof(Image), typeof(Button));
+            var window = Obj("Window", Obj("List", panel.transform, true, typeof(RectTransform)).transform, false, typeof(RectTransform), typeof(Image), typeof(Button), typeof(NewsItemClick));
             window.AddComponent<NewsWindowManager>().Set("header", Add<TextMeshProUGUI>("Header", window.transform)).Set("subheader", Add<TextMeshProUGUI>("Subheader", window.transform))
                 .Set("content", Add<TextMeshProUGUI>("Content", window.transform)).Set("buttonCommand", window.GetComponent<Button>())
                 .Set("commandImage", Add<Image>("Picture", window.transform));
@@ -256,5 +256,12 @@ namespace LansaTo.Example
             Part("LoginCanvas", "Confirm").GetComponent<Button>().onClick.Invoke();
             return true;
         }
+    }
+
+    /// <summary>The news item prefab's click, on the item and on every copy the list makes: its button calls the item's
+    /// OnClick.</summary>
+    public class NewsItemClick : MonoBehaviour
+    {
+        void Awake() => GetComponent<Button>().onClick.AddListener(GetComponent<NewsWindowManager>().OnClick);
     }
 }

@@ -51,7 +51,9 @@ namespace LansaTo.Tests
             Assert.False(Badge(button, out _));
 
             TestApp.RunUntil(() => PurchaseHandler.Instance.GetItem(SubscriptionOption.Monthly) != null);
-            Windows[1].OnClick();
+            VideoScreens.Tap(Windows[0].gameObject);  // an item without a promo link does nothing
+            Assert.True(news.IsOpen && !NotificationPanelController.Instance.PromotionNotificationIsOpen);
+            VideoScreens.Tap(Windows[1].gameObject);
             Assert.True(NotificationPanelController.Instance.PromotionNotificationIsOpen);
             Assert.False(news.IsOpen);
             Assert.Empty(EngineHost.Exceptions);
