@@ -524,9 +524,8 @@ public class DownloaderManager : Singleton<DownloaderManager>
 
         var actualProgress = 0f;
         var repeatedProgress = 0;
-        // lostConnection is a single field shared by every video coroutine, so starting a new
-        // download clears a stall flag that another running download may have set.
-        lostConnection = false;
+        // Each video coroutine has its own stall flag, so one download's stall does not end another.
+        var lostConnection = false;
 
         while (progress.isDone == false && cancellationToken.IsCancellationRequested == false)
         {
@@ -1015,8 +1014,6 @@ public class DownloaderManager : Singleton<DownloaderManager>
     public System.Action<string> lostConnectionListener;
 
     public Dictionary<Video, IObservable<VideoInfo>> DowwnloadingVideoCache => downloadingVideoCache;
-
-    bool lostConnection;
 
     [Serializable]
     private class IncompleteData

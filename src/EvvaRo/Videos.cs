@@ -148,7 +148,7 @@ namespace EvvaRo
         public Season[] Seasons;
 
         [JsonIgnore]
-        public bool IsSingleSeason => Seasons.Length == 1;
+        public bool IsSingleSeason => Seasons != null && Seasons.Length == 1;
 
         [JsonProperty("color")]
         public SimpleColor ColorData;
@@ -335,11 +335,12 @@ namespace EvvaRo
         {
             get
             {
+                var pathVideo = this.PathVideo;
                 if (this.IsCrypted)
                 {
-                    this.PathVideo += this.HasCryptedVersion;
+                    pathVideo += this.HasCryptedVersion;
                 }
-                this.tempFullPathVideo = this.PathUpdatedPerformed(this.tempFullPathVideo, this.PathVideo);
+                this.tempFullPathVideo = this.PathUpdatedPerformed(this.tempFullPathVideo, pathVideo);
                 return this.tempFullPathVideo;
             }
         }
@@ -394,16 +395,9 @@ namespace EvvaRo
 
         public override int GetHashCode()
         {
-            // Combines Title, both keys and both relative paths by multiply-and-add.
-            // EqualityComparer hashes null strings as 0, and overflow wraps because C# arithmetic
-            // is unchecked by default.
-            var hashCode = -2147215351;
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(Title);
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(KeyImage);
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(KeyVideo);
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(PathImage);
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(PathVideo);
-            return hashCode;
+            // Hashes the resolved local video path that Equals compares, so equal videos hash
+            // alike. EqualityComparer hashes a null string as 0.
+            return EqualityComparer<string>.Default.GetHashCode(VideoFullPath);
         }
 
     }

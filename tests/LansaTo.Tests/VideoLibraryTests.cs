@@ -150,22 +150,40 @@ namespace LansaTo.Tests
             TestApp.RunUntil(() => State(1003) == State.ToPlay);
         }
 
-        [Fact]
-        public void AStalledDownloadIsDroppedWithItsFileAndCanBeRetried()
+        [Theory]
+        [InlineData("")]
+        [InlineData(".enc")]
+        public void AStalledDownloadIsDroppedWithItsFileAndCanBeRetried(string crypted)
         {
             BootToContent();
             OpenSeason(1, 1);
+            Video(1004).HasCryptedVersion = crypted;
             StandInServer.HoldVideos = true;
             Tap(Tile(1004).transform.Find("Tap").gameObject);
             TestApp.RunUntil(() => File.Exists(Video(1004).VideoFullPath));
+            EngineHost.RunFor(5);
+            DownloaderManager.Instance.StartDownloadVideoObserver(Video(1001), new UniRx.ScheduledNotifier<float>(), null, null);
             TestApp.RunUntil(() => Popup == L10N.Get("downloadLostConnection_message"));
             Assert.Equal(State.ToDownload, State(1004));
             Assert.False(Video(1004).IsDownloading() || File.Exists(Video(1004).VideoFullPath));
 
+            // The download started later was not stalled: it ends whole.
             StandInServer.HoldVideos = false;
+            TestApp.RunUntil(() => !Video(1001).IsDownloading());
+            Assert.True(File.Exists(Video(1001).VideoFullPath));
             Tap(Tile(1004).transform.Find("Tap").gameObject);
             TestApp.RunUntil(() => State(1004) == State.ToPlay);
+            Assert.Equal(new HttpClient().GetByteArrayAsync(Video(1004).UrlVideo).Result, File.ReadAllBytes(Video(1004).VideoFullPath));
             Assert.Empty(EngineHost.Exceptions);
+        }
+
+        [Fact]
+        public void VideosOfOneFileAreOneAndACartoonWithoutSeasonsIsNotSingleSeason()
+        {
+            var videos = new[] { "a", "b" }.Select(title => new EvvaRo.Video { Title = title, PathVideo = "ep.mp4", HasCryptedVersion = ".enc" }).ToList();
+            Assert.Single(videos.Distinct());
+            Assert.All(videos, video => Assert.Equal("ep.mp4", video.PathVideo));
+            Assert.False(EvvaRo.Content.FromJson("{\"cartoons\":[{\"id\":1}]}").Cartoons[0].IsSingleSeason);
         }
 
         [Fact]
