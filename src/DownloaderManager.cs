@@ -455,10 +455,6 @@ public class DownloaderManager : Singleton<DownloaderManager>
 
             observer.OnCompleted();
 
-            // The texture is destroyed right after OnNext, so subscribers must copy or use it
-            // synchronously during OnNext.
-            UnityEngine.Object.Destroy(texture);
-
             fileData = null;
             texture = null;
 

@@ -244,6 +244,18 @@ namespace LansaTo.Tests
             Load();
         }
 
+        [Fact]
+        public void ADownloadedThumbnailIsHandedOverUsable()
+        {
+            Texture2D texture = null;
+            System.ObservableExtensions.Subscribe(DownloaderManager.StartDownloadImageObserver(
+                StandInServer.BaseUrl + "images/lago-t1-e1.png", "lago-t1-e1.png"), info => texture = info.texture);
+            TestApp.RunUntil(() => texture != null);
+            EngineHost.Run(5);
+            Assert.True(texture != null && texture.width == 32);
+            Assert.True(File.Exists(PathUtil.Instance.GetDocumentFilePath("lago-t1-e1.png")));
+        }
+
         static int ActiveTiles => UnityEngine.Object.FindObjectsOfType<VideoThumbnailHandler>().Count(t => t.gameObject.activeInHierarchy);
 
         [Fact]
