@@ -48,7 +48,7 @@ public class DownloadImage : MonoBehaviour
         Debug.LogFormat("Start load: {0}", uri);
 
         //www/request init
-        www = UnityWebRequestTexture.GetTexture(uri.AbsoluteUri, true);
+        www = UnityWebRequestTexture.GetTexture(uri.AbsoluteUri, false);
 
         // Send the request and wait for the desired response.
         var progress = www.Send();

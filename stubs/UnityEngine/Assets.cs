@@ -24,6 +24,7 @@ namespace UnityEngine
     public partial class Texture2D : Texture
     {
         byte[] _encoded;
+        bool _nonReadable;
         public TextureFormat format { get; }
         /// <summary>A blank 64x64 texture, as an asset bundle or Resources gives a Texture2D placeholder.</summary>
         Texture2D() : this(64, 64) { }
@@ -53,13 +54,14 @@ namespace UnityEngine
             }
             else return false;
             _encoded = data;
+            _nonReadable = markNonReadable;
             return true;
         }
         public bool LoadRawTextureData(byte[] data) { _encoded = null; return true; }
         static int BigEndian(byte[] d, int o) => d[o] << 24 | d[o + 1] << 16 | d[o + 2] << 8 | d[o + 3];
 
-        /// <summary>The loaded image's bytes, or a blank PNG of this size.</summary>
-        public byte[] EncodeToPNG() => _encoded != null && _encoded[0] == 0x89 ? _encoded : BlankPng(Math.Max(1, width), Math.Max(1, height));
+        /// <summary>The loaded image's bytes, or a blank PNG of this size; a texture loaded non-readable throws, as the engine does.</summary>
+        public byte[] EncodeToPNG() => _nonReadable ? throw new ArgumentException($"Texture '{name}' is not readable.") : _encoded != null && _encoded[0] == 0x89 ? _encoded : BlankPng(Math.Max(1, width), Math.Max(1, height));
         public byte[] EncodeToJPG() => EncodeToPNG();
         public byte[] GetRawTextureData() => new byte[width * height * 4];
         public void SetPixel(int x, int y, Color color) { }
