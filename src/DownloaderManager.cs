@@ -17,6 +17,7 @@ public class DownloaderManager : Singleton<DownloaderManager>
 {
     public List<string> CurrentDownloads { get; private set; }
     List<string> dynamicBundlesToDownload;
+    IEnumerator manifestWrite;
     protected override void Awake()
     {
         base.Awake();
@@ -55,6 +56,10 @@ public class DownloaderManager : Singleton<DownloaderManager>
                         dummy =>
                         {
                             Debug.LogFormat("#DOWNLOADER# Success downloading '{0}'", bundle.Key);
+                            if (dynamicBundlesToDownload.Remove(bundle.Key) && dynamicBundlesToDownload.Count == 0)
+                            {
+                                StartCoroutine(manifestWrite);
+                            }
                             onSuccess?.Invoke(bundle.Url);
                         }
                     );
@@ -250,11 +255,11 @@ public class DownloaderManager : Singleton<DownloaderManager>
                         }
                     }
 
-                    // The new manifest is saved only when something changed, so the local copy
-                    // stays at the last state that triggered downloads.
+                    // The new manifest is saved only when something changed, and only once every
+                    // bundle it marks outdated is downloaded, so a failed one stays outdated.
                     if (dynamicBundlesToDownload.Count > 0)
                     {
-                        StartCoroutine(WriteBytesToFileCo(localManifestPath, Encoding.UTF8.GetBytes(text), false));
+                        manifestWrite = WriteBytesToFileCo(localManifestPath, Encoding.UTF8.GetBytes(text), false);
                     }
 
                     onSuccess?.Invoke();

@@ -34,6 +34,9 @@ namespace StandIn
         /// <summary>While true a video reply sends half its bytes, then waits until it is false again, as a stalled connection does.</summary>
         public static bool HoldVideos { get; set; }
 
+        /// <summary>A bundle key whose download answers 503, as a failed transfer does.</summary>
+        public static string FailingBundle { get; set; }
+
         /// <summary>"http://127.0.0.1:&lt;port&gt;/" of the last server started.</summary>
         public static string BaseUrl { get; private set; }
 
@@ -69,6 +72,7 @@ namespace StandIn
             Requests.Clear();
             Online = true;
             HoldVideos = false;
+            FailingBundle = null;
         }
 
         /// <summary>Every id token issued so far answers 401 until token/refresh issues a new one.</summary>
@@ -85,7 +89,7 @@ namespace StandIn
                 string path = Path.Combine(Data.Folder, "languages", Path.GetFileName(name) + ".json");
                 return File.Exists(path) ? Results.Text(File.ReadAllText(path), "application/json", Encoding.UTF8) : Results.NotFound();
             });
-            app.MapGet("bundles/{key}", (string key) =>
+            app.MapGet("bundles/{key}", (string key) => key == FailingBundle ? Results.StatusCode(503) :
                 Catalogue.Bundle(key) is string text ? Results.Text(text, "text/plain", Encoding.UTF8) : Results.NotFound());
             app.MapGet("images/{file}", (string file) =>
                 Catalogue.Image(file) is byte[] png ? Results.Bytes(png, "image/png") : Results.NotFound());

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using LansaTo.Core;
 using LansaTo.Example;
 using LansaToCrypto;
@@ -37,6 +38,28 @@ namespace LansaTo.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("CONTENT_CACHED"));
             Assert.NotEqual("erasedContent_message", L10N.Get("erasedContent_message"));
             Assert.Empty(EngineHost.Exceptions);
+        }
+
+        [Fact]
+        public void ABundleWhoseUpdateFailedIsFetchedAtTheNextStart()
+        {
+            Assert.Equal(0, BootApp());
+            TestApp.RunUntil(() => ContentPatcher.Instance.IsReady);
+            EngineHost.Run(10);
+            // "lago-t1-thumbnails" as an older build left it: older bytes under an older hash.
+            File.WriteAllText(Document("lago-t1-thumbnails"), "old\n");
+            var manifest = File.ReadAllText(Document("bundles-manifest"));
+            File.WriteAllText(Document("bundles-manifest"), Regex.Replace(manifest, "(\"lago-t1-thumbnails\",\"hash\":\")\\w+", "${1}0"));
+
+            EngineHost.Reset();
+            StandInServer.FailingBundle = "lago-t1-thumbnails";
+            Assert.Equal(1, BootApp());
+
+            EngineHost.Reset();
+            StandInServer.FailingBundle = null;
+            Assert.Equal(0, BootApp());
+            TestApp.RunUntil(() => ContentPatcher.Instance.IsReady);
+            Assert.NotEqual("old\n", File.ReadAllText(Document("lago-t1-thumbnails")));
         }
 
         [Fact]
