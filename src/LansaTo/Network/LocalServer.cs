@@ -296,7 +296,7 @@ namespace LansaTo.Network
 					try
 					{
 						context.Response.StatusCode = (int)HttpStatusCode.OK;
-						context.Response.ContentType = "video / mp4";
+						context.Response.ContentType = "video/mp4";
 						// If SaveBytes has not run, _videoArray is null and reading Length throws;
 						// the catch then answers 500.
 						context.Response.ContentLength64 = _videoArray.Length;
