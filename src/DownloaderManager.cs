@@ -17,6 +17,7 @@ public class DownloaderManager : Singleton<DownloaderManager>
 {
     public List<string> CurrentDownloads { get; private set; }
     List<string> dynamicBundlesToDownload;
+    IEnumerator manifestWrite;
     protected override void Awake()
     {
         base.Awake();
@@ -55,6 +56,10 @@ public class DownloaderManager : Singleton<DownloaderManager>
                         dummy =>
                         {
                             Debug.LogFormat("#DOWNLOADER# Success downloading '{0}'", bundle.Key);
+                            if (dynamicBundlesToDownload.Remove(bundle.Key) && dynamicBundlesToDownload.Count == 0)
+                            {
+                                StartCoroutine(manifestWrite);
+                            }
                             onSuccess?.Invoke(bundle.Url);
                         }
                     );
@@ -250,11 +255,11 @@ public class DownloaderManager : Singleton<DownloaderManager>
                         }
                     }
 
-                    // The new manifest is saved only when something changed, so the local copy
-                    // stays at the last state that triggered downloads.
+                    // The new manifest is saved only when something changed, and only once every
+                    // bundle it marks outdated is downloaded, so a failed one stays outdated.
                     if (dynamicBundlesToDownload.Count > 0)
                     {
-                        StartCoroutine(WriteBytesToFileCo(localManifestPath, Encoding.UTF8.GetBytes(text), false));
+                        manifestWrite = WriteBytesToFileCo(localManifestPath, Encoding.UTF8.GetBytes(text), false);
                     }
 
                     onSuccess?.Invoke();
@@ -455,10 +460,6 @@ public class DownloaderManager : Singleton<DownloaderManager>
 
             observer.OnCompleted();
 
-            // The texture is destroyed right after OnNext, so subscribers must copy or use it
-            // synchronously during OnNext.
-            UnityEngine.Object.Destroy(texture);
-
             fileData = null;
             texture = null;
 
@@ -524,9 +525,8 @@ public class DownloaderManager : Singleton<DownloaderManager>
 
         var actualProgress = 0f;
         var repeatedProgress = 0;
-        // lostConnection is a single field shared by every video coroutine, so starting a new
-        // download clears a stall flag that another running download may have set.
-        lostConnection = false;
+        // Each video coroutine has its own stall flag, so one download's stall does not end another.
+        var lostConnection = false;
 
         while (progress.isDone == false && cancellationToken.IsCancellationRequested == false)
         {
@@ -1015,8 +1015,6 @@ public class DownloaderManager : Singleton<DownloaderManager>
     public System.Action<string> lostConnectionListener;
 
     public Dictionary<Video, IObservable<VideoInfo>> DowwnloadingVideoCache => downloadingVideoCache;
-
-    bool lostConnection;
 
     [Serializable]
     private class IncompleteData
