@@ -186,7 +186,6 @@ public class CabinButton : MonoBehaviour {
 		} else {
 			Debug.LogWarning ("spritePersona is NULL");
 			_posSprite = -1;
-			cartoonSprite.sprite = null;
 		}
 	}
 

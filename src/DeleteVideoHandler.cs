@@ -163,8 +163,9 @@ public class DeleteVideoHandler : MonoBehaviour
             return;
         }
         
-        // First tilts to 3 degrees, then swings between -3 and 3 forever; the stored tween is
-        // replaced so StopDeleteAnimation can kill the loop.
+        // First tilts to 3 degrees, then swings between -3 and 3 forever; a running wobble is
+        // killed and the stored tween replaced, so StopDeleteAnimation can kill the loop.
+        _deleteAnimation?.Kill();
         _deleteAnimation = transform.DORotate(new Vector3(0, 0, 3f), ROTATE_TWEEN_SPEED).SetEase(Ease.InOutSine).SetSpeedBased()
             .OnComplete(() =>
             {

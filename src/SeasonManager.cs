@@ -155,10 +155,15 @@ public class SeasonManager : ThumbnailScreenManager
 	{
 		_seasonsList = GameManagerSingleton.Instance.CartoonsList.CurrentCartoon.Seasons.ToList();
 
-		// When the list is empty, thumbnails are created only after ContentLoader finishes.
+		// When the list is empty, thumbnails are created only after ContentLoader finishes, from
+		// the seasons it loaded.
 		if (_seasonsList.Count == 0)
 		{
-			ContentLoader.LoadContent(() => CreateThumbnails(_seasonsList.Count));
+			ContentLoader.LoadContent(() =>
+			{
+				_seasonsList = GameManagerSingleton.Instance.CartoonsList.CurrentCartoon.Seasons.ToList();
+				CreateThumbnails(_seasonsList.Count);
+			});
 		}
 		else
 		{
@@ -258,18 +263,18 @@ public class SeasonManager : ThumbnailScreenManager
 
 	private void OnGenerateColumnLeftHandler(SeasonThumbnailHandler[] thumbnails)
 	{
-		// With 3 columns recreated, left-hand columns get seasons 6 and 7. Both slots stay
-		// visible, and they keep their old SeasonInfo when the pair runs past the end.
+		// With 3 columns recreated, left-hand columns get seasons 6 and 7. Slots past the end are
+		// hidden.
 		int start = _infiniteScrollManager.ColumnsRecreated * 2;
 
-		thumbnails[0].gameObject.SetActive(true);
-		thumbnails[1].gameObject.SetActive(true);
+		thumbnails[0].gameObject.SetActive(start < _seasonsList.Count);
+		thumbnails[1].gameObject.SetActive(start + 1 < _seasonsList.Count);
+
+		if (start < _seasonsList.Count)
+			thumbnails[0].SeasonInfo = _seasonsList[start];
 
 		if (start + 1 < _seasonsList.Count)
-		{
-			thumbnails[0].SeasonInfo = _seasonsList[start];
 			thumbnails[1].SeasonInfo = _seasonsList[start + 1];
-		}
 
 		SetThumbnailImages();
 	}

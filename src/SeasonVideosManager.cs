@@ -148,9 +148,13 @@ public class SeasonVideosManager : ThumbnailScreenManager
         {
             Season season = Singleton<GameManagerSingleton>.Instance.CartoonsList.CurrentSeason;
             // season is captured before the async load. The section image is set only if a season
-            // existed at that moment.
+            // existed at that moment, and nothing is set once the user has left that season.
             Singleton<DynamicContentCache>.Instance.LoadAllThumbnailsFromSeason(cartoonsList.CurrentSeason, response =>
             {
+                if (season != cartoonsList.CurrentSeason)
+                {
+                    return;
+                }
                 spritesDictionary = response;
                 if (sectionSprite != null && season != null)
                 {
@@ -203,14 +207,20 @@ public class SeasonVideosManager : ThumbnailScreenManager
     protected override void SetTarget()
     {
         // The scroll is sized before thumbnails are filled. When the list is empty, content is
-        // loaded first and thumbnails are created in the callback.
+        // loaded first; the callback reads the list again, resizes the scroll and creates the
+        // thumbnails.
         _videosList = onlyLoadExistingVideos ? Singleton<GameManagerSingleton>.Instance.Playlist.ExistingVideos : Singleton<GameManagerSingleton>.Instance.Playlist.CurrentVideos;
         StartInfiniteScroll();
 
         if (_videosList.Count == 0)
         {
             Debug.Log("#LIBRARY# LOAD CONTENT");
-            ContentLoader.LoadContent(() => CreateThumbnails(), null);
+            ContentLoader.LoadContent(() =>
+            {
+                _videosList = onlyLoadExistingVideos ? Singleton<GameManagerSingleton>.Instance.Playlist.ExistingVideos : Singleton<GameManagerSingleton>.Instance.Playlist.CurrentVideos;
+                UpdateInfiniteScroll();
+                CreateThumbnails();
+            }, null);
         }
         else
         {

@@ -227,7 +227,17 @@ public class VideoThumbnailHandler : ThumbnailHandler
     {
         inAppPurchase = Singleton<PurchaseHandler>.Instance;
         // Any subscription change re-evaluates buy versus download versus play.
-        inAppPurchase.onSubscriptionChange += () => UpdateImageStatus(false);
+        inAppPurchase.onSubscriptionChange += OnSubscriptionChange;
+    }
+
+    private void OnSubscriptionChange() => UpdateImageStatus(false);
+
+    private void OnDestroy()
+    {
+        if (inAppPurchase != null)
+        {
+            inAppPurchase.onSubscriptionChange -= OnSubscriptionChange;
+        }
     }
 
 
@@ -397,11 +407,11 @@ public class VideoThumbnailHandler : ThumbnailHandler
                                      Singleton<GameManagerSingleton>.Instance.User.PremiumAccount;
 
                 // On disk means play; otherwise pay-per-view without premium means buy, else
-                // download.
+                // downloading while the downloader holds the video, else download.
                 stateFrame.ChangeTo(!isExist
                                         ? VideoIsPayPerView && !premiumAccount
                                             ? ControlStateButtons.StateVideo.ToBuy
-                                            : stateFrame.CurrentState == ControlStateButtons.StateVideo.ToDownloading
+                                            : Singleton<DownloaderManager>.Instance.IsVideoDownloading(video)
                                                 ? ControlStateButtons.StateVideo.ToDownloading
                                                 : ControlStateButtons.StateVideo.ToDownload
                                         : ControlStateButtons.StateVideo.ToPlay);

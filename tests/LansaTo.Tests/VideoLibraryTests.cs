@@ -79,6 +79,36 @@ namespace LansaTo.Tests
         }
 
         [Fact]
+        public void ACartoonWithoutSeasonsYetShowsThemOnceTheContentIsLoaded()
+        {
+            BootToContent();
+            var cartoons = Gms.CartoonsList.Cartoons;
+            var lago = cartoons.First(c => c.Id == 1);
+            cartoons[cartoons.IndexOf(lago)] = new EvvaRo.Cartoon { Id = 1, Title = lago.Title, AssetBundle = lago.AssetBundle, SectionImage = lago.SectionImage, Seasons = new EvvaRo.Season[0] };
+            Open(() => SceneNavigation.Instance.GoToVideos(1), "Videos");
+            var seasons = TestApp.Find<SeasonManager>();
+            TestApp.RunUntil(() => seasons.Thumbnails[1].ImageThumb.sprite != null);
+            Assert.Equal(new[] { "lago-t1", "lago-t2" }, seasons.Thumbnails.Take(2).Select(t => t.SeasonInfo.Key));
+            Assert.True(seasons.Thumbnails[1].gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void BackBeforeTheSeasonsThumbnailsLoadLeavesThemUnset()
+        {
+            BootToContent();
+            Open(() => SceneNavigation.Instance.GoToVideos(1), "Videos");
+            var seasons = TestApp.Find<SeasonManager>();
+            TestApp.RunUntil(() => seasons.Thumbnails[0].SeasonInfo != null);
+            Tap(seasons.Thumbnails[0].gameObject);
+            Input.SetKey(KeyCode.Escape, true);
+            EngineHost.Step();
+            Input.SetKey(KeyCode.Escape, false);
+            EngineHost.Run(10);
+            Assert.True(Obj("SeasonsCanvas").activeSelf);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+
+        [Fact]
         public void PaidVideoWithoutPremiumShowsBuyAndOpensTheOffer()
         {
             BootToContent();
@@ -298,6 +328,43 @@ namespace LansaTo.Tests
             Tap(Tile(1004).transform.Find("Delete").gameObject);
             confirm.onClick.Invoke();
             TestApp.RunUntil(() => TestApp.ActiveScene == "Main");
+        }
+
+        [Fact]
+        public void TheLibraryOpenedBeforeThePlaylistLoadsShowsTheDownloadsInItsScroll()
+        {
+            BootToContent();
+            Download(1001, 1004);
+            Gms.Playlist.VideosClear();
+            Open(SceneNavigation.Instance.GoToVideoLibrary, "VideosLibrary");
+            TestApp.RunUntil(() => Thumb(1004) != null);
+            Assert.Equal(2, ActiveTiles);
+            Assert.Equal(400, Obj("VideoScroll").GetComponent<ScrollRect>().content.sizeDelta.x);
+        }
+
+        [Fact]
+        public void DeleteModeRaisedTwiceStopsWobblingWhenLeft()
+        {
+            BootToContent();
+            Download(1001);
+            Open(SceneNavigation.Instance.GoToVideoLibrary, "VideosLibrary");
+            var manager = TestApp.Find<DeleteVideoManager>();
+            manager.EnableDelete();
+            EngineHost.RunFor(0.1f);
+            manager.EnableDelete();
+            manager.DisableDelete();
+            EngineHost.RunFor(2);
+            Assert.Equal(0, Tile(1001).transform.localEulerAngles.z, 3);
+        }
+
+        [Fact]
+        public void LeftThumbnailsNoLongerListenForSubscriptionChanges()
+        {
+            BootToContent();
+            OpenSeason(1, 0);
+            Open(SceneNavigation.Instance.GoToMain, "Main");
+            var listeners = typeof(PurchaseHandler).GetField("onSubscriptionChange", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Assert.Null(listeners.GetValue(PurchaseHandler.Instance));
         }
 
         [Fact]

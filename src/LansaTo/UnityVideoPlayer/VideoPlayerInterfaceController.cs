@@ -258,15 +258,15 @@ namespace LansaTo.UnityVideoPlayer
 			else
 			{
 				UpdateGraphics();
-				// Re-enables a navigation button only if its cached video exists and the button is
-				// currently off.
-				if (_nextVideo != null && !_nextClipButtonImage.enabled && _nextVideo.VideoExists())
+				// Re-enables a navigation button only if its cached video exists, is not still
+				// downloading and the button is currently off.
+				if (_nextVideo != null && !_nextClipButtonImage.enabled && _nextVideo.VideoExists() && !_nextVideo.IsDownloading())
 				{
 					_nextClipButtonComponent.enabled = true;
 					_nextClipButtonImage.enabled = true;
 				}
 
-				if (_previousVideo != null && !_previousClipButtonImage.enabled && _previousVideo.VideoExists())
+				if (_previousVideo != null && !_previousClipButtonImage.enabled && _previousVideo.VideoExists() && !_previousVideo.IsDownloading())
 				{
 					_previousClipButtonComponent.enabled = true;
 					_previousClipButtonImage.enabled = true;

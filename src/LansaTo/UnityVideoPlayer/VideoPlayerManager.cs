@@ -260,9 +260,8 @@ namespace LansaTo.UnityVideoPlayer
 			{
 				if (Looping)
 				{
-					// In single-video mode, looping replays the video that VideoAnalytics.Instance
-					// holds.
-					GameManagerSingleton.Instance.Playlist.Play(VideoAnalytics.Instance.Video, true);
+					// In single-video mode, looping replays the playing video.
+					GameManagerSingleton.Instance.Playlist.Play(GameManagerSingleton.Instance.Playlist.PlayingVideo, true);
 					return;
 				}
 				else if (Looping == false)
