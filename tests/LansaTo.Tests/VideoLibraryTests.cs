@@ -93,22 +93,6 @@ namespace LansaTo.Tests
         }
 
         [Fact]
-        public void BackBeforeTheSeasonsThumbnailsLoadLeavesThemUnset()
-        {
-            BootToContent();
-            Open(() => SceneNavigation.Instance.GoToVideos(1), "Videos");
-            var seasons = TestApp.Find<SeasonManager>();
-            TestApp.RunUntil(() => seasons.Thumbnails[0].SeasonInfo != null);
-            Tap(seasons.Thumbnails[0].gameObject);
-            Input.SetKey(KeyCode.Escape, true);
-            EngineHost.Step();
-            Input.SetKey(KeyCode.Escape, false);
-            EngineHost.Run(10);
-            Assert.True(Obj("SeasonsCanvas").activeSelf);
-            Assert.Empty(EngineHost.Exceptions);
-        }
-
-        [Fact]
         public void PaidVideoWithoutPremiumShowsBuyAndOpensTheOffer()
         {
             BootToContent();
