@@ -53,6 +53,36 @@ namespace LansaTo.Tests
         }
 
         [Fact]
+        public void AnUpdateRemovesTheFilesOfASeasonWhoseVersionChanged()
+        {
+            Assert.Equal(0, BootApp());
+            TestApp.RunUntil(() => ContentPatcher.Instance.IsReady);
+            var saved = DataJsonUtil.LoadGameData();
+            saved.Cartoons[0].Seasons[0].Version--;
+            DataJsonUtil.SaveGameData(saved);
+            var stale = Document(saved.Cartoons[0].Seasons[0].Thumbnail);
+            Directory.CreateDirectory(Path.GetDirectoryName(stale));
+            File.WriteAllText(stale, "");
+
+            EngineHost.Reset();
+            Assert.Equal(0, BootApp());
+            TestApp.RunUntil(() => ContentPatcher.Instance.IsReady);
+            Assert.False(File.Exists(stale));
+        }
+
+        [Fact]
+        public void ASceneWithoutBundlesLetsTheUpdateFinish()
+        {
+            Assert.Equal(0, BootApp());
+            TestApp.RunUntil(() => ContentPatcher.Instance.IsReady);
+            var finished = false;
+            ContentPatcher.Instance.Finished += () => finished = true;
+            App.Instance.Scenes.ScenesList.Add(new EvvaRo.Scene { Name = "Empty" });
+            ContentPatcher.Instance.Connect();
+            TestApp.RunUntil(() => finished, 5000);
+        }
+
+        [Fact]
         public void OfflineWithoutACacheShowsNoInternetAndRetries()
         {
             StandInServer.Online = false;

@@ -32,6 +32,7 @@ namespace LansaTo.Core
         private AppConfig _cachedConfig;
         private GetContentResponse _cachedContentResponse;
         private VerifiedContent _cachedVerifiedContent;
+        private Content _localContent;
 
         private PromiseTimer _promiseTimer = new PromiseTimer();
 
@@ -271,6 +272,7 @@ namespace LansaTo.Core
 
                         try
                         {
+                            _localContent = DataJsonUtil.LoadGameData();
                             DataJsonUtil.SaveGameData(content);
                         }
                         catch (Exception e)
@@ -314,7 +316,7 @@ namespace LansaTo.Core
                 return;
             }
 
-            Content localContent = DataJsonUtil.LoadGameData();
+            Content localContent = _localContent;
             AssetBundleData cartoonsMenu = getContentResponse.Content.AssetBundle;
             AssetBundleData bundlesManifest = getContentResponse.Content.AssetBundleManifest;
 
@@ -375,7 +377,7 @@ namespace LansaTo.Core
             if (Singleton<InternetChecker>.Instance.IsOnline)
             {
                 _currentStepCurrentIteration = 0;
-                _currentStepTotalIterations = scene.ScenesList.Count;
+                _currentStepTotalIterations = scene.ScenesList.Sum(sceneData => sceneData.Bundles.Count);
 
                 bool stopCoroutine = false;
 
@@ -416,7 +418,7 @@ namespace LansaTo.Core
                     }
                 }
 
-                while (_currentStepCurrentIteration < _currentStepTotalIterations)
+                while (_currentStepCurrentIteration < _currentStepTotalIterations && !stopCoroutine)
                 {
                     yield return 0;
                 }
@@ -518,7 +520,7 @@ namespace LansaTo.Core
                     }
                 }
 
-                while (_currentStepCurrentIteration < _currentStepTotalIterations)
+                while (_currentStepCurrentIteration < _currentStepTotalIterations && !stopCoroutine)
                 {
                     yield return 0;
                 }
