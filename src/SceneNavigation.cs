@@ -286,11 +286,12 @@ public class SceneNavigation : Singleton<SceneNavigation>
 			if (File.Exists(PathUtil.Instance.GetDocumentFilePath(sceneAssetBundle, true)))
 			{
 				Debug.Log("#SCENE-NAVIGATION# Scene: " + scene + " HAVE LOCAL FILE");
-				// Switches the source for this load and later ones to the documents folder.
+				// Switches the source for this load to the documents folder.
 				UpdateSourceURL(true);
 			}
 			else
 			{
+				UpdateSourceURL(false);
 				sceneAssetBundle = string.Format(ASSET_BUNDLE_STRING_MODEL, sceneAsset.ToLower());
 				Debug.Log("#SCENE-NAVIGATION# Scene: " + scene + " DON'T HAVE LOCAL FILE");
 			}
@@ -317,7 +318,7 @@ public class SceneNavigation : Singleton<SceneNavigation>
 		Debug.LogFormat("#SCENE-NAVIGATION# Initializing LevelAsync, bundle: {0} , scene: {1}", sceneAssetBundle, sceneAsset);
 		// Load level from assetBundle.
 
-		if (_stackedScenes.Contains(sceneAsset))
+		if (_stackedScenes.Contains(sceneAsset) && UnityEngine.SceneManagement.SceneManager.GetSceneByName(sceneAsset).isLoaded)
 		{
 			Debug.LogFormat("#SCENE-NAVIGATION# Scene was stacked, reloading. , bundle: {0} , scene: {1}", sceneAssetBundle, sceneAsset);
 			// Becoming active fires SceneChangedHandler, which hides the other scenes; the loop
@@ -443,11 +444,11 @@ public class SceneNavigation : Singleton<SceneNavigation>
 				}
 			}
 
+			// The scene active before the load starts is stored as the previous screen, unless its
+			// name is in ScenesToBeIgnoredAsLastScene; a stacked scene is re-activated at once.
+			var activeScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene();
 			StartCoroutine(AssetBundleSetup(sceneToGo, isAdditive));
 
-			var activeScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene();
-			// The scene active when this line runs is stored as the previous screen, unless its
-			// name is in ScenesToBeIgnoredAsLastScene.
 			if (ScenesToBeIgnoredAsLastScene.TrueForAll(delegate (string ignored) { return activeScene.name != ignored; }))
 			{
 				LastLoadedScene = activeScene.name;
@@ -490,10 +491,10 @@ public class SceneNavigation : Singleton<SceneNavigation>
 
 	/// <summary>
 	/// Moves sceneAsset to the front of the list, dropping any earlier copy so there are no
-	/// duplicates. Above two entries, the oldest is unloaded as scene and bundle and removed,
-	/// unless it is in ScenesToNeverUnload, and unused assets are released. Example: [Videos,
-	/// Games] plus Settings gives [Settings, Videos, Games]; Games is unloaded, leaving [Settings,
-	/// Videos]. If the tail were Main, it would stay and the list would keep three entries.
+	/// duplicates. Above two entries, the oldest not in ScenesToNeverUnload is unloaded as scene
+	/// and bundle and removed, and unused assets are released. Example: [Videos, Games] plus
+	/// Settings gives [Settings, Videos, Games]; Games is unloaded, leaving [Settings, Videos].
+	/// With Main at the tail, [Settings, Videos, Main] drops Videos, leaving [Settings, Main].
 	/// </summary>
 	private void ManageStack(List<string> stackToManage, string sceneAsset)
 	{
@@ -505,7 +506,7 @@ public class SceneNavigation : Singleton<SceneNavigation>
 
 		if (stackToManage.Count > 2)
 		{
-			var toBeRemoved = stackToManage.Last();
+			var toBeRemoved = stackToManage.LastOrDefault(scene => !ScenesToNeverUnload.Contains(scene));
 			if (!string.IsNullOrEmpty(toBeRemoved) && !ScenesToNeverUnload.Contains(toBeRemoved))
 			{
 				Debug.LogFormat("#SCENE-NAVIGATION# Request to Unload AssetBundle {0}", toBeRemoved);

@@ -70,6 +70,7 @@ namespace LansaTo.Tests
             Assert.True(Nav.SceneParameters["alternative"]);
 
             ShellApp.Navigate(() => Nav.GoToGames(), "Games");
+            Assert.DoesNotContain(AssetBundle.GetAllLoadedAssetBundles(), b => b.name == "videos-scene");
             ShellApp.Navigate(() => Nav.GoToMain(), "Main");
             Assert.False(Nav.SceneParameters["alternative"]);
             Assert.Contains(AssetBundle.GetAllLoadedAssetBundles(), b => b.name == "main-scene");
@@ -81,8 +82,13 @@ namespace LansaTo.Tests
             Assert.Equal("Main", TestApp.ActiveScene);
             ShellApp.Navigate(() => Nav.GoTo("Settings", null, true), "Settings");
             Assert.DoesNotContain(SceneManager.GetSceneByName("Main").GetRootGameObjects(), root => root.activeSelf);
+            Assert.Equal("Main", GameManagerSingleton.Instance.LastLoadedScene);
 
             ShellApp.Navigate(() => Nav.GoToConditional(), "Main");
+            Nav.GoTo("Settings", null, true);
+            TestApp.RunUntil(() => SceneManager.GetSceneByName("Settings").isLoaded);
+            EngineHost.RunFor(0.2f);
+            ShellApp.Navigate(() => Nav.GoToLoading(), "Loading");
         }
 
         [Fact]
