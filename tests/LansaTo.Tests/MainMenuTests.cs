@@ -63,6 +63,15 @@ namespace LansaTo.Tests
         }
 
         [Fact]
+        public void MenuSpritesNamedForNoCartoonLeaveTheCabinsTheirSprites()
+        {
+            ShellApp.BootToSplash();
+            System.IO.File.AppendAllText(PathUtil.Instance.GetDocumentFilePath("cartoons-menu"), "frame\nshadow\n");
+            ShellApp.Navigate(() => SceneNavigation.Instance.GoToMain(), "Main");
+            Assert.Equal("estrelinhas_menu", Cabin(1).cartoonButton.SpriteRenderer.sprite.name);
+        }
+
+        [Fact]
         public void AsTheWheelTurnsTheCabinBehindTheOneComingIntoViewTakesTheNextCartoon()
         {
             ShellApp.BootToSplash();

@@ -37,7 +37,7 @@ namespace LansaTo.Core
 					string currentName = tempObj.name;
 
 					// The first capture group becomes the key. If the regex has no match, the key
-					// is an empty string, and a second non-matching asset makes Add throw.
+					// is an empty string.
 					currentName = Regex.Match(currentName, regex).Groups[1].Value;
 
 					var index = currentName.IndexOf('_');
@@ -46,9 +46,9 @@ namespace LansaTo.Core
 					{
 						currentName = currentName.Substring(1);
 					}
-					// Add throws ArgumentException on a duplicate key, which stops the loop, and
-					// onSuccess is never called.
-					myDictionary.Add(currentName, tempObj);
+					// A later asset with the same key replaces the earlier one, so the loop
+					// always reaches onSuccess.
+					myDictionary[currentName] = tempObj;
 
 					Debug.LogFormat("#LOADER# Asset added to response: {0}", tempObj);
 				}
