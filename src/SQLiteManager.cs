@@ -2,8 +2,10 @@
  * Gives the app one shared SQLite connection to its user-profile database in private storage. The
  * first read of Instance builds the manager, whose constructor runs Connect and then
  * CreateDBIfNotExists, so the UserForm table is ensured before GetUsers queries it. Connect builds
- * the file path and, when no file exists there, fetches the packaged copy and writes the received
- * bytes to that path. Errors while opening, creating the table or closing are logged, not thrown.
+ * the file path and, when no file exists there, fetches the packaged copy; when it arrives, the
+ * connection (which has already created an empty file) is closed, the received bytes are written to
+ * that path and the connection is opened again on them. Errors while opening, creating the table or
+ * closing are logged, not thrown.
  */
 using System;
 using System.Collections.Generic;
@@ -53,7 +55,10 @@ public class SQLiteManager
             ObservableWWW.GetAndGetBytes("jar:file://" + Application.dataPath + "!/assets/" + _databaseName)
                 .Subscribe(x =>
                {
+                   Close();
                    System.IO.File.WriteAllBytes (_databasePath, x);
+                   Connect(_databaseName);
+                   CreateDBIfNotExists();
                }, ex =>
                {
                    Debug.LogException(ex);
