@@ -49,13 +49,13 @@ public class ClockTimer : MonoBehaviour {
 		if (startClock == true)
 		{
 			// Elapsed time drives both visuals. Example: total 60 with 30 elapsed gives fill 0.5
-			// and a z angle of -30*60/10 = -180; at 60 elapsed that becomes -360, one full turn.
+			// and a z angle of -30*360/60 = -180; at 60 elapsed that becomes -360, one full turn.
 			if (TimeLeft > 0)
 			{
 				TimeLeft -= Time.deltaTime;
 				float thingy = TimerTotal - TimeLeft;
 				timerImage.fillAmount = thingy / TimerTotal;
-				Vector3 updatedPosition = new Vector3(0, 0, -(thingy) * TimerTotal / 10);
+				Vector3 updatedPosition = new Vector3(0, 0, -(thingy) * 360 / TimerTotal);
 				timerPointer.eulerAngles = updatedPosition;
 			}
 			else

@@ -61,6 +61,10 @@ public class SharedGamePartsTests
         EngineHost.RunFor(2f);
         Assert.Equal(1, over);
         Assert.Equal(1f, Object.FindObjectOfType<Image>().fillAmount, 2);
+        // Any total makes one turn: half of thirty seconds is half a turn.
+        ClockTimer.clock.StartClock(true, 30f);
+        EngineHost.RunFor(15f);
+        Assert.Equal(180f, GameObject.Find("Pointer").transform.eulerAngles.z, 0);
 
         CanvasScore.canvas.AddScore(1);
         CanvasScore.canvas.AddScore(2);
