@@ -88,6 +88,7 @@ public class DuckContainer : MonoBehaviour
 	private void CreateQueue(int _level)
     {
 		controllers.Clear();
+		duckControllers.Clear();
 		shapeSpots.Clear();
 
         int speedModifier = 2 * _level;
@@ -99,6 +100,7 @@ public class DuckContainer : MonoBehaviour
         {
             controllers.Add(tempControllers[i].GetComponentInChildren<DuckController>());
         }
+        duckControllers.AddRange(controllers.Where((DuckController controller) => controller.myType == DuckController.Type.Duck));
 
         for (int j = 0; j < duckCount; j++)
         {

@@ -43,7 +43,7 @@ public class ThrowingGamesTests
         }
         void BackInHand() => TestApp.RunUntil(() => balloon.transform.position == spot && balloon.GetComponent<Collider2D>().enabled, 200);
         Assert.Equal("0/7", Points);  // ten in the queue, three of them flowers
-        Assert.False(victory.IsOpen);
+        Assert.False(victory.IsOpen || row.AllShotDown);
 
         // A throw into the sky misses; a flower is no duck.
         Throw(new Vector3(3, -1, 0));
@@ -61,7 +61,7 @@ public class ThrowingGamesTests
             Assert.True(duck.ShotDown && duck.GetComponent<SpriteRenderer>().sprite.name == "duck_shot");
             BackInHand();
         }
-        Assert.True(victory.IsOpen && Time.time < 60);
+        Assert.True(victory.IsOpen && Time.time < 60 && row.AllShotDown);
         Assert.Equal(3, victory.Stars());
         Assert.Null(GameObject.Find("BackButton"));
 
