@@ -66,7 +66,7 @@ public class Block_Script : MonoBehaviour
         _gObjBlockFall = transform.GetChild(1).gameObject;
         _rb = GetComponent<Rigidbody2D>();
         _rb.constraints = RigidbodyConstraints2D.FreezePositionY;
-        _rb.constraints = RigidbodyConstraints2D.FreezePositionX;
+        _rb.constraints |= RigidbodyConstraints2D.FreezePositionX;
         _rendChild0 = _gObjSpriteBlock.GetComponent<Renderer>();
     }
     private void FixedUpdate()
@@ -197,7 +197,7 @@ public class Block_Script : MonoBehaviour
         transform.rotation = Quaternion.Euler(new Vector2(0, 0));
         transform.position = _startPosition;
         _rb.constraints = RigidbodyConstraints2D.FreezePositionY;
-        _rb.constraints = RigidbodyConstraints2D.FreezePositionX;
+        _rb.constraints |= RigidbodyConstraints2D.FreezePositionX;
         transform.SetParent(_anchorBlockTransform);
         GetComponentInChildren<Transform>().localScale = new Vector3(1, 1.52f, 1);
     }
@@ -238,24 +238,26 @@ public class Block_Script : MonoBehaviour
 
         // Expected hierarchy: child 0 holds one sprite whose own child 0 holds another. Its child
         // 1 (the cut-off piece) has the same two-layer setup. Setting SpriteRenderer.size changes
-        // the drawn width in sliced or tiled draw mode.
+        // the drawn width in sliced or tiled draw mode; newSize is in world units, so it is divided
+        // by the sprite's scale.
         SpriteRenderer SpriteSombra = gameObject.transform.GetChild(0).GetComponent<SpriteRenderer>();
         SpriteRenderer SpriteSprite = SpriteSombra.gameObject.transform.GetChild(0).GetComponent<SpriteRenderer>();
 
         SpriteRenderer SpriteSombraBlockFall = SpriteSombra.gameObject.transform.GetChild(1).GetComponent<SpriteRenderer>();
         SpriteRenderer SpriteSpriteBlockFall = SpriteSombraBlockFall.gameObject.transform.GetChild(0).GetComponent<SpriteRenderer>();
 
-        SpriteSombra.size = new Vector2(newSize, SpriteSombra.size.y);
-        SpriteSprite.size = new Vector2(newSize, SpriteSprite.size.y);
+        SpriteSombra.size = new Vector2(newSize / _gObjSpriteBlock.transform.localScale.x, SpriteSombra.size.y);
+        SpriteSprite.size = new Vector2(newSize / _gObjSpriteBlock.transform.localScale.x, SpriteSprite.size.y);
 
-        SpriteSombraBlockFall.size = new Vector2(newSize, SpriteSombraBlockFall.size.y);
-        SpriteSpriteBlockFall.size = new Vector2(newSize, SpriteSpriteBlockFall.size.y);
+        SpriteSombraBlockFall.size = new Vector2(newSize / _gObjSpriteBlock.transform.localScale.x, SpriteSombraBlockFall.size.y);
+        SpriteSpriteBlockFall.size = new Vector2(newSize / _gObjSpriteBlock.transform.localScale.x, SpriteSpriteBlockFall.size.y);
 
         newposition = posMin + newSize / 2;
 
         _gObjSpriteBlock.transform.position = new Vector3(newposition, _gObjSpriteBlock.transform.position.y, _gObjSpriteBlock.transform.position.z);
-        // Records the sprite's localScale.x for SetToHook to copy onto the next block.
-        _Manager.NextBlockScaleX = _gObjSpriteBlock.transform.localScale.x;
+        // Records the sprite's localScale.x shrunk to the kept share of the width, for SetToHook to
+        // copy onto the next block.
+        _Manager.NextBlockScaleX = _gObjSpriteBlock.transform.localScale.x * Mathf.Abs(newSize) / currentSize;
         SetNewSizeBlockFall();
     }
 

@@ -23,8 +23,11 @@ public class TowerGameTests
         var blocks = manager.Get<List<Block_Script>>("_blockList");
         var (score, perfect) = (manager.Get<Text>("scoreTxt"), manager.Get<GameObject>("perfectGObj"));
         Run(30);
+        // The blocks wait at their start positions, held in both axes, before and after the start.
+        Assert.Equal(RigidbodyConstraints2D.FreezePosition, blocks[3].GetComponent<Rigidbody2D>().constraints);
         Click();
         Assert.True(manager._inGame);
+        Assert.Equal(RigidbodyConstraints2D.FreezePosition, blocks[3].GetComponent<Rigidbody2D>().constraints);
         Assert.Equal(hook, blocks[0].transform.parent);
 
         // Dropped right above the base: a perfect landing, and the next block hangs.
@@ -42,6 +45,8 @@ public class TowerGameTests
         Assert.False(perfect.activeSelf);
         Assert.InRange(blocks[1].transform.GetChild(0).GetComponent<SpriteRenderer>().size.x, 1.1f, 1.3f);
         Assert.True(blocks[1].transform.GetChild(1).gameObject.activeSelf);
+        // The next block hangs with the width that was kept.
+        Assert.InRange(blocks[2].GetComponentInChildren<Renderer>().bounds.size.x, 1.1f, 1.3f);
 
         // Dropped at the end of the swing it misses the tower and falls off: game over, and the scene starts again.
         TestApp.RunUntil(() => hook.position.x < -4.5f);
