@@ -55,8 +55,8 @@ public class ExtraShapeController : MonoBehaviour
 
     void Update()
     {
-        // gavepoint keeps a release after scoring from restarting the fall.
-        if (Input.GetMouseButtonUp(0) && !gavepoint)
+        // gavepoint keeps a release after scoring from restarting the fall; only a dragged shape drops.
+        if (Input.GetMouseButtonUp(0) && drag && !gavepoint)
         {
             StopDrag();
             DropShape();

@@ -87,8 +87,8 @@ public class ShapeController : MonoBehaviour
     }
 
     /// <summary>
-    /// From level 4 the track run shortens: level 4 gives 1 - 0.025 = 0.975 s, and the clamp stops
-    /// at 0.75 s from level 13. Levels up to 3 keep the default 10 s.
+    /// From level 4 the track run shortens: level 4 gives 10 × (1 - 0.025) = 9.75 s, and the clamp
+    /// stops at 7.5 s from level 13. Levels up to 3 keep the default 10 s.
     /// </summary>
     public void InitGame(int _level)
     {
@@ -100,7 +100,7 @@ public class ShapeController : MonoBehaviour
 
         if (_level > 3)
         {
-            moveDuration = 1-extraVel;
+            moveDuration = 10 * (1-extraVel);
         }
 
         if (sadFace.gameObject.activeInHierarchy)

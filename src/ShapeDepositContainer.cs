@@ -66,6 +66,8 @@ public class ShapeDepositContainer : MonoBehaviour
     public void EndGame() {
         completedDepositsId.Clear();
         initialized = false;
+        // Stops the timer, so no slot changes behind the result screen; InitLevel starts it again.
+        StopAllCoroutines();
     }
 
     private void ChangeContainer()
@@ -129,7 +131,12 @@ public class ShapeDepositContainer : MonoBehaviour
         }
 
         containerController.Active = false;
+        int removed = controllers.IndexOf(containerController);
         controllers.Remove(containerController);
+        // The open slots' indices follow the shift; the filled slot's points past the list, so it
+        // is not closed again.
+        for (int i = 0; i < index.Count; i++)
+            index[i] = index[i] == removed ? controllers.Count : index[i] > removed ? index[i] - 1 : index[i];
         shapesInTrajetory--;
         // Stops the running timer so the new choice gets a full activeTime.
         StopAllCoroutines();

@@ -2,8 +2,8 @@
  * Controls the shape game's rounds. Start keeps one instance in the static field and starts a
  * round one frame later through UniRx's end-of-frame micro-coroutine. InitGame starts the shape
  * scroll, opens the deposits for the current level and closes the victory canvas.
- * Setting end makes Update call EndGame, which stops both containers, shows the victory canvas and
- * raises the level for the next InitGame.
+ * Setting end makes the next Update call EndGame, which clears it, stops both containers, shows
+ * the victory canvas and raises the level for the next InitGame.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -84,6 +84,7 @@ public class ShapeGameManager : MonoBehaviour
 
         level++;
         initialized = false;
+        end = false;
 
 
     }

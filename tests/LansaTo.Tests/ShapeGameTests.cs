@@ -45,13 +45,15 @@ public class ShapeGameTests
         Drop(b => !b.Active);
         Assert.Equal(0, bins.Sum(b => b.CollectedShapes));
 
-        // The open bin takes its own shapes until it is full, and then another bin opens.
+        // The open bin takes its own shapes until it is full, and then another bin opens (never more than the level's).
+        int open = 1;
         void FillAll()
         {
             while (!victory.IsOpen)
             {
                 var (bin, before) = Drop(b => b.Active && !b.IsFilled);
                 Assert.True(bin.CollectedShapes == before + 1 || !bin.Active);
+                Assert.InRange(bins.Count(b => b.Active && !b.IsFilled), 0, open);
             }
             Assert.All(bins, b => Assert.True(b.IsFilled));
             Assert.Equal(3, victory.Stars());
@@ -64,7 +66,25 @@ public class ShapeGameTests
         Assert.False(victory.IsOpen);
         Assert.All(bins, b => Assert.Equal((0, 7f), (b.CollectedShapes, b.GetComponentInChildren<UnityEngine.UI.Slider>().maxValue)));
         Assert.Equal(2, bins.Count(b => b.Active));
+        // The last round's timer is gone: the bins change only after the full eight seconds.
+        var opened = bins.Where(b => b.Active).ToArray();
+        RunFor(7.5f);
+        Assert.Equal(opened, bins.Where(b => b.Active));
+        open = 2;
         FillAll();
+
+        // From level 4 a shape crosses the conveyor a little faster, not in under a second.
+        var shape = Find<ShapeController>();
+        shape.InitGame(4);
+        shape.MoveInTrack();
+        RunFor(1f);
+        Assert.InRange(shape.transform.position.x, -3f, -1f);
+
+        // A round ended through the end flag ends once.
+        var manager = Find<ShapeGameManager>();
+        manager.end = true;
+        Run(5);
+        Assert.Equal((false, 3), (manager.end, manager.Get<int>("level")));
         Assert.Empty(Exceptions);
     }
 }
