@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Persistent singleton overlay shown when the sleep timer ends. It plays the alarm until the user
@@ -106,12 +107,15 @@ public class SleepMode : MonoBehaviour
 
     public void ExtendTimer()
     {
+        // Empty or non-numeric minutes leave the panel open; a decimal comma or point both read.
+        float minutes;
+        if (!float.TryParse(inputfield.text.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out minutes))
+            return;
+
         background.gameObject.SetActive(false);
         addTimerCanvas.gameObject.SetActive(false); //Hide canvas and background
 
-        // float.Parse throws on empty or non-numeric input. It also uses the current culture, so
-        // "1.5" may fail in some locales.
-        Singleton<GameManagerSingleton>.Instance.StartSleepTimer(float.Parse(inputfield.text));
+        Singleton<GameManagerSingleton>.Instance.StartSleepTimer(minutes);
 
         Singleton<GameManagerSingleton>.Instance.EnableCameraTouch();
 

@@ -428,6 +428,8 @@ namespace LansaTo.Tests
             Tap(Obj("Wake"));
             Assert.True(NotificationPanelController.Instance.SecurityPanelIsOpen);
             ShellApp.AnswerGate(true);
+            Tap(Obj("Extend"));  // no minutes typed: the panel stays open
+            Assert.True(Obj("AddTimer").activeSelf);
             Obj("Minutes").GetComponent<InputField>().text = "1";
             Tap(Obj("Extend"));
             Assert.False(Obj("SleepBackground").activeSelf);
