@@ -117,9 +117,10 @@ public class GameManagerSingleton : Singleton<GameManagerSingleton>
         /// <param name="isToGoScene">Se vai ter transição de cena.</param>
         public void PlayFirst(bool isToGoScene = true)
         {
-            // Uses the unfiltered list and First(), which throws on an empty playlist, unlike
-            // First() below, which gives null.
-            Play(Singleton<GameManagerSingleton>.Instance.Playlist.videos.First(), isToGoScene);
+            // Plays the first video the filters show; with none shown, nothing plays.
+            var first = Singleton<GameManagerSingleton>.Instance.Playlist.First();
+            if (first != null)
+                Play(first, isToGoScene);
         }
 
         /// <summary>

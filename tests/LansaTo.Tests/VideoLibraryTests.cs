@@ -254,6 +254,16 @@ namespace LansaTo.Tests
         }
 
         [Fact]
+        public void PlayFirstPlaysTheFirstVideoTheFiltersShow()
+        {
+            BootToContent();
+            var hidden = Gms.Playlist.Videos[0].CartoonId;
+            Gms.UserSettings.VideoFilters.Add(hidden);
+            Gms.Playlist.PlayFirst(false);
+            Assert.NotEqual(hidden, Gms.Playlist.PlayingVideo.CartoonId);
+        }
+
+        [Fact]
         public void ANewDownloadJoinsTheOpenLibrary()
         {
             BootToContent();
