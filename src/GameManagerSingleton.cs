@@ -1113,7 +1113,7 @@ public class GameManagerSingleton : Singleton<GameManagerSingleton>
         
         Singleton<WebServices>.Instance.GetPromotionParameters(
             (parameters) => { PromotionParameters = parameters; }, 
-            (error) => { LoadPromotionParameters(); });
+            (error) => { Invoke("LoadPromotionParameters", 5f); });
     }
 
     #endregion

@@ -141,6 +141,12 @@ namespace LansaTo.Tests
             EngineHost.Step();
             Assert.False(game.PromotionParameters.RandomVideos);
             TestApp.RunUntil(() => game.PromotionParameters.RandomVideos);
+
+            PlayerPrefs.DeleteKey("PROMOTION_PARAM");  // nothing cached: the request is asked again, not at once
+            StandInServer.Requests.Clear();
+            game.LoadPromotionParameters();
+            EngineHost.RunFor(3f);
+            Assert.Single(StandInServer.Requests, r => r.EndsWith("/parameters"));
         }
     }
 }
