@@ -436,9 +436,7 @@ public class GameManagerSingleton : Singleton<GameManagerSingleton>
         }
         set
         {
-            // The assigned value is ignored: every set flips the flag, so setting true twice
-            // leaves it false.
-            _looping = !_looping;
+            _looping = value;
             Debug.Log("#Teo# Looping ? " + _looping.ToString());
         }
     }
