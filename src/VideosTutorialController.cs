@@ -123,6 +123,11 @@ public class VideosTutorialController : MonoBehaviour
         {
             oldParent = tutorialObjects[0].transform.parent;
         }
+        foreach (GameObject g in tutorialObjects)
+        {
+            // false keeps local transforms, as EndTutorial does on the way back.
+            g.transform.SetParent(objectContainer, false);
+        }
         tutorialStepsObjects = tutorialObjects;
         background.SetActive(true);
         objectContainer.gameObject.SetActive(true);
@@ -153,6 +158,8 @@ public class VideosTutorialController : MonoBehaviour
             source.Stop();
         }
         Singleton<GameManagerSingleton>.Instance.ToggleCamera();
+        // Leaves the tutorial snapshot for the one the sound settings ask for.
+        Singleton<GameManagerSingleton>.Instance.UpdateAudio();
         background.SetActive(false);
         objectContainer.gameObject.SetActive(false);
         if (tutorialStepsObjects.Count > 0)

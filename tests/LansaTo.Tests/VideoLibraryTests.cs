@@ -465,8 +465,11 @@ namespace LansaTo.Tests
             var overlay = tutorial.GetComponentInChildren<TapGesture>();
             TestApp.RunUntil(() => tutorial.background.activeSelf);
             Assert.Equal("step0", voice.clip.name);
+            var season = TestApp.Find<SeasonManager>().Thumbnails[0].transform;
+            Assert.Equal(("Container", "Tutorial"), (season.parent.name, Gms.MasterMixer.CurrentSnapshot.name));
             overlay.Tap();
             Assert.False(tutorial.background.activeSelf);
+            Assert.Equal(("Column0", "EnabledBGM"), (season.parent.name, Gms.MasterMixer.CurrentSnapshot.name));
 
             Tap(TestApp.Find<SeasonManager>().Thumbnails[0].gameObject);
             TestApp.RunUntil(() => tutorial.background.activeSelf);
