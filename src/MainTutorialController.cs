@@ -72,9 +72,8 @@ public class MainTutorialController : TutorialController
 
             foreach (Button b in extendedHighlightedButtons)
             {
-                // The index in extendedHighlightedButtons lines up with extendedIndex only if
-                // every extended item has a button.
-                if (extendedHighlightedButtons.IndexOf(b) != extendedIndex)
+                // Only the button of this step's item is enabled; an item with none enables none.
+                if (b != extendedHighlightedItems[extendedIndex].GetComponentInChildren<Button>())
                 {
                     b.interactable = false;
                 }

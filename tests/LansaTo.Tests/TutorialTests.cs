@@ -72,6 +72,20 @@ public class TutorialTests
     }
 
     [Fact]
+    public void MainTutorialStepOfAnItemWithoutButtonEnablesNone()
+    {
+        var button = Obj("Button", null, true, typeof(Image), typeof(Button)).GetComponent<Button>();
+        var tutorial = Tutorial<MainTutorialController>(3, Obj("Wheel"));
+        tutorial.extendedHighlightedItems.AddRange(new[] { Obj("Label"), button.gameObject });
+        EngineHost.Step();
+        var tap = tutorial.GetComponentInChildren<TapGesture>();
+        tap.Tap();
+        Assert.False(button.interactable);  // the label's step
+        tap.Tap();
+        Assert.True(button.interactable);
+    }
+
+    [Fact]
     public void SlideInTutorialHoldsTheMenuOnceThenGivesItBack()
     {
         // A few objects in the scene open at the start: the slide-in tutorial alone (no scene of the app holds it).
