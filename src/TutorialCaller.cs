@@ -65,9 +65,8 @@ public class TutorialCaller : MonoBehaviour
         var proxpimps = pimpsPoses[tapcount];
 
         var pimposScreenPos = proxpimps.transform;
-        // Mixes the world X with the local anchor Y, so the pose keeps its horizontal place and
-        // sits at the anchor height.
-        pimposScreenPos.localPosition = new Vector2(pimposScreenPos.transform.position.x, anchorPos);
+        // Keeps the pose's local X and sets it at the anchor's local height.
+        pimposScreenPos.localPosition = new Vector2(pimposScreenPos.transform.localPosition.x, anchorPos);
 
         proxpimps.gameObject.SetActive(true);
         source.Stop();

@@ -94,7 +94,8 @@ public class TutorialTests
         Button next = null;
         void Build()
         {
-            canvas = Obj("TutorialCanvas", null, false);
+            canvas = Obj("TutorialCanvas", new Vector3(300, 0, 0), null);  // a canvas away from the origin
+            canvas.SetActive(false);
             var anchor = Obj("Anchor", canvas.transform);
             anchor.transform.localPosition = new Vector3(0, -200, 0);
             back = Obj("Back");
@@ -115,6 +116,7 @@ public class TutorialTests
         Assert.Equal(-200, caller.pimpsPoses[0].transform.localPosition.y, 2);
         next.onClick.Invoke();
         Assert.Equal((false, true), (caller.pimpsPoses[0].activeSelf, caller.pimpsPoses[1].activeSelf));
+        Assert.Equal(0, caller.pimpsPoses[1].transform.localPosition.x, 2);
         Assert.Equal(new[] { "caller0", "caller1" }, caller.GetComponent<AudioSource>().OneShots.ConvertAll(c => c.name));
         next.onClick.Invoke();
         Assert.Equal((true, false, 1), (back.activeSelf, GameManagerSingleton.isPlayingTutorial, Flag(TestApp.ActiveScene)));
