@@ -117,9 +117,10 @@ public class GameManagerSingleton : Singleton<GameManagerSingleton>
         /// <param name="isToGoScene">Se vai ter transição de cena.</param>
         public void PlayFirst(bool isToGoScene = true)
         {
-            // Uses the unfiltered list and First(), which throws on an empty playlist, unlike
-            // First() below, which gives null.
-            Play(Singleton<GameManagerSingleton>.Instance.Playlist.videos.First(), isToGoScene);
+            // Plays the first video the filters show; with none shown, nothing plays.
+            var first = Singleton<GameManagerSingleton>.Instance.Playlist.First();
+            if (first != null)
+                Play(first, isToGoScene);
         }
 
         /// <summary>
@@ -435,9 +436,7 @@ public class GameManagerSingleton : Singleton<GameManagerSingleton>
         }
         set
         {
-            // The assigned value is ignored: every set flips the flag, so setting true twice
-            // leaves it false.
-            _looping = !_looping;
+            _looping = value;
             Debug.Log("#Teo# Looping ? " + _looping.ToString());
         }
     }
@@ -1112,7 +1111,7 @@ public class GameManagerSingleton : Singleton<GameManagerSingleton>
         
         Singleton<WebServices>.Instance.GetPromotionParameters(
             (parameters) => { PromotionParameters = parameters; }, 
-            (error) => { LoadPromotionParameters(); });
+            (error) => { Invoke("LoadPromotionParameters", 5f); });
     }
 
     #endregion

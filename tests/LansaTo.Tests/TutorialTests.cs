@@ -72,6 +72,20 @@ public class TutorialTests
     }
 
     [Fact]
+    public void MainTutorialStepOfAnItemWithoutButtonEnablesNone()
+    {
+        var button = Obj("Button", null, true, typeof(Image), typeof(Button)).GetComponent<Button>();
+        var tutorial = Tutorial<MainTutorialController>(3, Obj("Wheel"));
+        tutorial.extendedHighlightedItems.AddRange(new[] { Obj("Label"), button.gameObject });
+        EngineHost.Step();
+        var tap = tutorial.GetComponentInChildren<TapGesture>();
+        tap.Tap();
+        Assert.False(button.interactable);  // the label's step
+        tap.Tap();
+        Assert.True(button.interactable);
+    }
+
+    [Fact]
     public void SlideInTutorialHoldsTheMenuOnceThenGivesItBack()
     {
         // A few objects in the scene open at the start: the slide-in tutorial alone (no scene of the app holds it).
@@ -80,7 +94,8 @@ public class TutorialTests
         Button next = null;
         void Build()
         {
-            canvas = Obj("TutorialCanvas", null, false);
+            canvas = Obj("TutorialCanvas", new Vector3(300, 0, 0), null);  // a canvas away from the origin
+            canvas.SetActive(false);
             var anchor = Obj("Anchor", canvas.transform);
             anchor.transform.localPosition = new Vector3(0, -200, 0);
             back = Obj("Back");
@@ -101,6 +116,7 @@ public class TutorialTests
         Assert.Equal(-200, caller.pimpsPoses[0].transform.localPosition.y, 2);
         next.onClick.Invoke();
         Assert.Equal((false, true), (caller.pimpsPoses[0].activeSelf, caller.pimpsPoses[1].activeSelf));
+        Assert.Equal(0, caller.pimpsPoses[1].transform.localPosition.x, 2);
         Assert.Equal(new[] { "caller0", "caller1" }, caller.GetComponent<AudioSource>().OneShots.ConvertAll(c => c.name));
         next.onClick.Invoke();
         Assert.Equal((true, false, 1), (back.activeSelf, GameManagerSingleton.isPlayingTutorial, Flag(TestApp.ActiveScene)));

@@ -298,6 +298,16 @@ namespace LansaTo.Tests
         }
 
         [Fact]
+        public void PlayFirstPlaysTheFirstVideoTheFiltersShow()
+        {
+            BootToContent();
+            var hidden = Gms.Playlist.Videos[0].CartoonId;
+            Gms.UserSettings.VideoFilters.Add(hidden);
+            Gms.Playlist.PlayFirst(false);
+            Assert.NotEqual(hidden, Gms.Playlist.PlayingVideo.CartoonId);
+        }
+
+        [Fact]
         public void ANewDownloadJoinsTheOpenLibrary()
         {
             BootToContent();
@@ -509,6 +519,8 @@ namespace LansaTo.Tests
             Tap(Obj("Wake"));
             Assert.True(NotificationPanelController.Instance.SecurityPanelIsOpen);
             ShellApp.AnswerGate(true);
+            Tap(Obj("Extend"));  // no minutes typed: the panel stays open
+            Assert.True(Obj("AddTimer").activeSelf);
             Obj("Minutes").GetComponent<InputField>().text = "1";
             Tap(Obj("Extend"));
             Assert.False(Obj("SleepBackground").activeSelf);
@@ -534,8 +546,11 @@ namespace LansaTo.Tests
             var overlay = tutorial.GetComponentInChildren<TapGesture>();
             TestApp.RunUntil(() => tutorial.background.activeSelf);
             Assert.Equal("step0", voice.clip.name);
+            var season = TestApp.Find<SeasonManager>().Thumbnails[0].transform;
+            Assert.Equal(("Container", "Tutorial"), (season.parent.name, Gms.MasterMixer.CurrentSnapshot.name));
             overlay.Tap();
             Assert.False(tutorial.background.activeSelf);
+            Assert.Equal(("Column0", "EnabledBGM"), (season.parent.name, Gms.MasterMixer.CurrentSnapshot.name));
 
             Tap(TestApp.Find<SeasonManager>().Thumbnails[0].gameObject);
             TestApp.RunUntil(() => tutorial.background.activeSelf);
