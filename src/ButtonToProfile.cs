@@ -73,7 +73,7 @@ public class ButtonToProfile : MonoBehaviour
                     profileImage.sprite = sprites[8];
                     break;
             }
-            profileImagePressed = profileImage;
+            profileImagePressed.sprite = profileImage.sprite;
         }
     }
 }

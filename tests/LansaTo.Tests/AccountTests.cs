@@ -182,6 +182,31 @@ namespace LansaTo.Tests
         }
 
         [Fact]
+        public void ATokenRefreshOrSubscriptionCheckWithoutNetworkReachesItsFailureCallback()
+        {
+            LogIn("familia@lansato.test");
+            StandInServer.Online = false;
+            EvvaRo.Response refresh = null, check = null;
+
+            WebServices.Instance.RefreshIdToken(null, r => Assert.Fail("refreshed"), r => refresh = r);
+            WebServices.Instance.CheckSubscription(onSuccess: a => Assert.Fail("checked"), onFailure: r => check = r);
+
+            TestApp.RunUntil(() => refresh != null && check != null);
+            Assert.False(refresh.Status || check.Status);
+        }
+
+        [Fact]
+        public void AUserRowKeepsItsEmailAndTokensInTheDatabase()
+        {
+            var db = new SQLite4Unity3d.SQLiteConnection(Application.persistentDataPath + "/users.db", SQLite4Unity3d.SQLiteOpenFlags.Create | SQLite4Unity3d.SQLiteOpenFlags.ReadWrite);
+            db.CreateTable<LansaTo.Database.Models.Users>();
+            db.Insert(new LansaTo.Database.Models.Users { email = "familia@lansato.test", tokenSession = "sessao" });
+            var row = db.Table<LansaTo.Database.Models.Users>().First();
+            db.Close();
+            Assert.Equal(("familia@lansato.test", "sessao"), (row.email, row.tokenSession));
+        }
+
+        [Fact]
         public void ADeviceNoLongerListedIsLoggedOut()
         {
             LogIn("familia@lansato.test");

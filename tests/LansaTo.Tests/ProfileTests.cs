@@ -67,10 +67,22 @@ namespace LansaTo.Tests
             Assert.Equal(new[] { "Betinho" }, User.Profiles.Select(p => p.Name));
             Assert.Equal(1, ShellApp.Find<Transform>("Rows").childCount);
             ShellApp.Navigate(() => Press("ManagerCanvas", "Quit"), "Main");
+            Assert.Equal("Dog", ShellApp.Find<Transform>("ProfileButton").Find("Pressed").GetComponent<Image>().sprite?.name);
             TestApp.RunUntil(() => ServerProfiles().SequenceEqual(new[] { "Betinho:7" }));
 
             var saved = UserForm.FromJson(PlayerPrefs.GetString(APIConfig.USER_KEY));
             Assert.Equal(("Betinho", EvvaRo.Profile.Picture.Dog), (saved.Profiles.Single().Name, saved.ActiveProfile.PictureEnum));
+        }
+
+        [Fact]
+        public void RemovingAProfileTheServerDoesNotHoldFails()
+        {
+            LogIn("familia@lansato.test");
+            EvvaRo.Response failure = null;
+            LansaTo.Network.WebServices.Instance.RemoveUserProfile(new EvvaRo.Profile { UserId = User.UserId, Id = "nenhum" },
+                () => Assert.Fail("reported as removed"), r => failure = r);
+            TestApp.RunUntil(() => failure != null);
+            Assert.Equal(404, failure.ErrorCode);
         }
     }
 }

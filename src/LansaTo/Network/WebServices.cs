@@ -817,7 +817,9 @@ namespace LansaTo.Network
                         }
                     }
                 }
-            }, null);
+            }, delegate (Exception error) {
+                onFailure?.Invoke(new EvvaRo.Response() { ErrorMessage = error.Message, ErrorCode = -1, Status = false });
+            });
         }
         #endregion
 
@@ -1134,7 +1136,7 @@ namespace LansaTo.Network
             PostWebRequest(url, header, postData, delegate (string _response) {
                 EvvaRo.Response simpleResponse = JsonConvert.DeserializeObject<EvvaRo.Response>(_response);
 
-                if (simpleResponse != null)
+                if (simpleResponse.Status)
                 {
                     onSuccess?.Invoke();
                 }
@@ -1450,7 +1452,9 @@ namespace LansaTo.Network
                 {
                     onFailure?.Invoke(simpleResponse);
                 }
-            }, null);
+            }, delegate (string error) {
+                onFailure?.Invoke(new EvvaRo.Response() { ErrorMessage = error, ErrorCode = -1, Status = false });
+            });
         }
 
         PromotionParameters ParsePromotionParam(string json)

@@ -14,12 +14,12 @@ namespace LansaTo.Database.Models
         public int Id { get; set; }
 
         /// <summary>
-        /// These are public fields, not properties, so they may not be stored as columns.
+        /// Properties, so each is stored as a column of its own name.
         /// </summary>
-        public string      tokenSession;
-        public string      tokenAWS;
-        public string         accountType;
-        public string      email;
-        public string      hash_password;
+        public string      tokenSession { get; set; }
+        public string      tokenAWS { get; set; }
+        public string         accountType { get; set; }
+        public string      email { get; set; }
+        public string      hash_password { get; set; }
     }
 }
