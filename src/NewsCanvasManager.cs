@@ -109,6 +109,7 @@ public class NewsCanvasManager : MonoBehaviour
             else
             {
                 Debug.LogError("#NEWS# Error on get news, " + www.error);
+                ParseNews();
             }
 
             www.Dispose();

@@ -106,7 +106,7 @@ public class NewsWindowManager : MonoBehaviour
                 yield return null;
             }
 
-            if (www.isNetworkError)
+            if (www.isNetworkError || www.isHttpError)
             {
                 Debug.LogFormat("#MARCOS# There was an error:D {0}", www.error);
             }
@@ -120,7 +120,7 @@ public class NewsWindowManager : MonoBehaviour
 
             }
         }
-        // On a network error the texture stays null and the image keeps its previous sprite.
+        // On a network or HTTP error the texture stays null and the image keeps its previous sprite.
         if (texture != null)
         {
             commandImage.sprite = TextureExtensions.ToSprite(texture, TextureExtensions.HALF_CENTER_VECTOR, 100);

@@ -78,5 +78,34 @@ namespace LansaTo.Tests
             Assert.True(button.GetComponent<Image>().enabled);
             Assert.DoesNotContain(StandInServer.Requests, r => r.Contains("news") || r.Contains("images"));
         }
+
+        [Fact]
+        public void WhenTheNewsRequestFailsTheCachedNewsAreShown()
+        {
+            OpenMain();
+            TestApp.RunUntil(() => Windows.Length == 3);
+
+            EngineHost.Reset();
+            ShellApp.BootToSplash();
+            StandInServer.Online = false;
+            ShellApp.Navigate(() => SceneNavigation.Instance.GoToMain(), "Main");
+            TestApp.RunUntil(() => Windows.Length == 3, 2000);
+            Assert.Contains(StandInServer.Requests, r => r.Contains("news-list"));
+        }
+
+        [Fact]
+        public void APictureTheServerAnswersWithAnErrorIsNotCached()
+        {
+            var (news, _) = OpenMain();
+            TestApp.RunUntil(() => Windows.Length == 3 && Windows.All(w => w.transform.Find("Picture").GetComponent<Image>().sprite != null));
+            var window = Windows[0];
+            var picture = window.transform.Find("Picture").GetComponent<Image>();
+            var sprite = picture.sprite;
+
+            var setup = window.Setup(new News(9, "Sem foto", "", "", StandInServer.BaseUrl + "images/nenhuma.png", "", "", false), news);
+            TestApp.RunUntil(() => !setup.MoveNext());
+            Assert.False(File.Exists(Document("nenhuma.png")));
+            Assert.Same(sprite, picture.sprite);
+        }
     }
 }
