@@ -452,9 +452,8 @@ public class LoginRegisterScreenFlow : ScreenFlow
                 userForm.Profiles = user.Profiles;
 
                 Debug.LogFormat("#Login# Added new profile {0}", newProfile);
-                // This clears only the local variable; LoginManagerInstance.newProfile keeps the
-                // added profile.
-                newProfile = null;
+                // Cleared on the login manager, so the next creation starts a new profile.
+                LoginManagerInstance.newProfile = null;
 
                 // Saved locally before the server update so the profile survives a failed upload.
                 GameManagerSingleton.Instance.SavePlayerPrefsUserForm();

@@ -39,16 +39,13 @@ public class SecurityPanel : MonoBehaviour
 
         if (_configuration != null)
         {
-            // Null callbacks keep whatever was assigned before, so an earlier caller's handler can
-            // stay in place.
+            // A null success callback keeps whatever was assigned before; the failure callback is
+            // always replaced, so a caller without one gets none of an earlier caller's.
             if (onSuccess != null)
             {
                 _configuration.OnSuccess = onSuccess;
             }
-            if (onFailed != null)
-            {
-                _configuration.OnFailure = onFailed;
-            }
+            _configuration.OnFailure = onFailed;
         }
 
         GameManagerSingleton.Instance.DisableCameraTouch();

@@ -98,6 +98,7 @@ namespace LansaTo.Tests
             Assert.True(!_panels.SecurityPanelIsOpen && Touch);
 
             _panels.DisplaySecurityPanel(() => passed++);
+            ShellApp.AnswerGate(false);
             ShellApp.PressBack();
             Assert.False(_panels.SecurityPanelIsOpen);
             Assert.True(ShellApp.Played(ShellApp.Sfx, "close_click"));
