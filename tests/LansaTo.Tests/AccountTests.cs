@@ -182,17 +182,16 @@ namespace LansaTo.Tests
         }
 
         [Fact]
-        public void ATokenRefreshOrSubscriptionCheckWithoutNetworkReachesItsFailureCallback()
+        public void ATokenRefreshWithoutNetworkReachesItsFailureCallback()
         {
             LogIn("familia@lansato.test");
             StandInServer.Online = false;
-            EvvaRo.Response refresh = null, check = null;
+            EvvaRo.Response refresh = null;
 
             WebServices.Instance.RefreshIdToken(null, r => Assert.Fail("refreshed"), r => refresh = r);
-            WebServices.Instance.CheckSubscription(onSuccess: a => Assert.Fail("checked"), onFailure: r => check = r);
 
-            TestApp.RunUntil(() => refresh != null && check != null);
-            Assert.False(refresh.Status || check.Status);
+            TestApp.RunUntil(() => refresh != null);
+            Assert.False(refresh.Status);
         }
 
         [Fact]

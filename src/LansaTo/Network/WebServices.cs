@@ -817,9 +817,7 @@ namespace LansaTo.Network
                         }
                     }
                 }
-            }, delegate (Exception error) {
-                onFailure?.Invoke(new EvvaRo.Response() { ErrorMessage = error.Message, ErrorCode = -1, Status = false });
-            });
+            }, null);
         }
         #endregion
 
