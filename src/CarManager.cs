@@ -332,7 +332,7 @@ public class CarManager : MonoBehaviour {
         SteerwheelAudioManager.carAudioManager.PlayTurbo ();
 
         // Turbo holds until gas drops to 0.2 or until Break, Shake or another caller changes the
-        // indicator, then falls back to min speed.
+        // indicator, then falls back to min speed, unless the key has turned the engine off.
         while (gasImg.fillAmount > 0.2f && indicator == Speed.turbo) {
             yield return new WaitForSeconds (0.2f);
         }
@@ -340,11 +340,13 @@ public class CarManager : MonoBehaviour {
         yield return new WaitForSeconds (0.05f);
         onTurbo = false;
         leverSwitchImg.sprite = lever1Sprite;
-        indicator = Speed.min;
-        SetVelocimeterSpeed ();
-        wheelControlScript.AjustVelocity (indicator);
-        _streetScript.AjustVelocity (indicator);
-        SteerwheelAudioManager.carAudioManager.PlayEngineSound ();
+        if (turnOn == true) {
+            indicator = Speed.min;
+            SetVelocimeterSpeed ();
+            wheelControlScript.AjustVelocity (indicator);
+            _streetScript.AjustVelocity (indicator);
+            SteerwheelAudioManager.carAudioManager.PlayEngineSound ();
+        }
     }
 
     /// <summary>

@@ -130,7 +130,8 @@ public class SteerwheelAudioManager : MonoBehaviour
     // Called when the player starts braking
     public void PlayStopSound()
     {
-        // Stops de stoppedIdle loop
+        // Stops de stoppedIdle loop, and any delayed restart of it
+        CancelInvoke("PlayRunningIdle");
         StopStoppedIdle();
         carEffectsSource.PlayOneShot(engineOffSound);
     }

@@ -115,6 +115,21 @@ public class CarGameTests
     }
 
     [Fact]
+    public void TheKeyTurnedOffInTurboLeavesTheEngineOffAndSilent()
+    {
+        Load("SteeringWheelGame");
+        Click("KeyButton");
+        RunFor(0.6f);
+        Click("AcceleratorButton");
+        Click("TurboLever");
+        RunFor(0.2f);
+        Click("KeyButton");
+        RunFor(0.6f);
+        Assert.Equal((CarManager.Speed.off, false, Audio.engineOffSound), (Car.indicator, Audio.GetComponent<AudioSource>().isPlaying, Src("carEffectsSource").OneShots.Last()));
+        Assert.Empty(Exceptions);
+    }
+
+    [Fact]
     public void GasRunsOutOnTheRoadUntilAGasCanAndRampsAndStudsShakeTheCar()
     {
         Load("SteeringWheelGame");
