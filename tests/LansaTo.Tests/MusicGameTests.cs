@@ -43,6 +43,16 @@ public class MusicGameTests
         Touch(piano, 2, TouchPhase.Began);
         Assert.Equal(new[] { "re", "mi" }, Playing());
 
+        // Two fingers: each presses the key under it, and the first key stays held while the second is pressed.
+        var keys = piano.GetComponentsInChildren<InstrumentTouch>();
+        Touch(piano, 2, TouchPhase.Ended);
+        Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = ScreenOf(keys[3]) },
+            new Touch { fingerId = 1, phase = TouchPhase.Began, position = ScreenOf(keys[4]) });
+        Input.mousePosition = ScreenOf(keys[3]);
+        EngineHost.Step();
+        Input.SetTouches();
+        Assert.Equal((true, true), (keys[3].IsPressed, keys[4].IsPressed));
+
         var drumsButton = ShellApp.Find<Button>("DrumsButton");
         drumsButton.onClick.Invoke();
         Assert.Equal((false, true), (piano.gameObject.activeSelf, drums.gameObject.activeSelf));

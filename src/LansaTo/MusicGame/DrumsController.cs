@@ -8,7 +8,7 @@ namespace LansaTo.MusicGame
         {
             if (Input.GetMouseButtonDown(0))
             {
-                CheckPressed(0);
+                CheckPressed(0, Input.mousePosition);
             }
 
             if (Input.GetMouseButtonUp(0))
@@ -26,7 +26,7 @@ namespace LansaTo.MusicGame
             {
                 if (touch.phase == TouchPhase.Began)
                 {
-                    CheckPressed(touch.fingerId);
+                    CheckPressed(touch.fingerId, touch.position);
                 }
 
                 if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)

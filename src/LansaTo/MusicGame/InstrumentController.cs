@@ -38,7 +38,7 @@ namespace LansaTo.MusicGame
             {
                 if (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved)
                 {
-                    CheckPressed(touch.fingerId);
+                    CheckPressed(touch.fingerId, touch.position);
                 }
 
                 if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
@@ -52,7 +52,7 @@ namespace LansaTo.MusicGame
         {
             if (Input.GetMouseButton(0))
             {
-                CheckPressed(0);
+                CheckPressed(0, Input.mousePosition);
             }
             if (Input.GetMouseButtonUp(0))
             {
@@ -60,11 +60,12 @@ namespace LansaTo.MusicGame
             }
         }
 
-        protected virtual void CheckPressed(int id)
+        protected virtual void CheckPressed(int id, Vector3 position)
         {
-            Dictionary<int, InstrumentTouch> currentKeys = new Dictionary<int, InstrumentTouch>();
+            Dictionary<int, InstrumentTouch> currentKeys = new Dictionary<int, InstrumentTouch>(_pressedKeys);
+            currentKeys.Remove(id);
 
-            var ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+            var ray = Camera.main.ScreenPointToRay(position);
             RaycastHit2D hit = Physics2D.GetRayIntersection(ray, 30, _instrumentLayer);
 
             if (hit.transform != null)
@@ -93,6 +94,7 @@ namespace LansaTo.MusicGame
             if (_pressedKeys.ContainsKey(id))
             {
                 _pressedKeys[id]?.Released();
+                _pressedKeys.Remove(id);
             }
         }
     }
