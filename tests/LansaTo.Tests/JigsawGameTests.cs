@@ -46,7 +46,9 @@ public class JigsawGameTests
         var a1 = Tagged<Piece>("A1");
         var wrongTile = Tagged<BackgroundPiece>("A2");
         Drag(a1, wrongTile);
-        EngineHost.RunFor(1.2f);
+        EngineHost.RunFor(0.3f);
+        Assert.Equal(3f, a1.transform.localScale.x, 3);  // let go at once: never smaller than its size
+        EngineHost.RunFor(0.9f);
         Assert.Equal((true, true, "piece_wrong"), (a1.transformGesture.enabled, wrongTile.ColliderEnabled, a1.GetComponent<AudioSource>().OneShots.Last().name));
         Assert.Equal(Vector3.one * 3, a1.transform.localScale);  // back to its size
 

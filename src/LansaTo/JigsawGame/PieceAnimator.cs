@@ -91,7 +91,7 @@ namespace LansaTo.JigsawGame
 		{
 			tweener.Kill();
 			tweener = null;
-			tweener = transform.DOScale(transform.localScale - additionalScale, grabReleaseDuration);
+			tweener = transform.DOScale(initScale, grabReleaseDuration);
 			tweener.OnComplete(() =>
 			{
 				transform.DOShakeRotation(mismatchDuration, new Vector3(0f, 0f, 20f), 10, 90f, false).OnComplete(() =>
