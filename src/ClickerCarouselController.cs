@@ -52,7 +52,9 @@ public class ClickerCarouselController : MonoBehaviour
         {
             if (Input.GetMouseButtonDown(0))
             {
+                // A new press drops a release left from a press made during a turn.
                 startDrag = Input.mousePosition;
+                endDrag = Vector3.zero;
             }
             if (Input.GetMouseButtonUp(0))
             {

@@ -67,7 +67,15 @@ namespace LansaTo.Tests
             EngineHost.Step();
             Input.SetMouse(new Vector3(500, 300), false);
             EngineHost.Step();
+            Input.SetMouse(new Vector3(500, 300), true);  // a finger put down while it turns and lifted after: the next tap does not turn it
             EngineHost.RunFor(1.1f);
+            Input.SetMouse(new Vector3(500, 300), false);
+            EngineHost.Step();
+            Input.SetMouse(new Vector3(800, 300), true);
+            EngineHost.Step();
+            Assert.True(right.activeSelf);
+            Input.SetMouse(new Vector3(800, 300), false);
+            EngineHost.Step();
             Assert.Equal(0f, carousel.eulerAngles.y, 1);
             Assert.Equal((0, "normal_5"), (controller.BalloonIndex, controller.BalloonContainer[3].normalBalloon.name));
             Pump(7);
