@@ -61,6 +61,9 @@ public class WritingGameTests
         Assert.Equal(new[] { true, false }, letters.Select(l => l.gameObject.activeSelf));
         Click("Next");
         Assert.Equal(new[] { false, true }, letters.Select(l => l.gameObject.activeSelf));
+        Random.InitState(1);
+        for (int i = 0; i < 10; i++, Click("Next"))  // the pencil never takes the letter's colour
+            Assert.NotEqual(manager.letter.GetComponent<SpriteRenderer>().color, manager.randomDrawColor);
         Assert.Empty(EngineHost.Exceptions);
     }
 }

@@ -101,6 +101,15 @@ namespace LansaTo.WritingGame
         {
             Debug.Log("#WRITING-GAME# Reseting Pencil");
             randomDrawColor = palette[UnityEngine.Random.Range(0, palette.Count)];
+
+            if (palette.Count > 1)
+            {
+                while (randomDrawColor == randomLetterColor)
+                {
+                    randomDrawColor = palette[UnityEngine.Random.Range(0, palette.Count)];
+                }
+            }
+
             pencil.ResetPencil(randomDrawColor, letter);
         }
 
