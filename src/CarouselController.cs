@@ -44,6 +44,10 @@ public class CarouselController : MonoBehaviour
             framesList[i].UpdateFrame();
         }
         gesture = GetComponent<TransformGesture>();
+    }
+
+    private void OnEnable()
+    {
         if (gesture != null)
         {
             gesture.TransformStarted += TransformStarted;

@@ -26,9 +26,9 @@ namespace LansaTo.PaintingGame
 
         public void InformNewLanguage(Language language)
         {
-            // Switches on the old value, so the error only fires when the stored language is None;
-            // the event is raised in every case.
-            switch (myLanguage)
+            // Switches on the new value, so a button left at None logs the error and keeps the stored
+            // language; the event is raised in every case.
+            switch (language)
             {
                 case Language.PT_BR:
                     myLanguage = language;

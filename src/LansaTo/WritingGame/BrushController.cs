@@ -36,7 +36,7 @@ namespace LansaTo.WritingGame
             {
                 foreach (ParticleSystem mudou in (GetComponentsInChildren<ParticleSystem>()))
                 {
-                    pSystem.Stop();
+                    mudou.Stop();
                 }
             }
             transform.position = mousePointerToWorld;
