@@ -238,19 +238,20 @@ public class Block_Script : MonoBehaviour
 
         // Expected hierarchy: child 0 holds one sprite whose own child 0 holds another. Its child
         // 1 (the cut-off piece) has the same two-layer setup. Setting SpriteRenderer.size changes
-        // the drawn width in sliced or tiled draw mode; newSize is in world units, so it is divided
-        // by the sprite's scale.
+        // the drawn width in sliced or tiled draw mode; newSize is in world units, so the sprites
+        // take it divided by the sprite's scale.
         SpriteRenderer SpriteSombra = gameObject.transform.GetChild(0).GetComponent<SpriteRenderer>();
         SpriteRenderer SpriteSprite = SpriteSombra.gameObject.transform.GetChild(0).GetComponent<SpriteRenderer>();
 
         SpriteRenderer SpriteSombraBlockFall = SpriteSombra.gameObject.transform.GetChild(1).GetComponent<SpriteRenderer>();
         SpriteRenderer SpriteSpriteBlockFall = SpriteSombraBlockFall.gameObject.transform.GetChild(0).GetComponent<SpriteRenderer>();
+        float spriteWidth = newSize / _gObjSpriteBlock.transform.localScale.x;
 
-        SpriteSombra.size = new Vector2(newSize / _gObjSpriteBlock.transform.localScale.x, SpriteSombra.size.y);
-        SpriteSprite.size = new Vector2(newSize / _gObjSpriteBlock.transform.localScale.x, SpriteSprite.size.y);
+        SpriteSombra.size = new Vector2(spriteWidth, SpriteSombra.size.y);
+        SpriteSprite.size = new Vector2(spriteWidth, SpriteSprite.size.y);
 
-        SpriteSombraBlockFall.size = new Vector2(newSize / _gObjSpriteBlock.transform.localScale.x, SpriteSombraBlockFall.size.y);
-        SpriteSpriteBlockFall.size = new Vector2(newSize / _gObjSpriteBlock.transform.localScale.x, SpriteSpriteBlockFall.size.y);
+        SpriteSombraBlockFall.size = new Vector2(spriteWidth, SpriteSombraBlockFall.size.y);
+        SpriteSpriteBlockFall.size = new Vector2(spriteWidth, SpriteSpriteBlockFall.size.y);
 
         newposition = posMin + newSize / 2;
 
