@@ -26,7 +26,7 @@ public class GameManagerSingleton : Singleton<GameManagerSingleton>
 
     // Path to mixer
     string mixerPath = "Audio/Mixer/Master Mixer";
-    string tempMixerPath = "Audio/Mixer/Sound Effects";
+    string sfxMixerPath = "Audio/Mixer/Sound Effects";
 
     // Autologin
     private string unauthToken;
@@ -381,9 +381,7 @@ public class GameManagerSingleton : Singleton<GameManagerSingleton>
             // -1 means no selection and yields null without a search.
             if (id != -1)
             {
-                var result = Singleton<GameManagerSingleton>.Instance.CartoonsList.Cartoons.Find(ca => ca.Id == id);
-
-                return result;
+                return Singleton<GameManagerSingleton>.Instance.CartoonsList.Cartoons.Find(ca => ca.Id == id);
             }
             return null;
         }
@@ -482,7 +480,7 @@ public class GameManagerSingleton : Singleton<GameManagerSingleton>
             Debug.Log("#RAFAEL# MasterMixer is not located at Resources/Audio");
         }
 
-        AudioMixer sfxMixer = Resources.Load<AudioMixer>(tempMixerPath);
+        AudioMixer sfxMixer = Resources.Load<AudioMixer>(sfxMixerPath);
 
         if (sfxMixer != null)
         {
@@ -893,8 +891,7 @@ public class GameManagerSingleton : Singleton<GameManagerSingleton>
     {
         get
         {
-            var time = PlayerPrefs.GetFloat("PREFS_SLEEPTIMER_TIME", 0);
-            return time;
+            return PlayerPrefs.GetFloat("PREFS_SLEEPTIMER_TIME", 0);
         }
         set
         {
@@ -962,9 +959,7 @@ public class GameManagerSingleton : Singleton<GameManagerSingleton>
             }
             else if (CartoonsList != null)
             {
-                var exists = CartoonsList.Cartoons;
-
-                userSettings.CheckVideoFilters(exists);
+                userSettings.CheckVideoFilters(CartoonsList.Cartoons);
             }
 
             return userSettings;
