@@ -128,42 +128,42 @@ public class SceneNavigation : Singleton<SceneNavigation>
 	private void AssetBundleVariantSetup()
 	{
 		// Width over height, e.g. 1280x800 gives 1.6 and 1920x1080 gives about 1.778.
-		var screenVar = (float)Screen.width / (float)Screen.height;
+		var aspectRatio = (float)Screen.width / (float)Screen.height;
 
 		_screenVariant = MDPI;
 		// Each band is a narrow window around a common ratio: 1.6 falls in the 1.59–1.61 band and
 		// picks HDPI, while 1.778 falls in the 1.76–1.78 band and picks XHDPI.
-		if (((screenVar > 1.31f) && (screenVar < 1.33f)))
+		if (((aspectRatio > 1.31f) && (aspectRatio < 1.33f)))
 		{
 			_screenVariant = MDPI;
 			Debug.Log("#SCENE-NAVIGATION# 4:3 asks for a SD AssetBundleVariant");
 		}
-		else if (((screenVar > 1.49f) && (screenVar < 1.51f)))
+		else if (((aspectRatio > 1.49f) && (aspectRatio < 1.51f)))
 		{
 			_screenVariant = MDPI;
 			Debug.Log("#SCENE-NAVIGATION# 3:2 asks for a SD AssetBundleVariant");
 		}
-		else if (((screenVar > 1.59f) && (screenVar < 1.61f)))
+		else if (((aspectRatio > 1.59f) && (aspectRatio < 1.61f)))
 		{
 			_screenVariant = HDPI;
 			Debug.Log("#SCENE-NAVIGATION# 16:10 asks for a HD AssetBundleVariant");
 		}
-		else if (((screenVar > 1.65f) && (screenVar < 1.67f)))
+		else if (((aspectRatio > 1.65f) && (aspectRatio < 1.67f)))
 		{
 			_screenVariant = MDPI;
 			Debug.Log("#SCENE-NAVIGATION# 5:3 asks for a SD AssetBundleVariant");
 		}
-		else if (((screenVar > 1.69f) && (screenVar < 1.71f)))
+		else if (((aspectRatio > 1.69f) && (aspectRatio < 1.71f)))
 		{
 			_screenVariant = XHDPI;
 			Debug.Log("#SCENE-NAVIGATION# 128:75 asks for a Ultra HD AssetBundleVariant");
 		}
-		else if (((screenVar > 1.76f) && (screenVar < 1.78f)))
+		else if (((aspectRatio > 1.76f) && (aspectRatio < 1.78f)))
 		{
 			_screenVariant = XHDPI;
 			Debug.Log("#SCENE-NAVIGATION# 16:9 asks for a Ultra HD AssetBundleVariant");
 		}
-		else if ((screenVar > 1.78f))
+		else if ((aspectRatio > 1.78f))
 		{
 			_screenVariant = XHDPI;
 			Debug.LogWarning("#SCENE-NAVIGATION# Ultra Wide resolution AssetBundleVariant");
@@ -327,9 +327,9 @@ public class SceneNavigation : Singleton<SceneNavigation>
 			UnityEngine.SceneManagement.SceneManager.GetActiveScene();
 			var objects = UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects();
 
-			foreach (GameObject temp in objects)
+			foreach (GameObject rootObject in objects)
 			{
-				temp.SetActive(true);
+				rootObject.SetActive(true);
 			}
 
 			if (isAdditive)
@@ -468,7 +468,7 @@ public class SceneNavigation : Singleton<SceneNavigation>
 	/// so only the active scene shows. Nothing is hidden while SingletonInitialization or
 	/// BalloonGame is the active scene.
 	/// </summary>
-	private void SceneChangedHandler(UnityEngine.SceneManagement.Scene arg0, UnityEngine.SceneManagement.Scene arg1)
+	private void SceneChangedHandler(UnityEngine.SceneManagement.Scene previousActiveScene, UnityEngine.SceneManagement.Scene newActiveScene)
 	{
 		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "SingletonInitialization")
 		{
@@ -479,9 +479,9 @@ public class SceneNavigation : Singleton<SceneNavigation>
 					if (UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).name != UnityEngine.SceneManagement.SceneManager.GetActiveScene().name)
 					{
 						UnityEngine.SceneManagement.Scene otherScene = UnityEngine.SceneManagement.SceneManager.GetSceneAt(i);
-						foreach (GameObject temp in otherScene.GetRootGameObjects())
+						foreach (GameObject rootObject in otherScene.GetRootGameObjects())
 						{
-							temp.SetActive(false);
+							rootObject.SetActive(false);
 						}
 					}
 				}
