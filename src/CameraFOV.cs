@@ -20,14 +20,14 @@ public class CameraFOV : MonoBehaviour
     {
         Camera cam = GetComponent<Camera>();
         // Aspect as width/height, e.g. 1920x1080 gives 1.777, which falls in the 16:9 band.
-        float width = (float) Screen.width / (float) Screen.height;
+        float aspectRatio = (float) Screen.width / (float) Screen.height;
 
         //com esse valor como base, foi calculado riscando a tela
         float baseOrthoSize = cam.orthographicSize;
 
         // Each band is a narrow window around one ratio; ratios between bands keep the scene's
         // size unchanged.
-        if (width > 1.31f && width < 1.34f)
+        if (aspectRatio > 1.31f && aspectRatio < 1.34f)
         {
             //4:3
             Debug.Log("#MARCO# There is no current setting for 4:3");
@@ -35,34 +35,34 @@ public class CameraFOV : MonoBehaviour
             // narrower 4:3 width.
             cam.orthographicSize = baseOrthoSize + 0.72f;
         }
-        else if (width > 1.49f && width < 1.51f)
+        else if (aspectRatio > 1.49f && aspectRatio < 1.51f)
         {
             //3:2
             cam.orthographicSize = baseOrthoSize;
             Debug.Log("#MARCO# Setting ortographic size for 3:2");
         }
-        else if (width > 1.59f && width < 1.61f)
+        else if (aspectRatio > 1.59f && aspectRatio < 1.61f)
         {
             //16:10
             cam.orthographicSize = baseOrthoSize;
             
             Debug.Log("#MARCO# Setting ortographic size for 16:10");
         }
-        else if (width > 1.65f && width < 1.67f)
+        else if (aspectRatio > 1.65f && aspectRatio < 1.67f)
         {
             //5:3
             cam.orthographicSize = baseOrthoSize - 0.07f;
             
             Debug.Log("#MARCO# Setting ortographic size for 5:3");
         }
-        else if (width > 1.69f && width < 1.71f)
+        else if (aspectRatio > 1.69f && aspectRatio < 1.71f)
         {
             //128:75
             cam.orthographicSize = baseOrthoSize - 0.1f;
             
             Debug.Log("#MARCO# Setting ortographic size for 128:75");
         }
-        else if (width > 1.76f && width < 1.78f)
+        else if (aspectRatio > 1.76f && aspectRatio < 1.78f)
         {
             //16:9
             if (Mathf.Approximately(baseOrthoSize, 1.5f))
@@ -89,46 +89,46 @@ public class CameraFOV : MonoBehaviour
     void PerspectiveCameraSetup()
     {
         Camera cam = Camera.main;
-        float width = (float) Screen.width / (float) Screen.height;
+        float aspectRatio = (float) Screen.width / (float) Screen.height;
 
         //com esse valor como base, foi calculado riscando a tela
-        float baseOrthoSize = cam.fieldOfView;
+        float baseFieldOfView = cam.fieldOfView;
 
-        if (width > 1.31f && width < 1.34f)
+        if (aspectRatio > 1.31f && aspectRatio < 1.34f)
         {
             //4:3
             Debug.Log("#MARCO# There is no current setting for 4:3");
         }
-        else if (width > 1.49f && width < 1.51f)
+        else if (aspectRatio > 1.49f && aspectRatio < 1.51f)
         {
             //3:2
-            cam.fieldOfView = baseOrthoSize;
+            cam.fieldOfView = baseFieldOfView;
             Debug.Log("#MARCO# Setting FoV size for 3:2");
         }
-        else if (width > 1.59f && width < 1.61f)
+        else if (aspectRatio > 1.59f && aspectRatio < 1.61f)
         {
             //16:10
 
-            cam.fieldOfView = baseOrthoSize;
+            cam.fieldOfView = baseFieldOfView;
 
             Debug.Log("#MARCO# Setting FoV size for 16:10");
         }
-        else if (width > 1.65f && width < 1.67f)
+        else if (aspectRatio > 1.65f && aspectRatio < 1.67f)
         {
             //5:3
-            cam.fieldOfView = baseOrthoSize - 1;
+            cam.fieldOfView = baseFieldOfView - 1;
             Debug.Log("#MARCO# Setting FoV size for 5:3");
         }
-        else if (width > 1.69f && width < 1.71f)
+        else if (aspectRatio > 1.69f && aspectRatio < 1.71f)
         {
             //128:75
-            cam.fieldOfView = baseOrthoSize - 3;
+            cam.fieldOfView = baseFieldOfView - 3;
             Debug.Log("#MARCO# Setting FoV size for 128:75");
         }
-        else if (width > 1.76f && width < 1.78f)
+        else if (aspectRatio > 1.76f && aspectRatio < 1.78f)
         {
             //16:9
-            cam.fieldOfView = baseOrthoSize - 6;
+            cam.fieldOfView = baseFieldOfView - 6;
             Debug.Log("#MARCO# Setting FoV size for 16:9");
         }
     }
