@@ -116,8 +116,8 @@ public class AssetBundleDynamicContentLoader : Singleton<AssetBundleDynamicConte
 		// The expected total is the number of video keys, not the number of bundles. For example,
 		// 3 videos in bundle A plus 2 in bundle B makes 5.
 		int totalRequests = 0;
-		foreach (var bundles in bundleNames.Keys) {
-			totalRequests += bundleNames[bundles].Count;
+		foreach (var bundleKey in bundleNames.Keys) {
+			totalRequests += bundleNames[bundleKey].Count;
 		}
 		//	Loop through all the different Bundles and Load the Sprites
 		foreach (var bundleKey in bundleNames.Keys) {
@@ -181,8 +181,8 @@ public class AssetBundleDynamicContentLoader : Singleton<AssetBundleDynamicConte
 				
 				// Only the values are kept. Their order follows the dictionary and is not sorted
 				// by asset name.
-				foreach (var key in response.Values) {
-					textures.Add (key);
+				foreach (var texture in response.Values) {
+					textures.Add (texture);
 				}
 				
 				onSuccess (textures);

@@ -25,16 +25,16 @@ namespace LansaTo.Core
 
 			yield return request;
 
-			Dictionary<string, T> myDictionary = new Dictionary<string, T>();
+			Dictionary<string, T> assetsByName = new Dictionary<string, T>();
 
 			if (onSuccess != null && request.isDone)
 			{
 				foreach (var asset in request.allAssets)
 				{
 
-					T tempObj = (T)asset;
+					T typedAsset = (T)asset;
 
-					string currentName = tempObj.name;
+					string currentName = typedAsset.name;
 
 					// The first capture group becomes the key. If the regex has no match, the key
 					// is an empty string.
@@ -48,12 +48,12 @@ namespace LansaTo.Core
 					}
 					// A later asset with the same key replaces the earlier one, so the loop
 					// always reaches onSuccess.
-					myDictionary[currentName] = tempObj;
+					assetsByName[currentName] = typedAsset;
 
-					Debug.LogFormat("#LOADER# Asset added to response: {0}", tempObj);
+					Debug.LogFormat("#LOADER# Asset added to response: {0}", typedAsset);
 				}
 
-				onSuccess(myDictionary);
+				onSuccess(assetsByName);
 			}
 		}
 
@@ -70,34 +70,34 @@ namespace LansaTo.Core
 
 			yield return request;
 
-			Dictionary<string, T> myDictionary = new Dictionary<string, T>();
+			Dictionary<string, T> assetsByName = new Dictionary<string, T>();
 
 			if (onSuccess != null && request.isDone)
 			{
 				foreach (Object asset in request.allAssets)
 				{
-					T tempObj = (T)asset;
+					T typedAsset = (T)asset;
 
-					string currentName = tempObj.name;
+					string currentName = typedAsset.name;
 
 					// Only the text after the last underscore is compared, so "Cartoon_Menu"
 					// matches "Menu".
 					string[] splitName = currentName.Split('_');
 
-					foreach (var scene in assets)
+					foreach (var assetName in assets)
 					{
-						if (splitName.Last() == scene)
+						if (splitName.Last() == assetName)
 						{
 							// The full asset name is the key here, unlike LoadAllAssetsAsync,
 							// which uses the shortened name.
-							myDictionary.Add(currentName, tempObj);
+							assetsByName.Add(currentName, typedAsset);
 
 							Debug.LogFormat("#LOADER# Asset added to response: {0}", currentName);
 						}
 					}
 				}
 
-				onSuccess(myDictionary);
+				onSuccess(assetsByName);
 			}
 		}
 	}
