@@ -53,8 +53,6 @@ public class MainTutorialController : TutorialController
 
         if (tutorialCounter < highlightedItems.Count)
         {
-            List<Transform> itemTransforms = new List<Transform>();
-
             foreach (Transform t in highlightedItems[tutorialCounter].GetComponentsInChildren<Transform>().ToList())
             {
                 t.gameObject.layer = (int)activeTutorialLayer;
@@ -90,8 +88,6 @@ public class MainTutorialController : TutorialController
         // Highlighted items return to their stored layer before the counter moves on.
         if (tutorialCounter < highlightedItems.Count)
         {
-            List<Transform> itemTransforms = new List<Transform>();
-
             //Set layer back to original
             foreach (Transform t in highlightedItems[tutorialCounter].GetComponentsInChildren<Transform>().ToList())
             {
