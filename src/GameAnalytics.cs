@@ -131,7 +131,7 @@ public class GameAnalytics : MonoBehaviour
 						{
 							userName = GameManagerSingleton.Instance.User.Email;
 						}
-						AnalyticsManager.Instance.LogEvent("Game_Theme", action, theme, userName, (long) 1);
+						AnalyticsManager.Instance.LogEvent("Game_Theme", action, theme, userName, 1);
 				}
 		}
 }
