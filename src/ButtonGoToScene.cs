@@ -4,7 +4,7 @@ public class ButtonGoToScene : SingleButtonBase
 {
     [SerializeField] private SceneName sceneName;
 
-    PlaySoundWithButton _audioClip;
+    PlaySoundWithButton _buttonSound;
 
     protected override void OnEnable()
     {
@@ -25,10 +25,10 @@ public class ButtonGoToScene : SingleButtonBase
         if (NotificationPanelController.Instance.IsAnyOpen() 
             || NotificationPanelController.Instance.PromotionNotificationIsOpen) return;
         
-        if (_audioClip == null)
-            _audioClip = GetComponent<PlaySoundWithButton>();
+        if (_buttonSound == null)
+            _buttonSound = GetComponent<PlaySoundWithButton>();
         
-        _audioClip?.PlaySound();
+        _buttonSound?.PlaySound();
 
         ButtonOnClick();
     }

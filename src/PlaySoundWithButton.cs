@@ -18,16 +18,16 @@ public class PlaySoundWithButton : MonoBehaviour
 
     [SerializeField]
     private bool _gestureInsteadButton;
-    private bool isTapReceived;
+    private bool isTapSubscribed;
     private void Awake()
     {
-        // The subscription made here is marked with isTapReceived so that the OnEnable that
+        // The subscription made here is marked with isTapSubscribed so that the OnEnable that
         // follows Awake does not add the handler a second time.
         if (_gestureInsteadButton)
         {
             _tap = GetComponent<TapGesture>();
             _tap.Tapped += TapReceived;
-            isTapReceived = true;
+            isTapSubscribed = true;
         }
 
         _toggle = GetComponent<ExtensionsToggle>();
@@ -36,10 +36,10 @@ public class PlaySoundWithButton : MonoBehaviour
     {
         if (_gestureInsteadButton)
         {
-            if (!isTapReceived)
+            if (!isTapSubscribed)
             {
                 _tap.Tapped += TapReceived;
-                isTapReceived = true;
+                isTapSubscribed = true;
             }
         }        
     }
@@ -50,7 +50,7 @@ public class PlaySoundWithButton : MonoBehaviour
         {
             // Unsubscribing clears the flag, so the next enable subscribes again.
             _tap.Tapped -= TapReceived;
-            isTapReceived = false;
+            isTapSubscribed = false;
         }
     }
 
