@@ -23,7 +23,7 @@ public class TutorialCaller : MonoBehaviour
     public List<AudioClip> pimpsAudios = new List<AudioClip>();
 
     private AudioSource source;
-    int listpos;
+    int stepCount;
     int tapcount;
     string variableName;
 
@@ -44,9 +44,9 @@ public class TutorialCaller : MonoBehaviour
             return;
 
         tapcount += 1;
-        // listpos is set only when the tutorial starts; if it was skipped it stays 0 and the first
+        // stepCount is set only when the tutorial starts; if it was skipped it stays 0 and the first
         // tap ends at once.
-        if (tapcount >= listpos)
+        if (tapcount >= stepCount)
         {
             _btn.GetComponent<Button>().enabled = false;
             EndTutorial();
@@ -64,9 +64,9 @@ public class TutorialCaller : MonoBehaviour
         }
         var proxpimps = pimpsPoses[tapcount];
 
-        var pimposScreenPos = proxpimps.transform;
+        var poseTransform = proxpimps.transform;
         // Keeps the pose's local X and sets it at the anchor's local height.
-        pimposScreenPos.localPosition = new Vector2(pimposScreenPos.transform.localPosition.x, anchorPos);
+        poseTransform.localPosition = new Vector2(poseTransform.transform.localPosition.x, anchorPos);
 
         proxpimps.gameObject.SetActive(true);
         source.Stop();
@@ -86,7 +86,7 @@ public class TutorialCaller : MonoBehaviour
                 _backBtn.SetActive(false);
             }
             GameManagerSingleton.isPlayingTutorial = true;
-            listpos = pimpsPoses.Count;
+            stepCount = pimpsPoses.Count;
             TutorialCanvas.gameObject.SetActive(true);
             // pimpsAudios must have at least as many clips as pimpsPoses, indexed by step.
             source.PlayOneShot(pimpsAudios[0]);
