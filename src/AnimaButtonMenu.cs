@@ -44,18 +44,18 @@ public class AnimaButtonMenu : MonoBehaviour
     {
     }
 
-    private void PlaySound(AudioClip play)
+    private void PlaySound(AudioClip clip)
     {
         if (audioAnim != null)
         {
             if (audioAnim.isPlaying == false)
             {
-                audioAnim.PlayOneShot(play);
+                audioAnim.PlayOneShot(clip);
             }
             else
             {
                 audioAnim.Stop();
-                audioAnim.PlayOneShot(play);
+                audioAnim.PlayOneShot(clip);
             }
         }
     }

@@ -34,9 +34,9 @@ public class TouchFilter : MonoBehaviour
 
         // Index -1 checks the mouse pointer, then each touch index. If any one is over a UI
         // object, every touch in this event is cancelled and the loop stops.
-        for(int x = -1; x < Input.touches.Length; ++x)
+        for(int pointerId = -1; pointerId < Input.touches.Length; ++pointerId)
         {
-            if (EventSystem.current.IsPointerOverGameObject(x) == true)
+            if (EventSystem.current.IsPointerOverGameObject(pointerId) == true)
             {
                 foreach (var touchPoint in eventArgs.Touches)
                 {

@@ -12,14 +12,14 @@ namespace LansaTo.Loader
 		/// This field initializer runs when the component is constructed, so it reads
 		/// WebServices.DisplayVersionType before Start.
 		/// </summary>
-		string text2 = $"{WebServices.DisplayVersionType}";
+		string versionTypeSuffix = $"{WebServices.DisplayVersionType}";
 		void Start()
 		{
 
 			if (text == null)
 				text = GetComponent<Text>();
 
-			text.text = $"{Application.version}"+text2;
+			text.text = $"{Application.version}"+versionTypeSuffix;
 		}
 	}
 }
