@@ -112,14 +112,14 @@ public class SplashLoadingManager : MonoBehaviour
     /// </summary>
     private IEnumerator ChangeDisplayText()
     {
-        float t = 3f;
+        float secondsLeft = 3f;
         while (true)
         {
-            t -= Time.unscaledDeltaTime;
-            if (t < 0f)
+            secondsLeft -= Time.unscaledDeltaTime;
+            if (secondsLeft < 0f)
             {
                 _displayText = GetSentence();
-                t = 3f;
+                secondsLeft = 3f;
             }
 
             yield return 0;

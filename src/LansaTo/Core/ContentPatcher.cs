@@ -372,12 +372,12 @@ namespace LansaTo.Core
 
         IEnumerator DownloadScenes(VerifiedContent verifiedContent)
         {
-            var scene = verifiedContent.Scenes;
+            var scenes = verifiedContent.Scenes;
             
             if (Singleton<InternetChecker>.Instance.IsOnline)
             {
                 _currentStepCurrentIteration = 0;
-                _currentStepTotalIterations = scene.ScenesList.Sum(sceneData => sceneData.Bundles.Count);
+                _currentStepTotalIterations = scenes.ScenesList.Sum(sceneData => sceneData.Bundles.Count);
 
                 bool stopCoroutine = false;
 
@@ -388,7 +388,7 @@ namespace LansaTo.Core
                     stopCoroutine = true;
                 };
                 
-                foreach (EvvaRo.Scene sceneData in scene.ScenesList)
+                foreach (EvvaRo.Scene sceneData in scenes.ScenesList)
                 {
                     foreach(EvvaRo.SceneBundle bundle in sceneData.Bundles)
                     {
