@@ -32,8 +32,8 @@ public class CarouselController : MonoBehaviour
 
         // The int overload of Random.Range excludes the upper bound, so the last minigame in the
         // list is never picked as the start frame.
-        int rndmCoke = Random.Range(0, minigames.Count - 1);
-        framesList[0].myFrame = minigames[rndmCoke];
+        int startIndex = Random.Range(0, minigames.Count - 1);
+        framesList[0].myFrame = minigames[startIndex];
         framesList[0].UpdateFrame();
 
         for (int i = 1; i < framesList.Count; i++)
