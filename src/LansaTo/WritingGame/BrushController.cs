@@ -34,9 +34,9 @@ namespace LansaTo.WritingGame
 
             if (Vector3.Distance(mousePointerToWorld, transform.position) > 5)
             {
-                foreach (ParticleSystem mudou in (GetComponentsInChildren<ParticleSystem>()))
+                foreach (ParticleSystem childSystem in (GetComponentsInChildren<ParticleSystem>()))
                 {
-                    mudou.Stop();
+                    childSystem.Stop();
                 }
             }
             transform.position = mousePointerToWorld;
