@@ -105,36 +105,35 @@ public class LearnToWriteManager : MonoBehaviour
         initialized = false;
     }
 
-    private void GetChildren(Transform _container, List<LetterBehavior> _father)
+    private void GetChildren(Transform parent, List<LetterBehavior> tiles)
     {
-        foreach (Transform obj in _container)
+        foreach (Transform child in parent)
         {
-            _father.Add(obj.GetComponent<LetterBehavior>());
+            tiles.Add(child.GetComponent<LetterBehavior>());
         }
     }
 
-    private int RibbonPos(int xPos)
+    private int RibbonPos(int index)
     {
         int distance = 150; // Distance from one letter to another.
         // Centres the row with 150 pixels between letters. For a 3-letter word on a
         // 1080-pixel-wide screen: 540 - 150*4/2 = 240, so the x values are 390, 540 and 690.
-        xPos = (Screen.width / 2) - distance * (chosenWord.Length + 1) / 2 + distance * (xPos + 1);
-        return xPos;
+        return (Screen.width / 2) - distance * (chosenWord.Length + 1) / 2 + distance * (index + 1);
     }
 
     public void DragCompleted(object sender, EventArgs e)
     {
-        LetterBehavior lb = (sender as TouchScript.Gestures.TransformGesture).gameObject.GetComponent<LetterBehavior>();
-        if (lb.myType == LetterBehavior.Type.Interactible)
+        LetterBehavior draggedTile = (sender as TouchScript.Gestures.TransformGesture).gameObject.GetComponent<LetterBehavior>();
+        if (draggedTile.myType == LetterBehavior.Type.Interactible)
         {
-            Collider[] col = Physics.OverlapSphere(lb.transform.position, 5);
+            Collider[] colliders = Physics.OverlapSphere(draggedTile.transform.position, 5);
             // A match needs exactly two colliders within radius 5, one of them a Static word tile,
             // compared by their text, so each tile needs a 3D collider and a single-character text
             // for char.Parse. Either way, the dragged tile then goes back to its start.
-            if (col.Length == 2)
+            if (colliders.Length == 2)
             {
-                LetterBehavior other = col[1].GetComponent<LetterBehavior>();
-                LetterBehavior main = col[0].GetComponent<LetterBehavior>();
+                LetterBehavior other = colliders[1].GetComponent<LetterBehavior>();
+                LetterBehavior main = colliders[0].GetComponent<LetterBehavior>();
                 Debug.LogFormat("#ROBIN# Main: {0}, Other: {1}. {2}", other.letter.text, main.letter.text,
                     other.letter.text == main.letter.text ? "Completed." : "Nope.");
                 if (other.letter.text == main.letter.text && (other.myType == LetterBehavior.Type.Static || main.myType == LetterBehavior.Type.Static))
@@ -144,7 +143,7 @@ public class LearnToWriteManager : MonoBehaviour
                     main.Completed();
                 }
             }
-            lb.transform.position = new Vector3(lb.initialpos.x, lb.initialpos.y, 10);
+            draggedTile.transform.position = new Vector3(draggedTile.initialpos.x, draggedTile.initialpos.y, 10);
         }
     }
 }
