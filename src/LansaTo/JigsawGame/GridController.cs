@@ -59,10 +59,10 @@ namespace LansaTo.JigsawGame
         }
 
         /// <summary>
-        /// Needs at least cols times rows entries in _piecesList and a pieceRenderers array sized
+        /// Needs at least cols times rows entries in puzzlePieces and a pieceRenderers array sized
         /// for every index.
         /// </summary>
-        public void BuildBackground(List<Piece> _piecesList, int cols, int rows, Renderer[,] pieceRenderers)
+        public void BuildBackground(List<Piece> puzzlePieces, int cols, int rows, Renderer[,] pieceRenderers)
         {
             //clean
             foreach (BackgroundPiece backgroundPiece in piecesList)
@@ -168,12 +168,12 @@ namespace LansaTo.JigsawGame
             }
 
             //set every mask up
-            for (int i2 = 0; i2 < piecesList.Count; i2++)
+            for (int index = 0; index < piecesList.Count; index++)
             {
-                Renderer targetPieceRenderer = piecesList[i2].transform.GetComponent<Renderer>();
+                Renderer targetPieceRenderer = piecesList[index].transform.GetComponent<Renderer>();
                 // Pairs background tiles to puzzle pieces by index, so both lists must be in the
                 // same order.
-                Renderer sourcePieceRenderer = _piecesList[i2].transform.GetComponent<Renderer>();
+                Renderer sourcePieceRenderer = puzzlePieces[index].transform.GetComponent<Renderer>();
 
                 MaterialPropertyBlock destineBlock = new MaterialPropertyBlock();
                 MaterialPropertyBlock sourceBlock = new MaterialPropertyBlock();
@@ -189,10 +189,10 @@ namespace LansaTo.JigsawGame
 
                 targetPieceRenderer.SetPropertyBlock(destineBlock);
 
-                piecesList[i2].transform.parent = this.transform;
+                piecesList[index].transform.parent = this.transform;
                 // The name and tag "A1", "A2" and so on must exist as tags in the project.
-                piecesList[i2].transform.gameObject.name = "A" + (i2 + 1);
-                piecesList[i2].transform.gameObject.tag = "A" + (i2 + 1);
+                piecesList[index].transform.gameObject.name = "A" + (index + 1);
+                piecesList[index].transform.gameObject.tag = "A" + (index + 1);
             }
 
             initialized = true;
