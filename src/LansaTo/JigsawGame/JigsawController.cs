@@ -200,11 +200,11 @@ namespace LansaTo.JigsawGame
 
 		private void SetIllustration()
 		{
-			List<Texture2D> ilust = GetIllustrations();
+			List<Texture2D> illustrations = GetIllustrations();
 			// Integer Random.Range excludes the upper bound, so the index runs from 0 to Count-1.
-			int randomNumber = UnityEngine.Random.Range(0, ilust.Count);
+			int randomNumber = UnityEngine.Random.Range(0, illustrations.Count);
 
-			mainTexture = ilust[randomNumber];
+			mainTexture = illustrations[randomNumber];
 
 			controller.jController = this;
 		}
