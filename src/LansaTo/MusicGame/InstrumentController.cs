@@ -70,14 +70,14 @@ namespace LansaTo.MusicGame
 
             if (hit.transform != null)
             {
-                InstrumentTouch k = hit.transform.GetComponent<InstrumentTouch>();
+                InstrumentTouch touchedKey = hit.transform.GetComponent<InstrumentTouch>();
 
-                if (k != null)
+                if (touchedKey != null)
                 {
                     if (!currentKeys.ContainsKey(id))
-                        currentKeys.Add(id, k);
+                        currentKeys.Add(id, touchedKey);
 
-                    k.Pressed();
+                    touchedKey.Pressed();
                 }
             }
 
