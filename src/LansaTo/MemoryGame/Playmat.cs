@@ -125,12 +125,10 @@ namespace LansaTo.MemoryGame {
             {
                 _matchesFound++;
                 yield return new WaitForSeconds(.3f);
-                Vector3 pos = _card1.transform.position;
                 // The particle object needs at least two children; children 0 and 1 go to the two
                 // matched cards.
-                particle.transform.GetChild(0).position = pos;
-                Vector3 pos2 = _card2.transform.position;
-                particle.transform.GetChild(1).position = pos2;
+                particle.transform.GetChild(0).position = _card1.transform.position;
+                particle.transform.GetChild(1).position = _card2.transform.position;
                 for (int i = 0; i < particle.transform.childCount; i++)
                 {
                     particle.transform.GetChild(i).gameObject.SetActive(true);
@@ -193,7 +191,6 @@ namespace LansaTo.MemoryGame {
             if (cardsContainer.layer == tutorialLayer)
             {
                 _board.layer = tutorialLayer;
-                List<Transform> children = new List<Transform>();
                 List<Transform> _allChildren = _board.GetComponentsInChildren<Transform>().ToList<Transform>();   
 
                 foreach (Transform child in _allChildren)
