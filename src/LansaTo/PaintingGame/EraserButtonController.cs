@@ -65,7 +65,6 @@ namespace LansaTo.PaintingGame
         {
             if (isPressed)
             {
-                var color = lastColor;
                 Singleton<MousePainter>.Instance.brush.Color = lastColor;
                 ChangeToNormal(true);
             }
