@@ -37,9 +37,9 @@ public class ClickerCarouselController : MonoBehaviour
     void Start()
     {
         readyToRotate = true;
-        foreach (Transform _obj in _carousel)
+        foreach (Transform child in _carousel)
         {
-            BalloonContainer.Add(_obj.GetComponentInChildren<NewBalloonController>());
+            BalloonContainer.Add(child.GetComponentInChildren<NewBalloonController>());
             
         }
         // _carouselIndex wraps over sprite indices 0 to 5 and starts two below the child count.
@@ -149,17 +149,17 @@ public class ClickerCarouselController : MonoBehaviour
         yield return new WaitForSeconds(0.85f);
         ChangeSprites(FindSwitchIndex(), _carouselIndex);
     }
-    private void ChangeSprites(int index, int sprite)
+    private void ChangeSprites(int index, int spriteIndex)
     {
         // Reactivates a hidden balloon before setting it. Both sprite lists need at least six
         // entries, because the index reaches 5.
-        NewBalloonController _ballon = BalloonContainer[index];
-        if (!_ballon.gameObject.activeSelf)
+        NewBalloonController balloon = BalloonContainer[index];
+        if (!balloon.gameObject.activeSelf)
         {
-            _ballon.gameObject.SetActive(true);
+            balloon.gameObject.SetActive(true);
         }
-        _ballon.normalBalloon = NormalSprites[sprite];
-        _ballon.fatBalloon = FatSprites[sprite];
+        balloon.normalBalloon = NormalSprites[spriteIndex];
+        balloon.fatBalloon = FatSprites[spriteIndex];
     }
     private int FindSwitchIndex()
     {
