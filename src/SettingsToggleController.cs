@@ -28,24 +28,24 @@ public class SettingsToggleController : MonoBehaviour
 
         GameManagerSingleton instance = Singleton<GameManagerSingleton>.Instance;
 
-        bool b = false;
+        bool isOn = false;
 
         switch (myType)
         {
             case Type.BabyMode:
-				b = instance.IsEnabledBabyMode;
+				isOn = instance.IsEnabledBabyMode;
                 break;
 
             case Type.MobileData:
-                b = instance.IsEnabledMobileData;
+                isOn = instance.IsEnabledMobileData;
                 break;
 
             case Type.Tutorial:
-				b = instance.IsTutorialEnabled;
+				isOn = instance.IsTutorialEnabled;
                 break;
 
             case Type.SleepTimer:
-                b = instance.IsSleepTimerEnabled;
+                isOn = instance.IsSleepTimerEnabled;
                 break;
 
             default:
@@ -53,7 +53,7 @@ public class SettingsToggleController : MonoBehaviour
         }
 
 
-        toggle.ValueChanged(b);
+        toggle.ValueChanged(isOn);
 
         toggle.ToggleChanged += OnValueChanged;
     }
@@ -100,27 +100,27 @@ public class SettingsToggleController : MonoBehaviour
     {
         GameManagerSingleton instance = Singleton<GameManagerSingleton>.Instance;
 
-        bool b = false;
+        bool isOn = false;
 
         switch (myType)
         {
             case Type.BabyMode:
                 
-                b = toOverride;
+                isOn = toOverride;
                 break;
 
             case Type.MobileData:
 
-                b = toOverride;
+                isOn = toOverride;
                 break;
 
             case Type.Tutorial:
 
-                b = toOverride;
+                isOn = toOverride;
                 break;
 
             case Type.SleepTimer:
-                b = toOverride;
+                isOn = toOverride;
                 break;
 
             default:
@@ -128,6 +128,6 @@ public class SettingsToggleController : MonoBehaviour
         }
 
 
-        toggle.ValueChanged(b);
+        toggle.ValueChanged(isOn);
     }
 }
