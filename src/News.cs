@@ -43,8 +43,8 @@ public class News
         {
             if (string.IsNullOrEmpty(ImagePath))
             {
-                string[] objects = ImageUrl.Split('/');
-                ImagePath = objects[objects.Length - 1];
+                string[] segments = ImageUrl.Split('/');
+                ImagePath = segments[segments.Length - 1];
             }
 
             return PathUtil.Instance.GetDocumentFilePath(ImagePath);
@@ -59,10 +59,10 @@ public class News
             // key "a".
             if (ImageKey == string.Empty)
             {
-                string[] strings = ImageUrl.Split('/');
-                ImageKey = strings[strings.Length - 1];
-                strings = ImageKey.Split('.');
-                ImageKey = strings[0];
+                string[] parts = ImageUrl.Split('/');
+                ImageKey = parts[parts.Length - 1];
+                parts = ImageKey.Split('.');
+                ImageKey = parts[0];
             }
             return ImageKey;
         }
@@ -73,8 +73,8 @@ public class News
     /// </summary>
     public override bool Equals(object obj)
     {
-        News param = obj as News;
-        return Id.Equals(param.Id);
+        News other = obj as News;
+        return Id.Equals(other.Id);
     }
 
     public override int GetHashCode()
