@@ -53,10 +53,10 @@ public class SQLiteManager
 
             //Installed on android
             ObservableWWW.GetAndGetBytes("jar:file://" + Application.dataPath + "!/assets/" + _databaseName)
-                .Subscribe(x =>
+                .Subscribe(bytes =>
                {
                    Close();
-                   System.IO.File.WriteAllBytes (_databasePath, x);
+                   System.IO.File.WriteAllBytes (_databasePath, bytes);
                    Connect(_databaseName);
                    CreateDBIfNotExists();
                }, ex =>
