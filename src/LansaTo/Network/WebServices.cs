@@ -373,14 +373,14 @@ namespace LansaTo.Network
 
                 for (int i = 0; i < data.Count; i++)
                 {
-                    Device d = new Device()
+                    Device device = new Device()
                     {
                         DeviceId = data[i]["DeviceId"]["S"].Value,
                         DeviceModel = data[i]["DeviceModel"]["S"].Value,
                         CreationDate = data[i]["CreationDate"]["S"].Value
                     };
                         
-                    devicesResponse.Devices.Add(d);
+                    devicesResponse.Devices.Add(device);
                 }
 
                 onSuccess?.Invoke(devicesResponse);
@@ -448,7 +448,7 @@ namespace LansaTo.Network
         }
 
         [Serializable]
-        private struct GetContentBody3
+        private struct DeviceEmailRequest
         {
             public string email;
             public string deviceId;
@@ -461,7 +461,7 @@ namespace LansaTo.Network
             var header = RequestHeader;
             string postData = string.Empty;
 
-            postData = JsonUtility.ToJson(new GetContentBody3
+            postData = JsonUtility.ToJson(new DeviceEmailRequest
             {
                 email = email,
                 deviceId = deviceId
@@ -1457,13 +1457,13 @@ namespace LansaTo.Network
 
         PromotionParameters ParsePromotionParam(string json)
         {
-            JSONNode obj = JSON.Parse(json);
+            JSONNode root = JSON.Parse(json);
             
             return new PromotionParameters()
             {
-                ChanceToShowPromotion = obj["body"]["items"][0]["chanceToShowPromotion"].AsInt,
-                ShowPromotionDelay = obj["body"]["items"][0]["showPromotionDelay"].AsFloat,
-                RandomVideos = obj["body"]["items"][0]["randomVideos"].AsBool,
+                ChanceToShowPromotion = root["body"]["items"][0]["chanceToShowPromotion"].AsInt,
+                ShowPromotionDelay = root["body"]["items"][0]["showPromotionDelay"].AsFloat,
+                RandomVideos = root["body"]["items"][0]["randomVideos"].AsBool,
             };
         }
 
