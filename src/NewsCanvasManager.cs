@@ -127,10 +127,10 @@ public class NewsCanvasManager : MonoBehaviour
         {
             Debug.Log("#NEWS# PARSE NEWS: " + json);
 
-            var parseJson = JSON.Parse(json);
+            var root = JSON.Parse(json);
 
             var serverNews = new List<News>();
-            var items = parseJson["body"]["items"].AsArray;
+            var items = root["body"]["items"].AsArray;
 
             Debug.LogFormat("#NEWS# Got {0} news", items.Count);
 
