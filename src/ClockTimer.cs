@@ -53,10 +53,10 @@ public class ClockTimer : MonoBehaviour {
 			if (TimeLeft > 0)
 			{
 				TimeLeft -= Time.deltaTime;
-				float thingy = TimerTotal - TimeLeft;
-				timerImage.fillAmount = thingy / TimerTotal;
-				Vector3 updatedPosition = new Vector3(0, 0, -(thingy) * 360 / TimerTotal);
-				timerPointer.eulerAngles = updatedPosition;
+				float elapsed = TimerTotal - TimeLeft;
+				timerImage.fillAmount = elapsed / TimerTotal;
+				Vector3 updatedRotation = new Vector3(0, 0, -(elapsed) * 360 / TimerTotal);
+				timerPointer.eulerAngles = updatedRotation;
 			}
 			else
 			{
