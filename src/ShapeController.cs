@@ -177,10 +177,10 @@ public class ShapeController : MonoBehaviour
 
         tempShape = controller.GetTempShape;
 
-        var tempTemp = tempShape.GetComponent<ExtraShapeController>();
-        tempTemp.sadFace.sprite = sadFace.sprite;
-        tempTemp.happyFace.sprite = happyFace.sprite;
-        tempTemp.myType = myType;
+        var extraShape = tempShape.GetComponent<ExtraShapeController>();
+        extraShape.sadFace.sprite = sadFace.sprite;
+        extraShape.happyFace.sprite = happyFace.sprite;
+        extraShape.myType = myType;
 
         tempShape.transform.position = transform.position;
         tempShape.transform.rotation = new Quaternion(0, 0, 0, 0);
@@ -188,7 +188,7 @@ public class ShapeController : MonoBehaviour
         tempShape.GetComponent<SpriteRenderer>().sprite = GetComponent<SpriteRenderer>().sprite;
         tempShape.SetActive(true);
 
-        tempTemp.DragShape();
+        extraShape.DragShape();
 
         print ( $"TEMP : {tempShape.name} New Settings , now active? {tempShape.activeInHierarchy}" );
         Invoke(nameof(Teste), .3f);
