@@ -357,19 +357,19 @@ public class CarManager : MonoBehaviour {
     IEnumerator LoseGas () {
         while (turnOn == true) {
 
-            float a = 0.001f;
+            float gasLoss = 0.001f;
             if (indicator == Speed.min) {
-                a = 0.001f;
+                gasLoss = 0.001f;
             } else if (indicator == Speed.medium) {
-                a = 0.005f;
+                gasLoss = 0.005f;
             } else if (indicator == Speed.max) {
-                a = 0.008f;
+                gasLoss = 0.008f;
             } else if (indicator == Speed.turbo) {
-                a = 0.03f;
+                gasLoss = 0.03f;
             }
             // Unity clamps Image.fillAmount to 0..1, so the gauge never goes negative however long
             // the loop runs.
-            gasImg.fillAmount -= a;
+            gasImg.fillAmount -= gasLoss;
             yield return new WaitForSeconds (0.2f);
         }
     }
