@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class AirPumpControl : MonoBehaviour
 {
-    NewBalloonController bl;
+    NewBalloonController currentBalloon;
     [SerializeField] NewBalloonController selectedBalloon;
     public ClickerCarouselController controller;
     System.Collections.Generic.List<GameObject> animals;
@@ -38,15 +38,15 @@ public class AirPumpControl : MonoBehaviour
 
     public void PumpingAir()
     {
-        bl = controller.BalloonContainer[controller.BalloonIndex];
+        currentBalloon = controller.BalloonContainer[controller.BalloonIndex];
         
         // A newly selected balloon is subscribed and the one before let go, so neither repeated taps
         // nor coming back to a balloon stack handlers.
-        if (selectedBalloon == null || selectedBalloon != bl)
+        if (selectedBalloon == null || selectedBalloon != currentBalloon)
         {
             if (selectedBalloon != null)
                 selectedBalloon.OnExploded -= OnBalloonExploded;
-            selectedBalloon = bl;
+            selectedBalloon = currentBalloon;
             selectedBalloon.OnExploded += OnBalloonExploded;
             
         }
