@@ -78,13 +78,13 @@ namespace LansaTo.SaveTheCookieGame
 
         public void EndGame()
         {
-            var geCookiesRemaining = CookieController.GetCookiesCount();
+            var cookiesRemaining = CookieController.GetCookiesCount();
 
-            if (geCookiesRemaining > 0) {
+            if (cookiesRemaining > 0) {
 
                 // Assumes five cookies on the plate; e.g. 3 left gives 0.6, two stars, and 2 left
                 // gives 0.4, one star.
-                var percentage = (float) geCookiesRemaining / 5;
+                var percentage = (float) cookiesRemaining / 5;
                 var stars = 3;
 
                 if (percentage < 1f && percentage >= 0.6f) {
