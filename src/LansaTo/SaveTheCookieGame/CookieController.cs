@@ -29,8 +29,7 @@ namespace LansaTo.SaveTheCookieGame
         {
             // Null when every cookie is already being carried, which sends the ant back
             // empty-handed.
-            var notBeingCarried = _sweetsList.FirstOrDefault(s => !s.BeingCarriedAway);
-            return notBeingCarried;
+            return _sweetsList.FirstOrDefault(s => !s.BeingCarriedAway);
         }
 
         public void WaveVictory()
@@ -58,9 +57,7 @@ namespace LansaTo.SaveTheCookieGame
         /// </summary>
         public int GetCookiesCount()
         {
-            var resp = _sweetsList.Where(sweet => sweet.gameObject.activeSelf).Count();
-
-            return resp;
+            return _sweetsList.Where(sweet => sweet.gameObject.activeSelf).Count();
         }
     }
 }
