@@ -13,8 +13,7 @@ public class PieSplash : MonoBehaviour
 
 	private IEnumerator FadeTo(float aValue, float aTime)
 	{
-		float alpha = 1f;
-		alpha = sr.color.a;
+		float alpha = sr.color.a;
 		// t rises by deltaTime/aTime each frame, so with aTime 5 the fade lasts about 5 seconds
 		// whatever the frame rate.
 		for (float t = 0f; t < 1f; t += Time.deltaTime / aTime)
