@@ -91,10 +91,10 @@ public class DuckContainer : MonoBehaviour
 		duckControllers.Clear();
 		shapeSpots.Clear();
 
-        int speedModifier = 2 * _level;
+        int extraDucks = 2 * _level;
         // Level n adds 2n ducks, so level 2 uses 14; tempControllers must have at least that many
         // children.
-        duckCount += speedModifier;
+        duckCount += extraDucks;
 
         for (int i = 0; i < duckCount; i++)
         {
@@ -186,8 +186,8 @@ public class DuckContainer : MonoBehaviour
 					// two never share a target.
 					for (int j = 0; j < i; j++)
 					{
-						DuckController shape2 = controllers[j];
-						if (shape.spotIndex == shape2.spotIndex)
+						DuckController earlierShape = controllers[j];
+						if (shape.spotIndex == earlierShape.spotIndex)
 						{
 							noOtherShape = false;
 						}
@@ -205,16 +205,16 @@ public class DuckContainer : MonoBehaviour
 					nextIndex = Mathf.Clamp(shape.spotIndex + 1, 0, shapeSpots.Count - 1);
 					for (int k = controllers.Count - 1; k > i; k--)
 					{
-						DuckController shape3 = controllers[k];
-						if (shape.spotIndex == shape3.spotIndex)
+						DuckController laterShape = controllers[k];
+						if (shape.spotIndex == laterShape.spotIndex)
 						{
 							noOtherShape = false;
 						}
 					}
 					if (noOtherShape && shape.spotIndex != controllers.Count - 1 && noOtherShape && shape.spotIndex != shapeSpots.Count - 1)
 					{
-						bool toShow2 = nextIndex >= 0 && nextIndex <= firstScreenSpot;
-						shape.Move(shapeSpots[nextIndex], nextIndex, toShow2);
+						bool toShow = nextIndex >= 0 && nextIndex <= firstScreenSpot;
+						shape.Move(shapeSpots[nextIndex], nextIndex, toShow);
 					}
 				}
 			}
