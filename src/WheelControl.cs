@@ -61,18 +61,18 @@ public class WheelControl : MonoBehaviour
             if (Input.GetMouseButtonDown(0))
             {
                 screenPos = Camera.main.WorldToScreenPoint(transform.position);
-                Vector3 vec = Input.mousePosition - screenPos;
+                Vector3 pressDirection = Input.mousePosition - screenPos;
                 // Stores the gap between the wheel's current facing and the pointer's direction at
                 // the moment of the press, so the wheel doesn't snap to the pointer. Example: the
                 // wheel is at 0° and the press is straight above centre (90°), so the offset is
                 // -90. Dragging the pointer to 60° then sets the wheel to -30°.
-                angleOffset = (Mathf.Atan2(transform.right.y, transform.right.x) - Mathf.Atan2(vec.y, vec.x)) * Mathf.Rad2Deg;
+                angleOffset = (Mathf.Atan2(transform.right.y, transform.right.x) - Mathf.Atan2(pressDirection.y, pressDirection.x)) * Mathf.Rad2Deg;
             }
 
             if (Input.GetMouseButton(0))
             {
-                Vector3 vec2 = Input.mousePosition - screenPos;
-                angle = Mathf.Atan2(vec2.y, vec2.x) * Mathf.Rad2Deg;
+                Vector3 dragDirection = Input.mousePosition - screenPos;
+                angle = Mathf.Atan2(dragDirection.y, dragDirection.x) * Mathf.Rad2Deg;
                 // An angle outside ±80 leaves the wheel where it was, which limits how far it can
                 // turn.
                 if ((angle + angleOffset) > -80 && (angle + angleOffset) < 80)
