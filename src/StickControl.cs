@@ -32,10 +32,10 @@ public class StickControl : MonoBehaviour
     private float LeftCont;
     private float RightCont;
 
-    private Tween tween1;
-    private Tween tweenZ;
-    private Tween tween2;
-    private Tween tweenX;
+    private Tween leftMoveTween;
+    private Tween leftScaleTween;
+    private Tween rightMoveTween;
+    private Tween rightScaleTween;
     private Tween tween3;
     private Tween tweenc;
     private Tween tween4;
@@ -91,7 +91,7 @@ public class StickControl : MonoBehaviour
         {
             // New passes start only when neither side is moving, so the left and right objects
             // always travel as a pair.
-            if (tween1 == null && tween2 == null)
+            if (leftMoveTween == null && rightMoveTween == null)
             {
                 // LeftCont and RightCont count down the delay before each side's next pass.
                 LeftCont -= Time.deltaTime;
@@ -123,14 +123,14 @@ public class StickControl : MonoBehaviour
     {
         // OnComplete resets the object; the scale tween runs for the same time so it finishes
         // together with the move.
-        tween1 = stuff1.transform.DOMove(p2.position, remainingTime).OnComplete(() => LeftStuffReturn());
-        tweenZ = stuff1.transform.DOScale(new Vector3(3.5f, 3.5f, 3.5f), remainingTime);
+        leftMoveTween = stuff1.transform.DOMove(p2.position, remainingTime).OnComplete(() => LeftStuffReturn());
+        leftScaleTween = stuff1.transform.DOScale(new Vector3(3.5f, 3.5f, 3.5f), remainingTime);
     }
 
     private void RightStuffPassingBy()
     {
-        tween2 = stuff2.transform.DOMove(p4.position, remainingTime).OnComplete(() => RightStuffReturn());
-        tweenX = stuff2.transform.DOScale(new Vector3(4.5f, 4.5f, 4.5f), remainingTime);
+        rightMoveTween = stuff2.transform.DOMove(p4.position, remainingTime).OnComplete(() => RightStuffReturn());
+        rightScaleTween = stuff2.transform.DOScale(new Vector3(4.5f, 4.5f, 4.5f), remainingTime);
     }
 
     private void LeftStuffReturn()
@@ -143,15 +143,15 @@ public class StickControl : MonoBehaviour
 
         // The scale tween has the same length as the move, so it is killed before the scale is
         // reset to keep it from overwriting that reset.
-        tweenZ.Kill();
+        leftScaleTween.Kill();
 
         stuff1.GetComponent<SpriteRenderer>().sprite = stuff[Random.Range(0, stuff.Count)];
         stuff1.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
         stuff1.transform.position = p1.position;
 
         // Clearing the handles lets LateUpdate start the next pass.
-        tween1 = null;
-        tweenZ = null;
+        leftMoveTween = null;
+        leftScaleTween = null;
     }
 
     private void RightStuffReturn()
@@ -160,14 +160,14 @@ public class StickControl : MonoBehaviour
 
         stuff2.GetComponent<Renderer>().enabled = false;
 
-        tweenX.Kill();
+        rightScaleTween.Kill();
 
         stuff2.GetComponent<SpriteRenderer>().sprite = stuff[Random.Range(0, stuff.Count)];
         stuff2.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
         stuff2.transform.position = p3.position;
 
-        tween2 = null;
-        tweenX = null;
+        rightMoveTween = null;
+        rightScaleTween = null;
     }
 
     /// <summary>
@@ -178,20 +178,20 @@ public class StickControl : MonoBehaviour
     {
         if (isRunning)
         {
-            if (tween1 != null && tweenZ != null)
+            if (leftMoveTween != null && leftScaleTween != null)
             {
-                tween1.Kill();
-                tween1 = null;
-                tweenZ.Kill();
-                tweenZ = null;
+                leftMoveTween.Kill();
+                leftMoveTween = null;
+                leftScaleTween.Kill();
+                leftScaleTween = null;
             }
 
-            if (tween2 != null && tweenX != null)
+            if (rightMoveTween != null && rightScaleTween != null)
             {
-                tween2.Kill();
-                tween2 = null;
-                tweenX.Kill();
-                tweenX = null;
+                rightMoveTween.Kill();
+                rightMoveTween = null;
+                rightScaleTween.Kill();
+                rightScaleTween = null;
             }
 
             if(streetController.tween != null && streetController.tween2 != null)
