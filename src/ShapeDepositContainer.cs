@@ -23,7 +23,7 @@ public class ShapeDepositContainer : MonoBehaviour
 
     float activeTime = 8f;
 
-    List<int> index = new List<int>();
+    List<int> openSlots = new List<int>();
 
     public ExtraShapeController extraShape;
 
@@ -44,18 +44,18 @@ public class ShapeDepositContainer : MonoBehaviour
     {
         initialized = true;
         level = _level;
-        index.Clear();
+        openSlots.Clear();
         Mathf.Clamp(level, 0, 3);
         for (int i = 0; i <= level; i++)
-            index.Add(0);
+            openSlots.Add(0);
         // From level 4 on, the open time is 10 seconds minus half a second per level above 3,
         // never below 5 seconds; for example, level 5 gives 9 seconds. Lower levels keep the
         // current value, which starts at 8 seconds.
         if(level > 3)
         {
-            float up = (_level - 3) * 0.5f;
-            up = Mathf.Clamp(up, 0, 5);
-            activeTime = 10f - up;
+            float reduction = (_level - 3) * 0.5f;
+            reduction = Mathf.Clamp(reduction, 0, 5);
+            activeTime = 10f - reduction;
         }
         controllers = GetComponentsInChildren<ShapeDepositController>().ToList();
         for (int i = 0; i < controllers.Count; i++)
@@ -75,30 +75,30 @@ public class ShapeDepositContainer : MonoBehaviour
         if (controllers.Count == 0)
             return;
 
-        for (int i = 0; i < index.Count; i++)
+        for (int i = 0; i < openSlots.Count; i++)
         {
-            if (index[i] < controllers.Count)
+            if (openSlots[i] < controllers.Count)
             {
-                if (!controllers[index[i]].IsFilled)
+                if (!controllers[openSlots[i]].IsFilled)
                 {
                     source.Play();
-                    controllers[index[i]].Active = false;
+                    controllers[openSlots[i]].Active = false;
                 }
             }
         }
 
-        for (int i = 0; i < index.Count; i++)
+        for (int i = 0; i < openSlots.Count; i++)
         {
             var newIndex = Random.Range(0, controllers.Count);
 
             // Repeats are avoided only while there are more controllers than open slots. Otherwise
             // duplicates are allowed so that the loop can end.
-            while (index.Contains(newIndex) && controllers.Count > level + 1)
+            while (openSlots.Contains(newIndex) && controllers.Count > level + 1)
                 newIndex = Random.Range(0, controllers.Count);
 
-            index[i] = newIndex;
+            openSlots[i] = newIndex;
 
-            controllers[index[i]].Active = true;
+            controllers[openSlots[i]].Active = true;
         }
 
         StartCoroutine(ActiveStateTimer());
@@ -135,8 +135,8 @@ public class ShapeDepositContainer : MonoBehaviour
         controllers.Remove(containerController);
         // The open slots' indices follow the shift; the filled slot's points past the list, so it
         // is not closed again.
-        for (int i = 0; i < index.Count; i++)
-            index[i] = index[i] == removed ? controllers.Count : index[i] > removed ? index[i] - 1 : index[i];
+        for (int i = 0; i < openSlots.Count; i++)
+            openSlots[i] = openSlots[i] == removed ? controllers.Count : openSlots[i] > removed ? openSlots[i] - 1 : openSlots[i];
         shapesInTrajetory--;
         // Stops the running timer so the new choice gets a full activeTime.
         StopAllCoroutines();
