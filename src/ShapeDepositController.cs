@@ -75,17 +75,17 @@ public class ShapeDepositController : MonoBehaviour
                 return;
             }
 
-            Color newColor2 = Color.white;
+            Color unfilledColor = Color.white;
             if (active)
             {
-                newColor2.a = 1;
+                unfilledColor.a = 1;
             } else
             {
-                newColor2.a = .2f;
+                unfilledColor.a = .2f;
             }
 
-            spriteRenderers.ForEach(sprite => sprite.color = newColor2);
-            progressSliderImages.ForEach(image => image.color = newColor2);
+            spriteRenderers.ForEach(sprite => sprite.color = unfilledColor);
+            progressSliderImages.ForEach(image => image.color = unfilledColor);
         }
     }
 
