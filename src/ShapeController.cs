@@ -44,7 +44,7 @@ public class ShapeController : MonoBehaviour
     bool isMoving;
     public bool isVisible = false;
 
-    SpriteRenderer sprite;
+    SpriteRenderer spriteRenderer;
     TapGesture gesture;
 
     [SerializeField]
@@ -62,7 +62,7 @@ public class ShapeController : MonoBehaviour
 
         source = GetComponent<AudioSource>( );
 
-        sprite = GetComponent<SpriteRenderer>();
+        spriteRenderer = GetComponent<SpriteRenderer>();
         gesture = GetComponent<TapGesture>();
 
         matchParticle = GetComponentInChildren<ParticleSystem>();
@@ -130,7 +130,7 @@ public class ShapeController : MonoBehaviour
             return;
         }
 
-        sprite.sprite = shapes[id];
+        spriteRenderer.sprite = shapes[id];
         happyFace.sprite = happy[id];
 
         // Index 4 uses the second sad sprite; every other shape shares the first.
@@ -167,7 +167,7 @@ public class ShapeController : MonoBehaviour
 
     public void VisibleInTrack(bool visible)
     {
-        sprite.GetComponent<Renderer>().enabled = visible;
+        spriteRenderer.GetComponent<Renderer>().enabled = visible;
         sadFace.GetComponent<Renderer>().enabled = visible;
         happyFace.GetComponent<Renderer>().enabled = visible;
     }
