@@ -273,7 +273,7 @@ public class DownloaderManager : Singleton<DownloaderManager>
         );
     }
 
-    IObservable<Unit> StartDownloadAssetBundleObserver(string uriString, string key, ScheduledNotifier<float> not = null)
+    IObservable<Unit> StartDownloadAssetBundleObserver(string uriString, string key, ScheduledNotifier<float> notifier = null)
     {
         IObservable<Unit> result = null;
 
@@ -290,7 +290,7 @@ public class DownloaderManager : Singleton<DownloaderManager>
             {
                 result = Observable.FromCoroutine<Unit>((observer, cancel) =>
                 {
-                    return StartDownloadAssetBundleCoroutine(uriString, key, observer, cancel, not);
+                    return StartDownloadAssetBundleCoroutine(uriString, key, observer, cancel, notifier);
                 });
 
                 bundleDownloadingCache.Add(uriString, result);
@@ -305,7 +305,7 @@ public class DownloaderManager : Singleton<DownloaderManager>
         StopAllCoroutines();
     }
 
-    IEnumerator StartDownloadAssetBundleCoroutine(string uriString, string keyBundle, IObserver<Unit> observer, CancellationToken cancellationToken, ScheduledNotifier<float> not = null)
+    IEnumerator StartDownloadAssetBundleCoroutine(string uriString, string keyBundle, IObserver<Unit> observer, CancellationToken cancellationToken, ScheduledNotifier<float> notifier = null)
     {
         CurrentDownloads.Add(uriString);
 
@@ -365,7 +365,7 @@ public class DownloaderManager : Singleton<DownloaderManager>
 
   
 
-    public static IEnumerator StartDownloadImageCoroutine(string uriString, string keyImage, IObserver<VideoInfo> observer, CancellationToken cancellationToken, ScheduledNotifier<float> not = null, Video v = null)
+    public static IEnumerator StartDownloadImageCoroutine(string uriString, string keyImage, IObserver<VideoInfo> observer, CancellationToken cancellationToken, ScheduledNotifier<float> notifier = null, Video video = null)
     {
         Uri uri = new Uri(uriString);
 
@@ -375,7 +375,7 @@ public class DownloaderManager : Singleton<DownloaderManager>
         {
             pathImage = path,
             isPlaying = false,
-            video = v
+            video = video
         };
 
         // A thumbnail already on disk is decoded locally and never fetched again from the network.
@@ -413,9 +413,9 @@ public class DownloaderManager : Singleton<DownloaderManager>
         // observer call is made.
         while (progress.isDone == false && cancellationToken.IsCancellationRequested == false)
         {
-            if (not != null)
+            if (notifier != null)
             {
-                not.Report(progress.progress);
+                notifier.Report(progress.progress);
             }
 
             yield return new WaitForSeconds(0.1f);
@@ -475,7 +475,7 @@ public class DownloaderManager : Singleton<DownloaderManager>
 
     private Dictionary<Video, UnityWebRequest> _downloadVideoRequests = new Dictionary<Video, UnityWebRequest>();
 
-    public IEnumerator StartDownloadVideoCoroutine(Video videoToDownload, IObserver<VideoInfo> observer, CancellationToken cancellationToken, ScheduledNotifier<float> not = null, Action<string> error = null)
+    public IEnumerator StartDownloadVideoCoroutine(Video videoToDownload, IObserver<VideoInfo> observer, CancellationToken cancellationToken, ScheduledNotifier<float> notifier = null, Action<string> error = null)
     {
         Uri uri = new Uri(videoToDownload.UrlVideo);
 
@@ -530,9 +530,9 @@ public class DownloaderManager : Singleton<DownloaderManager>
 
         while (progress.isDone == false && cancellationToken.IsCancellationRequested == false)
         {
-            if (not != null)
+            if (notifier != null)
             {
-                not.Report(progress.progress);
+                notifier.Report(progress.progress);
             }
 
             // Any change in reported progress, however small, resets the stall counter; only
@@ -742,9 +742,9 @@ public class DownloaderManager : Singleton<DownloaderManager>
         }
     }
 
-    public static IEnumerator StartDownloadCoroutineVideoImage(Video v, IObserver<VideoInfo> observer, CancellationToken cancellationToken, ScheduledNotifier<float> not = null)
+    public static IEnumerator StartDownloadCoroutineVideoImage(Video video, IObserver<VideoInfo> observer, CancellationToken cancellationToken, ScheduledNotifier<float> notifier = null)
     {
-        return StartDownloadImageCoroutine(v.Thumbnail, v.PathImage, observer, cancellationToken, not,v);
+        return StartDownloadImageCoroutine(video.Thumbnail, video.PathImage, observer, cancellationToken, notifier,video);
     }
 
 
@@ -753,18 +753,18 @@ public class DownloaderManager : Singleton<DownloaderManager>
     /// </summary>
     public IDisposable ProgressVideoDownloadOf(Video video, Action<float> progress)
     {
-        IDisposable dis = null;
+        IDisposable subscription = null;
 
         if (listScheduledNotifier.ContainsKey(video))
         {
-            var obs = listScheduledNotifier[video];
+            var notifier = listScheduledNotifier[video];
 
             Debug.LogFormat("#DOWNLOADER-MANAGER# Found Notification of Video Download for URL: {0}", video.UrlVideo);
 
-            dis = obs.Subscribe(progress);
+            subscription = notifier.Subscribe(progress);
         }
 
-        return dis;
+        return subscription;
     }
 
     public bool IsVideoDownloading(Video video)
@@ -774,20 +774,19 @@ public class DownloaderManager : Singleton<DownloaderManager>
 
     public IObservable<VideoInfo> GetObservable(Video video)
     {
-        IObservable<VideoInfo> html5Stream = null;
-        var uri = video.UrlVideo;
+        IObservable<VideoInfo> observable = null;
 
         if (downloadingVideoCache.ContainsKey(video))
-            html5Stream = downloadingVideoCache[video];
+            observable = downloadingVideoCache[video];
 
-        return html5Stream;
+        return observable;
     }
 
     /// <summary>
     /// This cache is static and keyed by URL with no removal, so every later request for the same
     /// thumbnail gets the stored observable.
     /// </summary>
-    public static IObservable<VideoInfo> StartDownloadImageObserver(string uriString, string keyImage, ScheduledNotifier<float> not = null)
+    public static IObservable<VideoInfo> StartDownloadImageObserver(string uriString, string keyImage, ScheduledNotifier<float> notifier = null)
     {
         IObservable<VideoInfo> result = null;
 
@@ -801,7 +800,7 @@ public class DownloaderManager : Singleton<DownloaderManager>
             {
                 result = Observable.FromCoroutine<VideoInfo>((observer, cancel) =>
                 {
-                    return DownloaderManager.StartDownloadImageCoroutine(uriString, keyImage, observer, cancel, not);
+                    return DownloaderManager.StartDownloadImageCoroutine(uriString, keyImage, observer, cancel, notifier);
                 });
                 downloadingCache.Add(uriString, result);
             }
@@ -811,7 +810,7 @@ public class DownloaderManager : Singleton<DownloaderManager>
     }
 
 
-    public IObservable<VideoInfo> StartDownloadVideoObserver(Video videoToDownload, ScheduledNotifier<float> not, Action<string> onError, Action<VideoInfo> subscribe)
+    public IObservable<VideoInfo> StartDownloadVideoObserver(Video videoToDownload, ScheduledNotifier<float> notifier, Action<string> onError, Action<VideoInfo> subscribe)
     {
 
         string uriString = videoToDownload.UrlVideo;
@@ -833,7 +832,7 @@ public class DownloaderManager : Singleton<DownloaderManager>
             {
                 result = Observable.FromCoroutine<VideoInfo>((observer, cancel) =>
                 {
-                    return StartDownloadVideoCoroutine(videoToDownload, observer, cancel, not,lostConnectionListener);
+                    return StartDownloadVideoCoroutine(videoToDownload, observer, cancel, notifier,lostConnectionListener);
                 });
 
                 if (!downloadingVideoSubscribeCache.ContainsKey(videoToDownload))
@@ -844,13 +843,13 @@ public class DownloaderManager : Singleton<DownloaderManager>
                 // This subscription is what starts the cold FromCoroutine observable; the
                 // observable stored in the cache is not started again, so later subscribers to it
                 // start a second coroutine.
-                result.Subscribe(vi =>
+                result.Subscribe(videoInfo =>
                 {
-                    OnDownloadVideoComplete?.Invoke(vi);
+                    OnDownloadVideoComplete?.Invoke(videoInfo);
 
                     if (downloadingVideoSubscribeCache.ContainsKey(videoToDownload))
                     {
-                        downloadingVideoSubscribeCache[videoToDownload]?.Invoke(vi);
+                        downloadingVideoSubscribeCache[videoToDownload]?.Invoke(videoInfo);
                         downloadingVideoSubscribeCache.Remove(videoToDownload);
                     }
 
@@ -858,11 +857,11 @@ public class DownloaderManager : Singleton<DownloaderManager>
 
                 downloadingVideoCache.Add(videoToDownload, result);
 
-                Debug.LogFormat("#TAVO# uriVideo: {0} Not: {1}", uriString, not);
+                Debug.LogFormat("#TAVO# uriVideo: {0} Not: {1}", uriString, notifier);
 
                 // Add throws if the video is already present, so the notifier and the download
                 // caches must be cleared together through RemoveVideoFromCache.
-                listScheduledNotifier.Add(videoToDownload, not);
+                listScheduledNotifier.Add(videoToDownload, notifier);
             }
 
             // A newer non-null subscribe callback replaces the earlier one, so only the most
