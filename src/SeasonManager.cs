@@ -191,10 +191,10 @@ public class SeasonManager : ThumbnailScreenManager
 
 		for (int i = 0; i < _thumbnails.Count; ++i)
 		{
-			SeasonThumbnailHandler thumbCanvas = _thumbnails[i];
+			SeasonThumbnailHandler thumbnail = _thumbnails[i];
 			if(i >= _seasonsList.Count)
 			{
-				thumbCanvas.gameObject.SetActive(false);
+				thumbnail.gameObject.SetActive(false);
 			}
 
 		}

@@ -233,9 +233,9 @@ public class SeasonVideosManager : ThumbnailScreenManager
     /// </summary>
     private void StartInfiniteScroll()
     {
-        bool impair = _videosList.Count % 2 != 0;
+        bool oddVideos = _videosList.Count % 2 != 0;
         int columnsNeeded = Mathf.FloorToInt(_videosList.Count / 2);
-        columnsNeeded += (impair ? 1 : 0);
+        columnsNeeded += (oddVideos ? 1 : 0);
         Debug.LogFormat("Total Videos is: {0}, therefore {1} columns are needed", _videosList.Count, columnsNeeded);
 
         _infiniteScrollManager.Init(columnsNeeded);
@@ -396,36 +396,36 @@ public class SeasonVideosManager : ThumbnailScreenManager
         // ColumnsRecreated. For example, with 2 recreated, the first column shows videos 4 and 5.
         if (_infiniteScrollManager.ColumnsRecreated > 0 && _videosList.Count > (_infiniteScrollManager.Columns.Count * 2))
         {
-            int count2 = _infiniteScrollManager.ColumnsRecreated * 2;
+            int videoIndex = _infiniteScrollManager.ColumnsRecreated * 2;
             for (int i = 0; i < _infiniteScrollManager.Columns.Count; i++)
             {
                 RectTransform column = _infiniteScrollManager.Columns[i];
                 VideoThumbnailHandler[] thumbnails = _infiniteScrollManager._columnsDictionary[column];
 
-                bool checkCount1 = count2 < _videosList.Count;
-                bool checkCount2 = count2 + 1 < _videosList.Count;
+                bool showImage = videoIndex < _videosList.Count;
+                bool showSecondImage = videoIndex + 1 < _videosList.Count;
 
-                thumbnails[0].gameObject.SetActive(checkCount1);
-                thumbnails[1].gameObject.SetActive(checkCount2);
+                thumbnails[0].gameObject.SetActive(showImage);
+                thumbnails[1].gameObject.SetActive(showSecondImage);
 
-                if (checkCount1)
+                if (showImage)
                 {
-                    thumbnails[0].Video = _videosList[count2];
+                    thumbnails[0].Video = _videosList[videoIndex];
                 }
-                if (checkCount2)
+                if (showSecondImage)
                 {
-                    thumbnails[1].Video = _videosList[count2 + 1];
+                    thumbnails[1].Video = _videosList[videoIndex + 1];
                 }
-                count2 += 2;
+                videoIndex += 2;
             }
         }
     }
 
     private void UpdateInfiniteScroll()
     {
-        bool impair = _videosList.Count % 2 != 0;
+        bool oddVideos = _videosList.Count % 2 != 0;
         int columnsNeeded = Mathf.FloorToInt(_videosList.Count / 2);
-        columnsNeeded += (impair ? 1 : 0);
+        columnsNeeded += (oddVideos ? 1 : 0);
         Debug.LogFormat("#THUMBNAIL-INFINITE-SCROLL# Total Videos is: {0}, therefore {1} columns are needed", _videosList.Count, columnsNeeded);
 
         _infiniteScrollManager.UpdateScroll(columnsNeeded);
@@ -458,17 +458,17 @@ public class SeasonVideosManager : ThumbnailScreenManager
         // Assumes the right-side column comes 3 columns past the recreated offset. For example,
         // with 2 recreated the new column shows videos 10 and 11.
         int count = _infiniteScrollManager.ColumnsRecreated * 2 + 3 * 2;
-        bool checkCount1 = count < _videosList.Count;
-        bool checkCount2 = count + 1 < _videosList.Count;
+        bool showImage = count < _videosList.Count;
+        bool showSecondImage = count + 1 < _videosList.Count;
 
-        thumbnails[0].gameObject.SetActive(checkCount1);
-        thumbnails[1].gameObject.SetActive(checkCount2);
+        thumbnails[0].gameObject.SetActive(showImage);
+        thumbnails[1].gameObject.SetActive(showSecondImage);
 
-        if (checkCount1)
+        if (showImage)
         {
             thumbnails[0].Video = _videosList[count];
         }
-        if (checkCount2)
+        if (showSecondImage)
         {
             thumbnails[1].Video = _videosList[count + 1];
         }
