@@ -37,7 +37,6 @@ public abstract class ThumbnailInfiniteScroll: MonoBehaviour {
 	private void Awake() {
 		_scrollRect = GetComponent<ScrollRect>();
 		_leftLimit = _scrollRect.normalizedPosition.x;
-		VerticalLayoutGroup verticalLayoutGroup = _scrollRect.content.GetComponent<VerticalLayoutGroup>();
 		_horizontalLayoutGroup = _scrollRect.content.GetComponent<HorizontalLayoutGroup>();
 		_gridLayoutGroup = _scrollRect.content.GetComponent<GridLayoutGroup>();
 		_contentSizeFitter = _scrollRect.content.GetComponent<ContentSizeFitter>();
@@ -55,10 +54,10 @@ public abstract class ThumbnailInfiniteScroll: MonoBehaviour {
 			// Column spacing comes from the first two columns, e.g. at x 0 and 200 spacing is 200,
 			// and with 6 columns the wrap margin is 6 * 200 / 2 = 600.
 			if (Columns.Count >= 2) {
-				float rect1 = Columns[1].anchoredPosition.x;
-				float rect0 = Columns[0].anchoredPosition.x;
+				float secondColumnX = Columns[1].anchoredPosition.x;
+				float firstColumnX = Columns[0].anchoredPosition.x;
 				
-				_padding.x = rect1 - rect0;
+				_padding.x = secondColumnX - firstColumnX;
 
 				_disableMargin.x = _padding.x * _columnsCount / 2f;
 
@@ -154,8 +153,8 @@ public abstract class ThumbnailInfiniteScroll: MonoBehaviour {
 
 		// The right edge includes a small extra threshold so a column sitting right at the margin
 		// does not jump back and forth.
-		float testRight = _disableMargin.x + Threshold;
-		float testLeft = -_disableMargin.x;
+		float rightEdge = _disableMargin.x + Threshold;
+		float leftEdge = -_disableMargin.x;
 
 		foreach (RectTransform item in Columns) {
 			Vector3 itemPos = _scrollRect.transform.InverseTransformPoint(item.gameObject.transform.position);
@@ -164,11 +163,11 @@ public abstract class ThumbnailInfiniteScroll: MonoBehaviour {
 
 			// A column past the right edge moves one full set of columns left, only while earlier
 			// wraps to the right remain to be undone.
-			if (itemPos.x > testRight && ColumnsRecreated > 0) {
+			if (itemPos.x > rightEdge && ColumnsRecreated > 0) {
 				newPos.x -= _columnsCount * _padding.x;
 				ColumnsRecreated--;
 				CallGenerateColumnLeft(item);
-			} else if (itemPos.x < testLeft && ColumnsRecreated <= _totalColumnsNeeded && _totalColumnsNeeded > 4) {
+			} else if (itemPos.x < leftEdge && ColumnsRecreated <= _totalColumnsNeeded && _totalColumnsNeeded > 4) {
 				newPos.x += _columnsCount * _padding.x;
 				ColumnsRecreated++;
 				CallGenerateColumnRight(item);
