@@ -24,9 +24,9 @@ public class ButtonVideoLibrary : SingleButtonBase
 
     private void Setup()
     {
-        int exists = GameManagerSingleton.Instance.Playlist.CountExistsVideos();
+        int existingVideos = GameManagerSingleton.Instance.Playlist.CountExistsVideos();
 
-        gameObject.SetActive(exists > 0);
+        gameObject.SetActive(existingVideos > 0);
     }
 
     public override void ButtonOnClick() => SceneNavigation.Instance.GoToVideoLibrary();

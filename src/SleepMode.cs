@@ -64,20 +64,20 @@ public class SleepMode : MonoBehaviour
 
     private IEnumerator PlaySound()
     {
-        float t = -1f;
+        float secondsLeft = -1f;
 
         // Replays the clip every 10 unscaled seconds, starting immediately, until
         // StopAllCoroutines is called.
         while (true)
         {
 
-            if (t<0)
+            if (secondsLeft<0)
             {
                 source.Play();
-                t = 10f;
+                secondsLeft = 10f;
             }
 
-            t -= Time.unscaledDeltaTime;
+            secondsLeft -= Time.unscaledDeltaTime;
             yield return 0;
         }
     }

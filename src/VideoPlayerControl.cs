@@ -8,7 +8,7 @@ public class VideoPlayerControl : MonoBehaviour
     [SerializeField]
     private Material render;
 
-    private Shader sha;
+    private Shader shader;
 
     [SerializeField]
     private VideoPlayer vp;
@@ -28,7 +28,7 @@ public class VideoPlayerControl : MonoBehaviour
         Debug.Log("Init");
         // Looked up here but assigned to the material in Start, so the shader is in place before
         // the first frame.
-        sha = Shader.Find("Sprites/Tile");
+        shader = Shader.Find("Sprites/Tile");
         vp.loopPointReached += EndReached;
         vp.errorReceived += Vp_errorReceived;
         vp.prepareCompleted += Vp_prepareCompleted;
@@ -37,7 +37,7 @@ public class VideoPlayerControl : MonoBehaviour
     private void Start()
     {
         Debug.Log("Start");
-        render.shader = sha;
+        render.shader = shader;
         
     }
 

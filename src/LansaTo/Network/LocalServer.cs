@@ -219,10 +219,10 @@ namespace LansaTo.Network
 				#region Automatic assignment
 
 				// Get a empty port by opening a TcpListener on port 0. The listener will pick a random free port
-				TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-				l.Start();
-				int port = ((IPEndPoint)l.LocalEndpoint).Port;
-				l.Stop();
+				TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+				listener.Start();
+				int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+				listener.Stop();
 				#endregion
 
 				Initialize(path, port);
